@@ -1,0 +1,43 @@
+using UnityEngine;
+/// <summary>
+/// Debug helper: mirrors the guard's three sight-range checks and alert state into inspector fields
+/// every frame.
+/// </summary>
+public class LookingAtUs : MonoBehaviour {
+    
+    public bool A;
+    public bool B;
+    public bool C;
+
+    public bool SetState;
+    public BehaviorRunner.AIAlertState SetAlertState;
+    public BehaviorRunner.AIAlertState GetAlertState;
+
+	void Start () {
+	
+	}
+    void Update()
+    {
+        // One-shot: ticking SetState applies SetAlertState once, then resets.
+        if (SetState)
+        {
+            gameObject.GetComponent<BehaviorRunner>().AlertState = SetAlertState;
+            SetState = false;
+        }
+        GetAlertState = gameObject.GetComponent<BehaviorRunner>().AlertState;
+        WardenVision mTheVision = gameObject.GetComponent<WardenVision>();
+        if (mTheVision.IsInsideSightRangeA)
+            A = true;
+        else
+            A = false;
+        if (mTheVision.IsInsideSightRangeB)
+            B = true;
+        else
+            B = false;
+        if (mTheVision.IsInsideSightRangeC)
+            C = true;
+        else
+            C = false;
+
+    }
+}

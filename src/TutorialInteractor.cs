@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class TutorialInteractor: MonoBehaviour {
+	PlayerInteracter playerInteracter;
+	GameObject player;
+	 
+	// Use this for initialization
+	void Start () {
+		playerInteracter = GetComponent<PlayerInteracter>();
+		if(! playerInteracter){
+			Debug.LogError("TutorialInteractor needs a PlayerInteracter on the same game object");
+			enabled = false;
+			return;
+		}
+		player = GameObject.FindWithTag("Player");
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		Ray ray = new Ray(playerInteracter.playerCamera.position,playerInteracter.playerCamera.forward);
+		RaycastHit hit;
+		int mask =  1 << LayerMask.NameToLayer("Tutorial");
+		bool hitSomething = Physics.Raycast(ray,out hit,playerInteracter.interactRange,mask);
+		if(hitSomething && hit.collider.gameObject.layer == LayerMask.NameToLayer("Tutorial")){
+			Debug.DrawLine(playerInteracter.playerCamera.position,hit.collider.transform.position);
+			
+			// Sent every frame the ray stays on a Tutorial object, so the receiver gets repeated
+			// events.
+			player.SendMessage("TutorialEvent",hit.collider.gameObject);
+		}	
+	}
+}
