@@ -95,8 +95,9 @@ public class EffectController : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Drug effects advance only while the game state is Running, so pausing freezes them.
-		if (PlayerState.Instance.currentState == PlayerState.State.Running) {
+		// Drug effects advance only while the player is in the normal state, not caught, hiding or
+		// looking.
+		if (PlayerState.Instance.currentState == PlayerState.State.normal) {
 			CheckState();
 		}
 		
@@ -109,12 +110,12 @@ public class EffectController : MonoBehaviour {
 	void CheckState () {
 		// Each level's one-time setup runs once through its stateNEnabled flag, while the
 		// per-frame controls below run every frame at that level.
-		switch (PlayerState.Instance.currentDrugLevel) {
-			case PlayerState.DrugLevel.Zero : {
+		switch ((int)PlayerState.Instance.currentDrugLevel) {
+			case 0 : {
 				break;
 			}
 			
-			case PlayerState.DrugLevel.One : {
+			case 1 : {
 				if (!state1Enabled) {
 					EnableLevel1();
 					PlaySound(drugLevel1);
@@ -123,7 +124,7 @@ public class EffectController : MonoBehaviour {
 				break;
 			}
 			
-			case PlayerState.DrugLevel.Two : {
+			case 2 : {
 				if(!state2Enabled) {
 					// Higher levels replay the lower levels' setup first so a jump straight to
 					// level Two or Three still turns on the twirl, blindness and blur.
@@ -137,7 +138,7 @@ public class EffectController : MonoBehaviour {
 				break;
 			}
 			
-			case PlayerState.DrugLevel.Three : {
+			case 3 : {
 				if (!state3Enabled) {
 					EnableLevel1();
 					EnableLevel2();

@@ -3,13 +3,13 @@ using UnityEngine;
 public class ForceLook : MonoBehaviour {
 	
 	public bool forceLook;
-	MouseLook cameraControl;
+	CameraController cameraControl;
 	public float lookSpeed = 100f;
 	Quaternion startRotation;
 	
 	// Use this for initialization
 	void Start () {
-		cameraControl = Camera.main.GetComponent<MouseLook>();
+		cameraControl = Camera.main.GetComponent<CameraController>();
 		startRotation = Camera.main.transform.localRotation;
 		// The camera is turned back to its start rotation five seconds after the scene loads.
 		Invoke ("StartLook", 5f);

@@ -139,6 +139,7 @@ public class MenuScript : MonoBehaviour {
 			if(GUI.Button(new Rect(rect_Button.x, rect_Button.y, rect_Button.width, rect_Button.height),new GUIContent(language.LookUpWord(words[0].ToString()), language.LookUpWord(words[0].ToString()))))
 			{
 				print("Start danish version of the game");	
+				Application.LoadLevelAsync("First_Cutscene");
 			}
 			
 			if(GUI.Button(new Rect(rect_Button.x, rect_Button.y + ( 2.0f * buttonYSize) , rect_Button.width, rect_Button.height), language.LookUpWord(words[1])))
@@ -170,6 +171,7 @@ public class MenuScript : MonoBehaviour {
 			if(GUI.Button(new Rect(rect_Button.x, rect_Button.y, rect_Button.width, rect_Button.height), new GUIContent(language.LookUpWord(words[0].ToString()),language.LookUpWord(words[0].ToString()))))
 			{
 				print("Start");	
+				Application.LoadLevelAsync("First_Cutscene");
 			}
 			
 

@@ -35,10 +35,9 @@ public class StartScene : MonoBehaviour {
         texture2.transform.localScale = Vector3.zero;
 
 
-        // texture3 takes its starting colour from texture2, not from its own colour.
-        texture3Color = texture2.color;
+        texture3Color = texture3.color;
         texture3Color.a = -0.3f;
-        texture3.color = texture2Color;
+        texture3.color = texture3Color;
         texture3.transform.position = Vector3.zero;
         texture3.transform.localScale = Vector3.zero;
         

@@ -89,7 +89,7 @@ public class WardenSounds : MonoBehaviour{
 					PlayFootstepAudioClip(se);
 			}
 			BehaviorRunner.AIState state = gameObject.GetComponent<BehaviorRunner>().state;
-			if(state == BehaviorRunner.AIState.standing)
+			if(state == BehaviorRunner.AIState.patrolling)
 				yield return new WaitForSeconds(footstepWalkInterval);
 			
 			if(state == BehaviorRunner.AIState.hunting)
@@ -149,7 +149,7 @@ public class WardenSounds : MonoBehaviour{
 			PlayWardenSpeaks();
 			speakTimer = Time.time;
 		}
-		if(state == BehaviorRunner.AIState.standing && sawOpenDoor)
+		if(state == BehaviorRunner.AIState.patrolling && sawOpenDoor)
 		{
 			// The door flag is cleared even when the 3-second gap blocks the line, so that line is
 			// dropped rather than delayed.
