@@ -35,10 +35,6 @@ public class AIPatrol : AIPathfindingBehaviour {
 		/// </summary>
 		internal PatrolPoint visitedPoint;
 		/// <summary>
-		/// Set at the last point of a patrol that does not repeat; the warden stays there.
-		/// </summary>
-		internal bool endReached;
-		/// <summary>
 		/// Pushed on top of another patrol, as room checks are, rather than replacing it.
 		/// </summary>
 		internal bool pushedOnTop;
@@ -175,10 +171,6 @@ public class AIPatrol : AIPathfindingBehaviour {
 			return;
 		}
 
-		if (current.endReached) {
-			return;
-		}
-
 		PatrolPoint point = CurrentPatrolPoint;
 		if (!point) {
 			return;
@@ -203,7 +195,7 @@ public class AIPatrol : AIPathfindingBehaviour {
 	}
 
 	protected override void ReachedEndOfPath() {
-		if (data != null && !data.waitingForActions && !data.endReached) {
+		if (data != null && !data.waitingForActions) {
 			ArriveAtCurrentPatrolPoint();
 		}
 	}
@@ -280,8 +272,6 @@ public class AIPatrol : AIPathfindingBehaviour {
 
 		Patrol patrol = patrolObject.AddComponent<Patrol>();
 		patrol.PatrolType = Patrol._patrolType.room;
-		// Walked once; the check is not started again.
-		patrol.repeat = false;
 
 		GameObject pointObject = new GameObject(patrolObject.name + ".P1");
 		pointObject.transform.parent = patrolObject.transform;
@@ -329,8 +319,6 @@ public class AIPatrol : AIPathfindingBehaviour {
 		PopFinishedTemporaryPatrols();
 
 		if (data != null && !data.waitingForActions) {
-			// Comes back to the last point of an ended patrol, and arrives there again.
-			data.endReached = false;
 			SetTargetToCurrentPatrolPoint();
 		}
 		// The path there was made by another mover.
@@ -416,8 +404,8 @@ public class AIPatrol : AIPathfindingBehaviour {
 
 	/// <summary>
 	/// Steps one point forwards, or backwards when followingInversePatrolDirection. Past either end
-	/// a repeating patrol wraps around to the other end; one that does not repeat stays at its
-	/// last point.
+	/// a repeating patrol wraps around to the other end; one that does not repeat turns and walks
+	/// back.
 	/// </summary>
 	private void AdvanceToNextPatrolPoint(PatrolData patrolData) {
 		if (!patrolData.patrol) {
@@ -430,12 +418,12 @@ public class AIPatrol : AIPathfindingBehaviour {
 
 		int next = patrolData.currentPatrolPointIndex + (patrolData.followingInversePatrolDirection ? -1 : 1);
 		if (next < 0 || next >= count) {
-			if (!patrolData.patrol.repeat) {
-				patrolData.currentPatrolPointIndex = Mathf.Clamp(patrolData.currentPatrolPointIndex, 0, count - 1);
-				patrolData.endReached = true;
-				return;
+			if (patrolData.patrol.repeat) {
+				next = ((next % count) + count) % count;
+			} else {
+				patrolData.followingInversePatrolDirection = !patrolData.followingInversePatrolDirection;
+				next = Mathf.Clamp(patrolData.currentPatrolPointIndex + (patrolData.followingInversePatrolDirection ? -1 : 1), 0, count - 1);
 			}
-			next = ((next % count) + count) % count;
 		}
 		patrolData.currentPatrolPointIndex = next;
 
