@@ -425,7 +425,7 @@ public class BehaviorRunner : MonoBehaviour {
 		case AIState.turning:
 			aiTurnToward.target = wardenVision.player.position;
 			handleStateChange = false;
-			StartCoroutine(WardenAlertBeforeInvestigating(wardenVision.LastSightedPosition, aiTurnToward));
+			StartCoroutine(WardenAlertBeforeInvestigating(wardenVision.player.position, aiTurnToward));
 			break;
 		case AIState.hunting:
 			wardenHearing.ConsumeNewSound();

@@ -122,10 +122,8 @@ public class WardenVision : MonoBehaviour
 
 		Vector3 directionToPlayerPlanar = toTarget;
 		directionToPlayerPlanar.y = 0;
-		toTarget.Normalize();
+		directionToPlayerPlanar.Normalize();
 		
-		// The direction is flattened to the ground plane but not renormalised, so a height
-		// difference shrinks the dot and widens the computed angle.
 		float dotForward = Vector3.Dot(directionToPlayerPlanar, transform.forward);
 		
 		if (dotForward >= 0.0f

@@ -2,88 +2,10 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static WardenBuilders;
 
 public class WardenMovementTests : EngineTest
 {
-    const string ParametersName = "Global AI Movement Parameters";
-
-    // Two rooms side by side along z, split at z = 0 by a wall with a doorway at 4 < x < 6, and the
-    // A* grid over both.
-    static void Level(bool parameters = true)
-    {
-        Room("Room A", -5f);
-        Room("Room B", 5f);
-        Box("Wall West", "Obstacles", new Vector3(-3f, 1.5f, 0f), new Vector3(14f, 3f, 0.4f), null);
-        Box("Wall East", "Obstacles", new Vector3(8f, 1.5f, 0f), new Vector3(4f, 3f, 0.4f), null);
-        AstarPath astar = new GameObject("A*").AddComponent<AstarPath>();
-        astar.width = 40; astar.depth = 40; astar.nodeSize = 0.5f;
-        if (parameters) new GameObject(ParametersName).AddComponent<GlobalAIMovementParameters>();
-    }
-
-    static void Room(string name, float z)
-    {
-        GameObject room = new GameObject(name);
-        room.tag = "Room";
-        room.transform.position = new Vector3(0f, 0f, z);
-        room.AddComponent<Room>();
-        Box("Floor", "Ground", new Vector3(0f, -0.1f, z), new Vector3(20f, 0.2f, 10f), room.transform);
-    }
-
-    static void Box(string name, string layer, Vector3 position, Vector3 size, Transform parent)
-    {
-        GameObject go = new GameObject(name);
-        go.layer = LayerMask.NameToLayer(layer);
-        go.transform.parent = parent;
-        go.transform.position = position;
-        go.AddComponent<BoxCollider>().size = size;
-    }
-
-    // The warden as its prefab joins it: every mover side by side, only the one under test enabled.
-    static readonly Type[] Movers = { typeof(AIPatrol), typeof(AIGoto), typeof(AIFollow), typeof(AIMoveAlongCurrentPath), typeof(AITurnToward), typeof(AIGoToTransform) };
-
-    static T Warden<T>(Vector3 at) where T : MonoBehaviour
-    {
-        GameObject warden = new GameObject("Warden");
-        warden.tag = "Warden";
-        warden.layer = LayerMask.NameToLayer("AIWardens");
-        warden.transform.position = at;
-        CharacterController controller = warden.AddComponent<CharacterController>();
-        controller.center = new Vector3(0f, 1f, 0f);
-        controller.radius = 0.4f;
-        warden.AddComponent<Seeker>();
-        warden.AddComponent<AIPathHolder>();
-        warden.AddComponent<AISpeed>();
-        foreach (Type mover in Movers)
-            ((MonoBehaviour)warden.AddComponent(mover)).enabled = mover == typeof(T);
-        warden.AddComponent<BedCouchPatrolPointListener>();
-        return warden.GetComponent<T>();
-    }
-
-    static Patrol MakePatrol(string name, bool repeat, params Vector3[] at)
-    {
-        GameObject patrols = GameObject.Find("Patrols") ?? new GameObject("Patrols");
-        Patrol patrol = new GameObject(name).AddComponent<Patrol>();
-        patrol.transform.parent = patrols.transform;
-        patrol.repeat = repeat;
-        for (int i = 0; i < at.Length; i++)
-        {
-            GameObject point = new GameObject(name + ".P" + (i + 1));
-            point.transform.parent = patrol.transform;
-            point.transform.position = at[i];
-            patrol.points.Add(point.AddComponent<PatrolPoint>());
-        }
-        return patrol;
-    }
-
-    static T AddAction<T>(PatrolPoint point) where T : PatrolPointAction
-    {
-        T action = point.gameObject.AddComponent<T>();
-        point.actions.Add(action);
-        return action;
-    }
-
-    static float Flat(Vector3 a, Vector3 b) { a.y = b.y = 0f; return Vector3.Distance(a, b); }
-
     // The next points the patrol heads for, in order, as the warden walks them.
     static List<string> Walk(AIPatrol ai, int changes)
     {
