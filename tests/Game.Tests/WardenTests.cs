@@ -7,15 +7,16 @@ using S = BehaviorRunner.AIState;
 
 public class WardenTests : EngineTest
 {
-    // A warden in room A facing +x, patrolling Ward when asked, and the player; more joins in.
-    static BehaviorRunner Scene(Vector3 warden, Vector3 player, bool patrol = true, Action<BehaviorRunner> more = null)
+    // A warden in room A, facing and patrolling along walk when it is given, and the player; more
+    // joins in.
+    static BehaviorRunner Scene(Vector3 warden, Vector3 player, Vector3 walk, Action<BehaviorRunner> more = null)
     {
         BehaviorRunner runner = null;
         Host.Build(() =>
         {
             Level();
-            if (patrol) MakePatrol("Ward", true, warden, warden + new Vector3(4f, 0f, 0f));
-            runner = FullWarden(warden, Vector3.right);
+            if (walk != Vector3.zero) MakePatrol("Ward", true, warden, warden + walk);
+            runner = FullWarden(warden, walk != Vector3.zero ? walk : Vector3.right);
             Player(player);
             if (more != null) more(runner);
         });
@@ -38,12 +39,35 @@ public class WardenTests : EngineTest
 
     static Transform PlayerObject { get { return GameObject.FindWithTag("Player").transform; } }
 
+    // A door in the doorway: its root faces +z (room B), the leaf has the door's clips, the handle
+    // sits under the leaf; the wardens' door collider (tagged Door) spans the doorway, and the start
+    // poses stand a metre either side.
+    static DoorHandle Door(bool open)
+    {
+        Transform root = Child("Door", null, new Vector3(5f, 0f, 0f)).transform;
+        GameObject leaf = Child("Leaf", Child("Frame", root, root.position).transform, new Vector3(5f, 1f, 0f));
+        Animation clips = leaf.AddComponent<Animation>();
+        foreach (string name in new[] { "ExitLight", "EnterLight", "EnterNoLight", "DoorFastOpen", "DoorInvertedOpen" })
+            AddClip(clips, name, 1f);
+        GameObject seen = Box("Warden Door Collider", "Warden Door Observation", new Vector3(5f, 1.25f, 0f), new Vector3(2f, 2.5f, 0.2f), root);
+        seen.tag = "Door";
+        seen.GetComponent<BoxCollider>().isTrigger = true;
+        DoorHandle door = Child("Handle", leaf.transform, new Vector3(4.5f, 1f, 0f)).AddComponent<DoorHandle>();
+        door.doorAnim = clips;
+        door.doorOpeningSounds = door.doorClosingSounds = new AudioClip[0];
+        door.WardenStartPosInside = Child("Start Inside", root, new Vector3(5f, 0f, -1f));
+        door.WardenStartPosOutside = Child("Start Outside", root, new Vector3(5f, 0f, 1f));
+        door.WardenStartPosOutside.transform.rotation = Quaternion.LookRotation(Vector3.back);
+        door.state = open ? DoorHandle.State.open : DoorHandle.State.closed;
+        return door;
+    }
+
     // ---- J11: senses and state machine ----
 
     [Fact]
     public void SeenPlayerIsHuntedThenLostThenSearchedForAndThePatrolGoesOn()
     {
-        BehaviorRunner runner = Scene(new Vector3(-7f, 0f, -5f), new Vector3(0f, 0f, -5f));
+        BehaviorRunner runner = Scene(new Vector3(-7f, 0f, -5f), new Vector3(0f, 0f, -5f), 4f * Vector3.right);
         Assert.Equal(new[] { S.patrolling, S.hunting }, Run(runner, () => runner.state == S.hunting, 100));
         Assert.True(runner.GetComponent<AIFollow>().enabled);
         Assert.Equal(1, GameState.Instance.enemiesSeeingPlayer);
@@ -66,7 +90,7 @@ public class WardenTests : EngineTest
     public void VisionZonesGoByFlatAngleAndOnlyAnUnblockedRayCounts()
     {
         LookingAtUs look = null;
-        Scene(new Vector3(0f, 0f, -5f), new Vector3(4f, 0f, -5f), false, r => look = r.gameObject.AddComponent<LookingAtUs>());
+        Scene(new Vector3(0f, 0f, -5f), new Vector3(4f, 0f, -5f), Vector3.zero, r => look = r.gameObject.AddComponent<LookingAtUs>());
         WardenVision vision = look.GetComponent<WardenVision>();
         PlayerState.Instance.currentState = PlayerState.State.hiding;
         Func<float, float, string> zones = (x, z) =>
@@ -90,7 +114,7 @@ public class WardenTests : EngineTest
     [Fact]
     public void APlayerSeenAtTheSideIsTurnedToWithAnAlertThenHunted()
     {
-        BehaviorRunner runner = Scene(new Vector3(-7f, 0f, -5f), new Vector3(-6.3f, 0f, -1.1f));
+        BehaviorRunner runner = Scene(new Vector3(-7f, 0f, -5f), new Vector3(-6.3f, 0f, -1.1f), 4f * Vector3.right);
         HashSet<string> played = new HashSet<string>();
         Assert.Equal(new[] { S.patrolling, S.turning, S.hunting }, Run(runner, () => runner.state == S.hunting, 1000, played));
         Assert.Contains("Alert90Left", played);
@@ -102,7 +126,7 @@ public class WardenTests : EngineTest
     [Fact]
     public void ASoundInRangeBehindIsTurnedToThenWalkedToAndSearched()
     {
-        BehaviorRunner runner = Scene(new Vector3(-7f, 0f, -5f), new Vector3(0f, 0f, 5f));
+        BehaviorRunner runner = Scene(new Vector3(-7f, 0f, -5f), new Vector3(0f, 0f, 5f), 4f * Vector3.right);
         WardenAnimationEventHandler handler = runner.GetComponentInChildren<WardenAnimationEventHandler>();
         Host.Step(2);
         GlobalAIHearingParams.Instance.EmitSoundToWardens(new Vector3(1.5f, 0f, -5f), 8f);
@@ -119,6 +143,76 @@ public class WardenTests : EngineTest
         Assert.Equal(new[] { S.investigatingSound, S.patrolling }, Run(runner, () => runner.state == S.patrolling, 1000));
         Assert.True(Flat(runner.transform.position, sound) < 0.5f);
         Assert.False(runner.GetComponent<WardenHearing>().NewSound);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AnOpenDoorOfTheRoomIsInvestigatedAndTheRoomBehindItChecked()
+    {
+        BehaviorRunner runner = Scene(new Vector3(0f, 0f, -5f), new Vector3(-9f, 0f, -9f), 4f * Vector3.right, r => Door(true));
+        PlayerState.Instance.currentState = PlayerState.State.hiding;
+        OpenDoorInspector inspector = runner.GetComponent<OpenDoorInspector>();
+        AIPatrol patrol = runner.GetComponent<AIPatrol>();
+        Assert.True(Host.StepUntil(() => !inspector.enabled, 100));
+        Assert.True(runner.GetComponent<WardenSounds>().sawOpenDoor);
+        Assert.Equal("Room A", patrol.roomsBeingChecked[0].name);
+        Assert.Equal(new Vector3(5f, 1.7f, 1.5f), runner.GetComponent<WardenVision>().LastSightedPosition);
+        Assert.Equal(new[] { S.investigatingLastSeen, S.patrolling }, Run(runner, () => GameObject.Find("Room B ARP"), 1000));
+        Assert.Equal("Room B", global::Room.FindCurrentRoom(runner.transform.position).name);
+        Assert.True(inspector.enabled);
+        Assert.Equal("Room B", Assert.Single(patrol.roomsBeingChecked).name);
+        Assert.Equal(new Vector3(5f, 0.2f, -1f), GameObject.Find("Room B ARP.P1").transform.position);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheAlertLevelSetThroughLookingAtUsDecaysAndTheFieldOfViewSliderIsDrawn()
+    {
+        LookingAtUs look = null;
+        Scene(new Vector3(0f, 0f, -5f), new Vector3(0f, 0f, 5f), Vector3.zero, r =>
+        {
+            look = r.gameObject.AddComponent<LookingAtUs>();
+            GameObject.FindWithTag("MainCamera").AddComponent<FieldOfViewTest>();
+        });
+        look.SetAlertState = BehaviorRunner.AIAlertState.AlertLevel3;
+        look.SetState = true;
+        Host.Step(480);
+        Assert.Equal(BehaviorRunner.AIAlertState.AlertLevel3, look.GetAlertState);
+        Host.Step(40);
+        Assert.Equal(BehaviorRunner.AIAlertState.AlertLevel2, look.GetAlertState);
+        Host.Step(240);
+        Assert.Equal(BehaviorRunner.AIAlertState.AlertLevel1, look.GetAlertState);
+        Assert.Contains("Field of view", Host.Drawn);
+        Assert.Equal(60f, Camera.main.fieldOfView);
+    }
+
+    // ---- J13: body ----
+
+    [Fact]
+    public void AClosedDoorOnThePathIsPassedWithTheDoorClipsThenThePatrolGoesOn()
+    {
+        DoorHandle door = null;
+        Room roomA = null;
+        BehaviorRunner runner = Scene(new Vector3(5f, 0f, -4f), new Vector3(-9f, 0f, 9f), 8f * Vector3.forward, r =>
+        {
+            door = Door(false);
+            r.gameObject.AddComponent<AutonomousDoorInteracter>();
+            roomA = GameObject.Find("Room A").GetComponent<Room>();
+            roomA.isLit = true;
+            LightSwitch lightSwitch = Child("Switch", roomA.transform, new Vector3(4f, 1f, -1f)).AddComponent<LightSwitch>();
+            lightSwitch.switchOnSound = lightSwitch.switchOffSound = new AudioClip[0];
+            r.GetComponentInChildren<Animation>().GetClip("DoneExitLight_finalCopy").AddEvent(new AnimationEvent { functionName = "DoToggleLight", time = 2f });
+        });
+        HashSet<string> played = new HashSet<string>();
+        bool doorPlayed = false;
+        Assert.Equal(new[] { S.patrolling, S.interacting, S.patrolling },
+            Run(runner, () => (doorPlayed |= door.doorAnim.IsPlaying("ExitLight")) && runner.state == S.patrolling, 1000, played));
+        Assert.Contains("DoneExitLight_finalCopy", played);
+        Assert.True(Flat(runner.transform.position, door.WardenStartPosInside.transform.position) < 0.05f);
+        Assert.False(roomA.isLit);
+        Assert.True(runner.GetComponent<AIPatrol>().enabled);
+        Assert.Same(runner.transform, runner.GetComponentInChildren<WardenAnimationEventHandler>().transform.parent);
+        Assert.Equal(DoorHandle.State.closed, door.state);
         Assert.Empty(Host.Errors);
     }
 }
