@@ -215,4 +215,132 @@ public class WardenTests : EngineTest
         Assert.Equal(DoorHandle.State.closed, door.state);
         Assert.Empty(Host.Errors);
     }
+
+    static AudioClip[] Sounds(params string[] names)
+    {
+        return Array.ConvertAll(names, n => AudioClip.Create(n, 44100, 1, 44100, false, false));
+    }
+
+    [Fact]
+    public void FootstepEventsPlayTheFloorsClipsAndTheVoiceLinesGoByState()
+    {
+        WardenSounds sounds = null;
+        BehaviorRunner runner = Scene(new Vector3(0f, 0f, -5f), new Vector3(0f, 0f, 5f), Vector3.zero, r =>
+        {
+            r.enabled = false;
+            GameObject.Find("Room A").transform.Find("Floor").gameObject.AddComponent<FloorSoundProperties>().floorType = GlobalAIHearingParams.FloorType.stone;
+            sounds = r.GetComponent<WardenSounds>();
+            sounds.footstepWalkClipsStone = Sounds("walk 1", "walk 2");
+            sounds.footstepRunClipsStone = Sounds("run 1", "run 2");
+            sounds.helloSoundsLight = Sounds("hello");
+            sounds.whoSoundsLight = Sounds("who");
+            sounds.whatSoundsLight = Sounds("what");
+            sounds.nellieSoundsLight = Sounds("nellie");
+            sounds.wardenSpeaksALot = true;
+            Animation animation = r.GetComponentInChildren<Animation>();
+            AddClip(animation, "MotionGroup1", 0.5f).AddEvent(new AnimationEvent { functionName = "FootStep", time = 0.25f });
+            animation["MotionGroup1"].wrapMode = WrapMode.Loop;
+            animation.Play("MotionGroup1");
+        });
+        Func<S, int, string> heard = (state, frames) =>
+        {
+            runner.state = state;
+            SortedSet<string> names = new SortedSet<string>();
+            Host.StepUntil(() =>
+            {
+                names.Add(sounds.audio.clip ? sounds.audio.clip.name : "");
+                foreach (AudioSource one in UnityEngine.Object.FindObjectsOfType<AudioSource>())
+                    if (one.name == "One shot audio") names.Add(one.clip.name);
+                return false;
+            }, frames, 0.1f);
+            sounds.audio.clip = null;
+            return string.Join(",", names);
+        };
+        Assert.Equal(",walk 1,walk 2", heard(S.patrolling, 200));
+        Assert.Equal(",run 1,run 2", heard(S.hunting, 100));
+        Assert.Equal(",hello,run 1,run 2,what,who", heard(S.investigatingSound, 600));
+        sounds.sawOpenDoor = true;
+        Assert.Equal(",nellie,walk 1,walk 2", heard(S.patrolling, 40));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheWardenTypeDressesTheWardenAndTheEyesHeadAndNeckTurnAsSet()
+    {
+        Material light = new Material();
+        Texture[] textures = { new Texture2D(1, 1), new Texture2D(1, 1) };
+        WardenEyeController eyes = null;
+        BehaviorRunner runner = Scene(new Vector3(0f, 0f, -5f), new Vector3(0f, 0f, 5f), Vector3.zero, r =>
+        {
+            WardenType type = r.gameObject.AddComponent<WardenType>();
+            type.TheWardenType = WardenType._WardenType.NaziWarden;
+            type.dark = new Material();
+            type.light = light;
+            Transform model = r.transform.Find("Model");
+            Child("Body", model, model.position).AddComponent<SkinnedMeshRenderer>();
+            eyes = model.gameObject.AddComponent<WardenEyeController>();
+            eyes.EyeTextures = new List<Texture>(textures);
+            eyes.LeftEye = Child("Left Eye", model, model.position);
+            eyes.RightEye = Child("Right Eye", model, model.position);
+            Child("Iris", eyes.LeftEye.transform, model.position).AddComponent<MeshRenderer>();
+            Child("Iris", eyes.RightEye.transform, model.position).AddComponent<MeshRenderer>();
+            eyes.LeftRef = eyes.RightRef = r.GetComponent<WardenVision>().eyes;
+            eyes.lookAtTarget = Child("Look", null, new Vector3(2f, 3.7f, -7f)).transform;
+            WardenAnimationEventHandler handler = model.GetComponent<WardenAnimationEventHandler>();
+            handler.DoHeadLookAt = true;
+            handler.addedRotationToHead = new Vector3(20f, 0f, 0f);
+            handler.addedRotationToNeck = new Vector3(10f, 0f, 0f);
+        });
+        Host.Step(1);
+        Assert.Same(light, runner.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial);
+        Assert.Equal(WardenSounds.wardenType.light, runner.GetComponent<WardenSounds>().WardenType);
+        Texture left = eyes.LeftEye.GetComponentInChildren<MeshRenderer>().material.mainTexture;
+        Assert.Contains(left, textures);
+        Assert.Same(left, eyes.RightEye.GetComponentInChildren<MeshRenderer>().material.mainTexture);
+        Assert.True(Quaternion.Angle(Quaternion.Euler(-10f, 20f, 0f), eyes.LeftEye.transform.localRotation) < 0.1f);
+        WardenAnimationEventHandler body = eyes.GetComponent<WardenAnimationEventHandler>();
+        Assert.Equal(20f, body.theHead.localEulerAngles.x, 2);
+        Assert.Equal(10f, body.theNeck.localEulerAngles.x, 2);
+    }
+
+    [Fact]
+    public void WardenMovementLeavesAWaveEachSecondAndTheGhostFollowsAndMirrorsItsCharacter()
+    {
+        Animation walk = null;
+        GhostOriginal ghost = null;
+        Host.Build(() =>
+        {
+            GameObject wave = new GameObject("Visual Sound Wave");
+            wave.AddComponent<VisualSoundWave>();
+            Host.RegisterResource("_Prefabs/Sound Visualization/Visual Sound Wave", wave);
+            GameObject camera = new GameObject("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            GameObject warden = Child("Warden", null, new Vector3(1f, 0f, 2f));
+            warden.AddComponent<WardenMovement>();
+            walk = warden.AddComponent<Animation>();
+            AddClip(walk, "Walk", 5f);
+            ghost = new GameObject("Ghost").AddComponent<GhostOriginal>();
+            ghost.gameObject.AddComponent<Animation>();
+            ghost.character = warden;
+            ghost.offset = Vector3.up;
+        });
+        walk.Play("Walk");
+        HashSet<VisualSoundWave> waves = new HashSet<VisualSoundWave>();
+        Host.StepUntil(() =>
+        {
+            foreach (VisualSoundWave w in UnityEngine.Object.FindObjectsOfType<VisualSoundWave>())
+                if (w.name == "Warden foot step wave") waves.Add(w);
+            return false;
+        }, 105);
+        Assert.Equal(3, waves.Count);
+        Assert.All(waves, w => Assert.Equal(new Vector3(1f, 0f, 2f), w.transform.position));
+        walk.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+        Host.Step(1);
+        Assert.Equal(new Vector3(1f, 1f, 2f), ghost.transform.position);
+        Assert.Equal(walk.transform.rotation, ghost.transform.rotation);
+        ghost.Synch();
+        Assert.True(ghost.animation.IsPlaying("Walk"));
+        Assert.Equal(walk["Walk"].time, ghost.animation["Walk"].time);
+    }
 }
