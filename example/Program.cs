@@ -25,5 +25,12 @@ public static class Program
         Scenes.Click("/DanishMenu/Spil");
         Host.StepUntil(() => Application.loadedLevelName == "First_Cutscene", 500);
         Console.WriteLine("loaded " + Application.loadedLevelName);
+        Host.StepUntil(() => Application.loadedLevelName == "level1_zone1", 1000);
+        Console.WriteLine("loaded " + Application.loadedLevelName + " after " + Time.time.ToString("0.0") + " s");
+        CharacterMotor motor = GameObject.FindWithTag("Player").GetComponent<CharacterMotor>();
+        Host.Step(1);
+        Console.WriteLine("the girl stands up; the player can move: " + motor.enabled);
+        Host.StepUntil(() => motor.enabled, 500);
+        Console.WriteLine("the player can move after " + Time.time.ToString("0.0") + " s, at " + motor.transform.position);
     }
 }

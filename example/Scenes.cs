@@ -12,7 +12,15 @@ public static class Scenes
     {
         Host.RegisterScene("StartScene", Splash);
         Host.RegisterScene("3DMenu", Menu);
-        Host.RegisterScene("First_Cutscene", () => { });
+        Host.RegisterScene("First_Cutscene", Cutscene);
+        Host.RegisterScene("level1_zone1", Level1);
+        Host.RegisterScene("EndScene", Ending);
+        // Prefabs made the way a scene makes objects, then taken out of the scene: they wake only as copies.
+        Host.Build(() =>
+        {
+            Host.RegisterResource("_Prefabs/_GameState", GameStatePrefab());
+            Host.RegisterResource("_Prefabs/Player", PlayerPrefab());
+        });
     }
 
     static GameObject Make(string name, Vector3 position, Transform parent = null)
@@ -120,5 +128,96 @@ public static class Scenes
         script.speed = 0.1f;
         script.danishControls = "W - gå frem";
         return script;
+    }
+
+    /// <summary>The opening cutscene: the girl's animation plays under a black picture that fades away, then level 1 loads.</summary>
+    public static void Cutscene()
+    {
+        GameObject camera = Make("Main Camera", new Vector3(0f, 1.6f, -5f));
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<BlurVignetting>().enabled = false;
+        Animation girl = Make("Girl", Vector3.zero).AddComponent<Animation>();
+        girl.AddClip(new AnimationClip { length = 4f }, "WakeUp");
+        girl.Play("WakeUp");
+        GameObject cutscene = Make("Cutscene", Vector3.zero);
+        cutscene.AddComponent<GUITexture>().color = Color.black;
+        FadeInCutScene fade = cutscene.AddComponent<FadeInCutScene>();
+        fade.fadeOutSpeed = 1f;
+        fade.seconds = 1f;
+        fade.initial.Add(girl);
+    }
+
+    /// <summary>The game's state, kept across loads, with the black picture it fades.</summary>
+    static GameObject GameStatePrefab()
+    {
+        GameState state = Make("_GameState", Vector3.zero).AddComponent<GameState>();
+        state.guiTex = Make("Black", Vector3.zero, state.transform).AddComponent<GUITexture>();
+        state.guiTex.color = Color.black;
+        return state.gameObject;
+    }
+
+    /// <summary>The player: controller and motor, hiding, the camera with its effects, the girl's model, the state and the catch trigger.</summary>
+    static GameObject PlayerPrefab()
+    {
+        GameObject player = Make("Player", Vector3.zero);
+        player.tag = "Player";
+        player.layer = LayerMask.NameToLayer("Player");
+        player.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
+        player.AddComponent<CharacterMotor>();
+        player.AddComponent<Hide>();
+        player.AddComponent<HideController>();
+        GameObject camera = Make("Main Camera", new Vector3(0f, 1.6f, 0f), player.transform);
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<CameraController>();
+        camera.AddComponent<BlurVignetting>().enabled = false;
+        GameObject girl = Make("Girl", Vector3.zero, player.transform);
+        girl.tag = "Girl";
+        girl.AddComponent<Animation>().AddClip(new AnimationClip { length = 2f }, "StandUp");
+        Make("State", Vector3.zero, player.transform).AddComponent<PlayerState>();
+        GameObject catcher = Make("Catch Trigger", new Vector3(0f, 1f, 0f), player.transform);
+        catcher.AddComponent<BoxCollider>().isTrigger = true;
+        catcher.AddComponent<CatchThePlayer>();
+        return player;
+    }
+
+    /// <summary>A zone: a floor on the "Ground" layer, a spawn point on it, and the level that a checkpoint in it reloads.</summary>
+    public static Transform Zone(string name, Vector3 position, string levelName)
+    {
+        GameObject zone = Make(name, position);
+        zone.tag = "Zone";
+        if (levelName != null) zone.AddComponent<ZoneLevelName>().levelName = levelName;
+        GameObject floor = Make(name + " Floor", position + new Vector3(0f, -0.5f, 0f), zone.transform);
+        floor.layer = LayerMask.NameToLayer("Ground");
+        floor.AddComponent<BoxCollider>().size = new Vector3(10f, 1f, 10f);
+        GameObject spawn = Make("Spawn Point", position + new Vector3(0f, 0f, -3f), zone.transform);
+        spawn.tag = "Respawn";
+        spawn.AddComponent<SpawnPoint>();
+        return zone.transform;
+    }
+
+    /// <summary>Level 1: two zones side by side, the player at the first spawn point, the fade and stand-up at the start.</summary>
+    public static void Level1()
+    {
+        Transform spawn = Zone("Zone 1", Vector3.zero, "level1_zone1").FindChild("Spawn Point");
+        Zone("Zone 2", new Vector3(10f, 0f, 0f), null);
+        UnityEngine.Object.Instantiate(Resources.Load("_Prefabs/Player"), spawn.position, spawn.rotation).name = "Player";
+        GameObject start = Make("Level Start", Vector3.zero);
+        start.AddComponent<Fading>();
+        start.AddComponent<PlayStandUpOnStart>();
+    }
+
+    /// <summary>The end: the credits in both languages scroll up, then the logo fades in and the menu loads.</summary>
+    public static void Ending()
+    {
+        Make("EndSceneCamera", new Vector3(0f, 1f, -10f)).tag = "EndSceneCamera";
+        Make("English", new Vector3(0f, -5f, 0f)).AddComponent<GUIText>().text = "Thank you for playing";
+        Make("Danish", new Vector3(0f, -5f, 0f)).AddComponent<GUIText>().text = "Tak fordi du spillede";
+        GameObject credits = Make("Credits", Vector3.zero);
+        credits.AddComponent<AudioSource>();
+        EndScene end = credits.AddComponent<EndScene>();
+        end.speed = 4f;
+        end.dadiu = Texture("Logo", Color.white);
     }
 }

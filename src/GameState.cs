@@ -295,6 +295,8 @@ public class GameState : MonoBehaviour {
 			lastPlayerPosition = player.transform.position;
 		}
 		lastPlayerPosition.y = 0.1f;
+		// FindAndPlacePlayerWhenItExists restores this value in the new scene.
+		lastPlayerDrugLevel = PlayerState.Instance.currentDrugLevel;
 		
 		player.GetComponent<HideController>().ResetCameraAngles();
 

@@ -17,10 +17,11 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         public static float smoothDeltaTime { get { return deltaTime; } }
+        /// <summary>frameCount goes on counting, as it never goes back in a run (scripts keep it in static fields).</summary>
         internal static void Reset()
         {
             time = deltaTime = unscaledDeltaTime = fixedTime = realtimeSinceStartup = 0f;
-            fixedDeltaTime = 0.02f; timeScale = 1f; frameCount = 0;
+            fixedDeltaTime = 0.02f; timeScale = 1f;
         }
     }
 
