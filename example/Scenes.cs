@@ -14,6 +14,7 @@ public static class Scenes
         Host.RegisterScene("3DMenu", Menu);
         Host.RegisterScene("First_Cutscene", Cutscene);
         Host.RegisterScene("level1_zone1", Level1);
+        Host.RegisterScene("Second_Floor_1", SecondFloor);
         Host.RegisterScene("EndScene", Ending);
         // Prefabs made the way a scene makes objects, then taken out of the scene: they wake only as copies.
         Host.Build(() =>
@@ -206,6 +207,16 @@ public static class Scenes
         GameObject start = Make("Level Start", Vector3.zero);
         start.AddComponent<Fading>();
         start.AddComponent<PlayStandUpOnStart>();
+    }
+
+    /// <summary>The second floor: a ward with a special-case spawn point by its door, and the player.</summary>
+    public static void SecondFloor()
+    {
+        Zone("Ward", new Vector3(0f, 0f, 40f), null);
+        GameObject door = Make("Ward Door", new Vector3(1f, 0f, 44f));
+        door.tag = "Respawn";
+        door.AddComponent<SpawnPoint>().useThisInSpecialCase = true;
+        UnityEngine.Object.Instantiate(Resources.Load("_Prefabs/Player"), new Vector3(0f, 0f, 37f), Quaternion.identity).name = "Player";
     }
 
     /// <summary>The end: the credits in both languages scroll up, then the logo fades in and the menu loads.</summary>

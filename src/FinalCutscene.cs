@@ -166,11 +166,11 @@ public class FinalCutscene : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Alpha rises 0.5 per second, so a full fade takes about 2 seconds from transparent.
+	/// Alpha rises 0.5 per second up to 150/255, about 1.2 seconds from transparent.
 	/// </summary>
 	public System.Collections.IEnumerator FadeOut()
 	{
-		while(guiTex.color.r < 150f / 255f)
+		while(guiTex.color.a < 150f / 255f)
 		{
 			guiTex.color = new Color(guiTex.color.r, guiTex.color.g, guiTex.color.b, guiTex.color.a + Time.deltaTime * 0.5f);
 			yield return null;

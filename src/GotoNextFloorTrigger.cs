@@ -7,7 +7,7 @@ public class GotoNextFloorTrigger : MonoBehaviour {
 
 	void Start() 
 	{
-		// An empty name only logs a warning; nothing here loads that floor.
+		// An empty name only logs a warning; NextLevel loads the floor named here.
 		if(floorLevelName == string.Empty)
 		{
 			Debug.LogWarning("Next floor is not specified for this trigger", gameObject);

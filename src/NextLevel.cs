@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// When the player enters, plays the floor-change video and loads level 1 in the background.
+/// When the player enters, plays the floor-change video and loads the trigger's floor in the background.
 /// </summary>
 public class NextLevel : MonoBehaviour {
 
@@ -35,12 +35,12 @@ public class NextLevel : MonoBehaviour {
 
     IEnumerator NextLevelLoad()
     {
-        // Level 1 must finish streaming before it can be loaded.
-        while (!Application.CanStreamedLevelBeLoaded(1))
+        // The floor must finish streaming before it can be loaded.
+        while (!Application.CanStreamedLevelBeLoaded(GetComponent<GotoNextFloorTrigger>().floorLevelName))
         {
             yield return new WaitForEndOfFrame();
         }
-        Application.LoadLevelAsync(1);
+        Application.LoadLevelAsync(GetComponent<GotoNextFloorTrigger>().floorLevelName);
 
         // Waits for the length of the video, then stops it and removes this trigger.
         yield return new WaitForSeconds(duration);

@@ -35,11 +35,12 @@ public class PlayStandUpOnStart : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Gives back camera and movement control after one clip length.
+	/// Gives back camera and movement control when the clip ends, after twice its length at half
+	/// speed.
 	/// </summary>
 	IEnumerator regainControl()
 	{
-		yield return new WaitForSeconds(girl.animation["StandUp"].length);
+		yield return new WaitForSeconds(girl.animation["StandUp"].length*2);
 		
 		Camera.main.GetComponent<CameraController>().enabled = true;
 		player.GetComponent<CharacterMotor>().enabled = true;

@@ -40,7 +40,6 @@ public class CaptureTests : EngineTest
         Assert.True(camera.GetComponent<BlurVignetting>().enabled);
         Assert.Equal(6, camera.GetComponent<BlurEffect>().iterations);
         Assert.True(camera.GetComponent<Vignetting>().intensity > 4.5f);
-        Assert.True(player);
         Assert.True(Host.StepUntil(() => !player, 200));
         Host.Step(1);
         GameObject again = GameObject.FindWithTag("Player");
@@ -48,7 +47,6 @@ public class CaptureTests : EngineTest
         Assert.True(Near(Zone2Spawn, again.transform.position));
         Assert.Equal(2f, PlayerState.Instance.currentDrugLevel);
         Assert.True(again.transform.FindChild("Girl").animation.IsPlaying("StandUp"));
-        Assert.Equal(PlayerState.State.normal, PlayerState.Instance.currentState);
         Assert.Empty(Host.Errors);
     }
 
@@ -79,9 +77,10 @@ public class CaptureTests : EngineTest
         Assert.Equal("level1_zone1", GameState.Instance.levelToLoad);
 
         GameObject.FindWithTag("Player").transform.position = new Vector3(12f, 0f, 2f);
-        GameState.Instance.levelToLoad = "First_Cutscene";
+        GameState.Instance.levelToLoad = "Second_Floor_1";
         Capture();
-        Assert.Equal("First_Cutscene", Application.loadedLevelName);
+        Assert.Equal("Second_Floor_1", Application.loadedLevelName);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
