@@ -326,6 +326,8 @@ public class GameState : MonoBehaviour {
 	{
 		enemiesSeeingPlayer = 0;
 		PlayerState.Instance.currentState = PlayerState.State.normal;
+		// The loaded scene brings a new player; the one found in Awake is gone.
+		hideControllerScript = GameObject.FindWithTag("Player").GetComponent<HideController>();
 		
 		if(Application.loadedLevelName == "level1_zone1")
 		{

@@ -47,6 +47,7 @@ public class CaptureTests : EngineTest
         Assert.True(Near(Zone2Spawn, again.transform.position));
         Assert.Equal(2f, PlayerState.Instance.currentDrugLevel);
         Assert.True(again.transform.FindChild("Girl").animation.IsPlaying("StandUp"));
+        Assert.True(again.GetComponent<HideController>().startMinigameTutorial);
         Assert.Empty(Host.Errors);
     }
 

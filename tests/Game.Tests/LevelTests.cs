@@ -262,6 +262,7 @@ public class LevelTests : EngineTest
     {
         FinalCutscene final = null;
         Host.Build(() => final = DoctorsRoom());
+        Assert.NotNull(GameState.Instance); // kept from the level into the end scene and the menu
         Animation doctor = final.doctor.animation, girl = GameObject.FindWithTag("Girl").animation;
         GameObject player = GameObject.FindWithTag("Player"), pipe = final.pipe;
         Host.Step(1);
