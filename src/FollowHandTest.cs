@@ -3,14 +3,12 @@ using UnityEngine;
 public class FollowHandTest : MonoBehaviour
 {
 	public bool follow; 		
-	private Transform lastFrame;
+	private Vector3 lastFrame;
 	
 	// Use this for initialization
 	void Start ()
 	{	
-		// Transform is a reference, so lastFrame is always this same transform, and the world and
-		// local positions get compared.
-		lastFrame = transform;
+		lastFrame = transform.position;
 	}
 	
 	void Update()
@@ -19,7 +17,7 @@ public class FollowHandTest : MonoBehaviour
 	
 	void LateUpdate()
 	{		
-		Vector3 distToMove = transform.localPosition - lastFrame.position;
+		Vector3 distToMove = transform.position - lastFrame;
 		
 		if (follow)
 		{
@@ -27,6 +25,6 @@ public class FollowHandTest : MonoBehaviour
 			Camera.main.transform.position += distToMove;
 		}
 		
-		lastFrame = transform;
+		lastFrame = transform.position;
 	}
 }
