@@ -115,6 +115,8 @@ public class BreathingSounds : MonoBehaviour {
         if (maxedOut || panic || hideController.playingMinigame || PlayerState.Instance.currentState == PlayerState.State.looking)
         {
             type = "none";
+            // Forgets the movement state, so its sound is picked again once the mute ends.
+            currentState = (PlayerState.MovementState)(-1);
             CancelInvoke("ChangeSound");
             ChangeSound();
         }

@@ -462,7 +462,7 @@ namespace UnityEngine
             if (trigger && other) other.gameObject.SendMessage(message, trigger, SendMessageOptions.DontRequireReceiver);
         }
         /// <summary>Sends OnCollisionEnter to both objects, as a landing rigidbody does.</summary>
-        internal static void Collide(Collider a, Collider b, Vector3 velocity)
+        public static void Collide(Collider a, Collider b, Vector3 velocity)
         {
             a.gameObject.SendMessage("OnCollisionEnter", new Collision(b, velocity), SendMessageOptions.DontRequireReceiver);
             b.gameObject.SendMessage("OnCollisionEnter", new Collision(a, velocity), SendMessageOptions.DontRequireReceiver);
