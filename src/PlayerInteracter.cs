@@ -25,8 +25,8 @@ public class PlayerInteracter : MonoBehaviour {
 		if(hitSomething && hit.collider.gameObject.layer == LayerMask.NameToLayer("Interactable")){
 			Debug.DrawLine(playerCamera.position,hit.collider.transform.position);
 			var newTarget = hit.collider.gameObject.GetComponent<HighlightableObject>(); 
-			// Unhighlights the previous target when the aim moves to another highlightable object.
-			if(target && newTarget && target != newTarget){
+			// Unhighlights the previous target when the aim moves to another interactable object.
+			if(target && target != newTarget){
 				target.IsHightlighted = false;
 			}
 			target = newTarget; 

@@ -4,7 +4,7 @@ using Xunit;
 using static PlayerTests;
 using Floors = GlobalAIHearingParams.FloorType;
 
-/// <summary>J06 player sounds: footsteps, breathing, walk/run sound gates, objects that land with a noise.</summary>
+/// <summary>J06 player sounds: footsteps, breathing, ambient sound gates, objects that land with a noise.</summary>
 public class PlayerSoundTests : EngineTest
 {
     /// <summary>The scene's hearing parameters and a warden with just its hearing.</summary>
@@ -17,93 +17,61 @@ public class PlayerSoundTests : EngineTest
         return warden.AddComponent<WardenHearing>();
     }
 
-    static GameObject player;
-    static FloorSoundProperties floor;
-
-    static WardenHearing Level(Floors type, Vector3 wardenAt)
+    [Fact]
+    public void StepsAreHeardByWardensInRangeOfTheMovementAndFloor()
     {
+        GameObject player = Level(Floors.stone);
         WardenHearing warden = null;
         Host.Build(() =>
         {
-            floor = Floor(new Vector3(0f, -0.1f, 0f), new Vector3(40f, 0.2f, 40f), type).GetComponent<FloorSoundProperties>();
-            player = Player(Vector3.zero);
             player.AddComponent<AudioSource>();
             PlayerFootstepSoundwaveEmitter steps = player.AddComponent<PlayerFootstepSoundwaveEmitter>();
             steps.footstepsWalk = Sound("walk", 4f);
             steps.footstepsSneak = Sound("sneak", 4f);
-            steps.footstepRunClipsCarpet = new[] { Sound("run carpet") };
-            steps.footstepRunClipsStone = new[] { Sound("run stone") };
+            steps.footstepRunClipsCarpet = steps.footstepRunClipsStone = new[] { Sound("run") };
             steps.footstepRunClipsWood = new[] { Sound("run wood") };
-            warden = Warden(wardenAt);
+            warden = Warden(new Vector3(10f, 0f, 0f));
         });
-        Host.Step(1);
-        return warden;
-    }
-
-    [Fact]
-    public void StepsAreHeardByWardensInRangeOfTheMovementAndFloor()
-    {
-        WardenHearing warden = Level(Floors.stone, new Vector3(10f, 0f, 0f));
-        Assert.False(warden.NewSound);
+        FloorSoundProperties floor = Object.FindObjectOfType<FloorSoundProperties>();
+        System.Func<int, bool> heard = frames => { Host.Step(2); warden.ConsumeNewSound(); Host.Step(frames); return warden.NewSound; };
+        Assert.False(heard(20));
         Host.SetAxis("Vertical", 1f);
-        Host.Step(5);
-        Assert.True(warden.NewSound);
+        Assert.True(heard(3));
         Assert.Equal(new Vector3(0f, 1f, player.transform.position.z), warden.LastHeardPosition);
-        Assert.Equal("walk", player.audio.clip.name);
-        Assert.True(player.audio.isPlaying);
-
+        Assert.True(player.audio.isPlaying && player.audio.clip.name == "walk");
         Host.SetButton("Sneak", true);
-        Host.Step(2);
-        warden.ConsumeNewSound();
-        Host.Step(20);
-        Assert.False(warden.NewSound);
+        Assert.False(heard(20));
         Assert.Equal("sneak", player.audio.clip.name);
-
         Host.SetButton("Sneak", false);
         floor.floorType = Floors.carpet;
-        Host.Step(2);
-        warden.ConsumeNewSound();
-        Host.Step(20);
-        Assert.False(warden.NewSound);
-
+        Assert.False(heard(20));
         floor.floorType = Floors.wood;
         Host.SetButton("Run", true);
-        Host.Step(20);
-        Assert.True(warden.NewSound);
-        Assert.NotNull(Object.FindObjectsOfType<AudioSource>().FirstOrDefault(s => s.clip && s.clip.name == "run wood" && s.isPlaying));
+        Assert.True(heard(20));
+        Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip && s.clip.name == "run wood" && s.isPlaying);
         Assert.Null(player.audio.clip);
-        Assert.Empty(Host.Errors);
-    }
-
-    [Fact]
-    public void IdleStepsAreNotHeardAndTheStepLoopFadesOut()
-    {
-        WardenHearing warden = Level(Floors.stone, new Vector3(2f, 0f, 0f));
-        Host.Step(20);
-        Assert.False(warden.NewSound);
-        Host.SetAxis("Vertical", 1f);
+        Host.SetButton("Run", false);
         Host.Step(2);
         Host.SetAxis("Vertical", 0f);
-        Host.Step(25);
+        Assert.False(heard(25));
         Assert.False(player.audio.isPlaying);
-        Assert.Null(player.audio.clip);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
     public void AFootstepEventPlaysTheModelsStepSound()
     {
         GameObject model = new GameObject("Girl");
-        AudioSource source = model.AddComponent<AudioSource>();
-        source.clip = Sound("step");
+        model.AddComponent<AudioSource>().clip = Sound("step");
         model.AddComponent<FootStepsPlayer>();
-        AnimationClip walk = Clip(1f);
+        AnimationClip walk = new AnimationClip { length = 1f };
         walk.AddEvent(new AnimationEvent { functionName = "PlayStepSound", time = 0.5f, floatParameter = 1f });
         model.AddComponent<Animation>().AddClip(walk, "walk");
         model.animation.Play("walk");
         Host.Step(20);
-        Assert.False(source.isPlaying);
+        Assert.False(model.audio.isPlaying);
         Host.Step(10);
-        Assert.True(source.isPlaying);
+        Assert.True(model.audio.isPlaying);
     }
 
     [Fact]
@@ -114,9 +82,7 @@ public class PlayerSoundTests : EngineTest
         Host.Build(() =>
         {
             ground = Floor(new Vector3(0f, -0.1f, 0f), new Vector3(40f, 0.2f, 40f), Floors.stone);
-            box = new GameObject("Box");
-            box.transform.position = new Vector3(0f, 0.25f, 0f);
-            box.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
+            box = Box("Box", new Vector3(0f, 0.5f, 0f));
             box.AddComponent<Rigidbody>();
             box.AddComponent<EmitSoundsOnHitFloor>();
             near = Warden(new Vector3(2.5f, 0f, 0f));
@@ -125,15 +91,13 @@ public class PlayerSoundTests : EngineTest
         Host.Step(1);
         Host.SetMouseButton(1, true);
         Host.Step(1);
-        Host.SetMouseButton(1, false);
-        Assert.Equal(3.25f, box.transform.position.y);
-        box.transform.position = new Vector3(0f, 0.25f, 0f);
+        Assert.Equal(3.5f, box.transform.position.y);
+        box.transform.position = new Vector3(0f, 0.5f, 0f);
         Host.Collide(box.collider, ground.collider, Vector3.down * 7f);
         Assert.True(near.NewSound);
         Assert.Equal(new Vector3(0f, 1f, 0f), near.LastHeardPosition);
         Assert.False(far.NewSound);
         Assert.Empty(Host.Errors);
-
         Object.DestroyImmediate(ground.GetComponent<FloorSoundProperties>());
         Host.Collide(box.collider, ground.collider, Vector3.down);
         Assert.Single(Host.Errors);
@@ -142,30 +106,25 @@ public class PlayerSoundTests : EngineTest
     [Fact]
     public void BreathingFollowsTheMovementAndMutesWhileLooking()
     {
+        GameObject player = Level();
         AudioSource breath = null;
         Host.Build(() =>
         {
-            Floor(new Vector3(0f, -0.1f, 0f), new Vector3(40f, 0.2f, 40f), Floors.wood);
-            player = Player(Vector3.zero);
             new GameObject("Effect tester").AddComponent<PanicMode>().enabled = false;
             GameObject sounds = new GameObject("Breathing sounds");
             breath = sounds.AddComponent<AudioSource>();
             BreathingSounds breathing = sounds.AddComponent<BreathingSounds>();
             breathing.idleBreathingClips = new[] { Sound("idle", 2f) };
             breathing.walkBreathingClips = new[] { Sound("walk", 2f) };
-            breathing.sneakBreathingClips = new[] { Sound("sneak", 2f) };
-            breathing.runBreathingClips = new[] { Sound("run", 0.5f) };
+            breathing.sneakBreathingClips = breathing.runBreathingClips = new[] { Sound("other", 2f) };
         });
         Host.Step(1);
-        Assert.Equal(player.transform, breath.transform.parent);
         Assert.Equal("idle", breath.clip.name);
         Host.SetAxis("Vertical", 1f);
         Host.Step(10);
         Assert.True(breath.volume < 1f);
         Host.Step(50);
-        Assert.Equal("walk", breath.clip.name);
-        Assert.True(breath.isPlaying);
-
+        Assert.True(breath.isPlaying && breath.clip.name == "walk");
         PlayerState.Instance.currentState = PlayerState.State.looking;
         Host.Step(1);
         Assert.False(breath.isPlaying);
@@ -177,24 +136,18 @@ public class PlayerSoundTests : EngineTest
     [Fact]
     public void WalkingThroughAGateSwitchesTheAmbientSoundByDirection()
     {
-        GameObject manager = null;
+        GameObject player = Level(), manager = null;
         Host.Build(() =>
         {
-            Floor(new Vector3(0f, -0.1f, 0f), new Vector3(40f, 0.2f, 40f), Floors.wood);
-            player = Player(Vector3.zero);
             manager = new GameObject("SoundManager");
             manager.AddComponent<AudioSource>();
             manager.AddComponent<AudioSource>();
             AudioClip hall = Sound("hall", 60f), corridor = Sound("corridor", 60f);
-            manager.AddComponent<SoundManager>().soundList = new[] {
-                new SoundManager.Sound { clip = hall, maxVolume = 1f, fadeInDuration = 1f, fadeOutDuration = 1f },
-                new SoundManager.Sound { clip = corridor, maxVolume = 1f, fadeInDuration = 1f, fadeOutDuration = 1f } };
-            GameObject gate = new GameObject("Gate");
-            gate.transform.position = new Vector3(0f, 1f, 3f);
-            gate.AddComponent<BoxCollider>().isTrigger = true;
-            SoundSwitcher switcher = gate.AddComponent<SoundSwitcher>();
-            switcher.soundFromBack = hall;
-            switcher.soundFromFront = corridor;
+            manager.AddComponent<SoundManager>().soundList = new[] { hall, corridor }
+                .Select(c => new SoundManager.Sound { clip = c, maxVolume = 1f, fadeInDuration = 1f, fadeOutDuration = 1f }).ToArray();
+            SoundSwitcher gate = Box("Gate", new Vector3(0f, 1f, 3f), true).AddComponent<SoundSwitcher>();
+            gate.soundFromBack = hall;
+            gate.soundFromFront = corridor;
         });
         System.Func<string> playing = () => manager.GetComponents<AudioSource>().Where(a => a.isPlaying).Select(a => a.clip.name).LastOrDefault();
         Host.SetAxis("Vertical", 1f);

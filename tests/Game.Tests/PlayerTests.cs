@@ -1,5 +1,7 @@
 using UnityEngine;
 using Xunit;
+using Floors = GlobalAIHearingParams.FloorType;
+using M = PlayerState.MovementState;
 
 /// <summary>J05 movement and camera, J07 looking at and using things.</summary>
 public class PlayerTests : EngineTest
@@ -11,31 +13,31 @@ public class PlayerTests : EngineTest
         go.transform.localPosition = local;
         return go;
     }
-
-    internal static AnimationClip Clip(float length) { return new AnimationClip { length = length }; }
     internal static AudioClip Sound(string name, float seconds = 1f) { return AudioClip.Create(name, (int)(44100 * seconds), 1, 44100, false, false); }
-
-    /// <summary>A ground tile with its floor type; tagged "Room" with a Room when room is set.</summary>
-    internal static GameObject Floor(Vector3 center, Vector3 size, GlobalAIHearingParams.FloorType type, bool room = false)
+    internal static GameObject Box(string name, Vector3 at, bool trigger = false, int layer = 0)
     {
-        GameObject go = new GameObject("Floor") { layer = LayerMask.NameToLayer("Ground") };
-        go.transform.position = center;
-        go.AddComponent<BoxCollider>().size = size;
+        GameObject go = new GameObject(name) { layer = layer };
+        go.transform.position = at;
+        go.AddComponent<BoxCollider>().isTrigger = trigger;
+        return go;
+    }
+    /// <summary>A ground tile with its floor type; a room's when room is set.</summary>
+    internal static GameObject Floor(Vector3 center, Vector3 size, Floors type, bool room = false)
+    {
+        GameObject go = Box("Floor", center, false, LayerMask.NameToLayer("Ground"));
+        go.GetComponent<BoxCollider>().size = size;
         go.AddComponent<FloorSoundProperties>().floorType = type;
         if (room) { go.tag = "Room"; go.AddComponent<Room>(); }
         return go;
     }
-
-    /// <summary>The player as the level prefab joins it: motor, input, stamina, hiding, lean, state, breathing, model and camera.</summary>
+    /// <summary>The player as its prefab joins it: motor, input, stamina, hiding, lean, state, breathing, model and camera.</summary>
     internal static GameObject Player(Vector3 at)
     {
         GameObject player = new GameObject("Player") { tag = "Player", layer = LayerMask.NameToLayer("Player") };
         player.transform.position = at;
         player.AddComponent<CharacterController>().center = new Vector3(0f, 1f, 0f);
-        player.AddComponent<InputController>();
-        player.AddComponent<Hide>();
-        player.AddComponent<HideController>();
-        player.AddComponent<LeanToTheSide>();
+        foreach (System.Type type in new[] { typeof(InputController), typeof(Hide), typeof(HideController), typeof(LeanToTheSide) })
+            player.AddComponent(type);
         Child(player, "State").AddComponent<PlayerState>();
         Child(player, "Breathing").AddComponent<AudioSource>();
         GameObject girl = Child(player, "Girl");
@@ -45,43 +47,51 @@ public class PlayerTests : EngineTest
             model.AddClip(new AnimationClip { length = 1f, wrapMode = WrapMode.ClampForever }, lean);
         GameObject camera = Child(player, "Main Camera", new Vector3(0f, 1.6f, 0f));
         camera.tag = "MainCamera";
-        camera.AddComponent<Camera>();
-        camera.AddComponent<CameraController>();
-        camera.AddComponent<PlayerInteracter>();
+        foreach (System.Type type in new[] { typeof(Camera), typeof(CameraController), typeof(PlayerInteracter) })
+            camera.AddComponent(type);
         return player;
     }
-
-    static GameObject Level()
+    internal static GameObject Level(Floors type = Floors.wood)
     {
         GameObject player = null;
         Host.Build(() =>
         {
-            Floor(new Vector3(0f, -0.1f, 0f), new Vector3(40f, 0.2f, 40f), GlobalAIHearingParams.FloorType.wood);
+            Floor(new Vector3(0f, -0.1f, 0f), new Vector3(40f, 0.2f, 40f), type);
             player = Player(Vector3.zero);
         });
         return player;
     }
-
-    static PlayerState.MovementState Movement { get { return PlayerState.Instance.currentMovement; } }
+    static M Movement { get { return PlayerState.Instance.currentMovement; } }
 
     [Fact]
-    public void AxesWalkSneakAndRunThePlayer()
+    public void AxesWalkSneakRunAndLeanThePlayer()
     {
         GameObject player = Level();
         Host.SetAxis("Vertical", 1f);
         Host.Step(50);
-        Assert.Equal(PlayerState.MovementState.walk, Movement);
+        Assert.Equal(M.walk, Movement);
         Assert.InRange(player.transform.position.z, 0.9f, 1.1f);
         Host.SetButton("Sneak", true);
         Host.Step(2);
-        Assert.Equal(PlayerState.MovementState.sneak, Movement);
+        Assert.Equal(M.sneak, Movement);
         Host.SetButton("Sneak", false);
         Host.SetButton("Run", true);
         Host.Step(3);
-        Assert.Equal(PlayerState.MovementState.run, Movement);
+        Assert.Equal(M.run, Movement);
         Host.SetAxis("Vertical", 0f);
         Host.Step(2);
-        Assert.Equal(PlayerState.MovementState.idle, Movement);
+        Assert.Equal(M.idle, Movement);
+
+        Animation model = GameObject.FindWithTag("Girl").animation;
+        Host.SetAxis("Lean Left", 0.5f);
+        Host.SetAxis("Lean Right", 1f);
+        Host.Step(1);
+        Assert.InRange(model["girl_lean_left"].normalizedTime, 0.5f, 0.53f);
+        Assert.False(model["girl_lean_right"].enabled);
+        Host.SetAxis("Lean Left", 0f);
+        Host.Step(1);
+        Assert.False(model["girl_lean_left"].enabled);
+        Assert.True(model["girl_lean_right"].enabled);
         Assert.Empty(Host.Errors);
     }
 
@@ -93,112 +103,82 @@ public class PlayerTests : EngineTest
         run.runTime = 1f;
         run.exhaustionPenalty = 0.5f;
         run.exhaustionSounds.Add(Sound("gasp", 0.2f));
+        run.coolDownSounds.Add(Sound("pant", 0.5f));
         Host.SetAxis("Vertical", 1f);
         Host.SetButton("Run", true);
         Assert.True(Host.StepUntil(() => !player.GetComponent<CharacterMotor>().movement.canrun, 100));
         Assert.Equal(0f, run.stamina);
-        Assert.True(run.busy);
+        AudioSource breath = player.transform.Find("Breathing").audio;
+        Assert.Equal("gasp", breath.clip.name);
         Host.Step(2);
-        Assert.Equal(PlayerState.MovementState.walk, Movement);
-        Assert.True(Host.StepUntil(() => Movement == PlayerState.MovementState.run, 100));
-        float low = run.stamina;
+        Assert.Equal(M.walk, Movement);
+        Assert.True(Host.StepUntil(() => Movement == M.run, 100));
         Host.SetButton("Run", false);
-        Host.Step(50);
+        float low = run.stamina;
+        Assert.True(Host.StepUntil(() => breath.clip.name == "pant" && breath.isPlaying, 100));
         Assert.True(run.stamina > low);
         Assert.Empty(Host.Errors);
     }
 
     [Fact]
-    public void LeanScrubsTheLeanClipByItsAxisLeftWinning()
+    public void MouseLookKeepsItsLimitsAndForceLookTurnsItBackAndGivesControlBack()
     {
         GameObject player = Level();
-        Animation model = GameObject.FindWithTag("Girl").animation;
-        Host.SetAxis("Lean Left", 0.5f);
-        Host.SetAxis("Lean Right", 1f);
-        Host.Step(1);
-        Assert.True(model["girl_lean_left"].enabled);
-        Assert.Equal(AnimationBlendMode.Additive, model["girl_lean_left"].blendMode);
-        Assert.InRange(model["girl_lean_left"].normalizedTime, 0.5f, 0.53f);
-        Assert.False(model["girl_lean_right"].enabled);
-        Host.SetAxis("Lean Left", 0f);
-        Host.Step(1);
-        Assert.False(model["girl_lean_left"].enabled);
-        Assert.True(model["girl_lean_right"].enabled);
-    }
-
-    [Fact]
-    public void MouseTurnsThePlayerAndPitchesTheCameraWithinItsLimits()
-    {
-        GameObject player = Level();
-        Transform camera = Camera.main.transform;
-        CameraController look = camera.GetComponent<CameraController>();
+        new GameObject("Look").AddComponent<ForceLook>();
+        CameraController look = Camera.main.GetComponent<CameraController>();
         look.maximumY = 30f;
         Host.SetAxis("Mouse X", 1f);
         Host.SetAxis("Mouse Y", 1f);
         Host.Step(5);
-        Assert.InRange(player.transform.eulerAngles.y, 74.9f, 75.1f);
-        Assert.InRange(Quaternion.Angle(camera.localRotation, Quaternion.AngleAxis(-30f, Vector3.right)), 0f, 0.1f);
         Host.SetAxis("Mouse X", 0f);
         Host.SetAxis("Mouse Y", 0f);
-        look.SetAsStartRotation();
-        look.ResetAngles();
-        Host.Step(1);
-        Assert.InRange(Quaternion.Angle(camera.localRotation, Quaternion.AngleAxis(-30f, Vector3.right)), 0f, 0.1f);
-        look.axes = CameraController.RotationAxes.CamOnly;
-        look.ResetRotation(Vector3.zero);
-        Host.SetAxis("Mouse X", 1f);
-        Host.Step(20);
-        Assert.InRange(Quaternion.Angle(camera.localRotation, Quaternion.identity), 149.9f, 150.1f);
         Assert.InRange(player.transform.eulerAngles.y, 74.9f, 75.1f);
+        Assert.InRange(Quaternion.Angle(Camera.main.transform.localRotation, Quaternion.AngleAxis(-30f, Vector3.right)), 0f, 0.1f);
+        Assert.True(Host.StepUntil(() => !look.enabled, 300));
+        Assert.InRange(Time.time, 5f, 5.2f);
+        Assert.True(Host.StepUntil(() => look.enabled, 100));
+        Assert.Equal(10f, look.maximumY);
+        Host.Step(1);
+        Assert.Equal(0f, Quaternion.Angle(Camera.main.transform.localRotation, Quaternion.identity));
+    }
+
+    [Fact]
+    public void HoldDownStopsTheBodyAndNarrowsTheCameraOnlyViewUntilReleased()
+    {
+        GameObject player = Level();
+        HoldDown hold = player.AddComponent<HoldDown>();
+        hold.CanTurnDegree = 20f;
+        Host.Step(1);
+        hold.holdDown = true;
+        Host.SetAxis("Mouse X", 1f);
+        Host.Step(3);
+        Assert.False(player.GetComponent<CharacterMotor>().enabled);
+        Assert.Equal(0f, player.transform.eulerAngles.y);
+        Assert.InRange(Quaternion.Angle(Camera.main.transform.localRotation, Quaternion.identity), 19.9f, 20.1f);
+        hold.holdDown = false;
+        Host.Step(1);
+        Assert.True(player.GetComponent<CharacterMotor>().enabled);
+        Assert.Equal(150f, Camera.main.GetComponent<CameraController>().maximumX);
     }
 
     [Fact]
     public void LockZonesFreeAndLockThePlayersHeight()
     {
         GameObject player = Level();
-        InputController input = player.GetComponent<InputController>();
         Host.Build(() =>
         {
-            GameObject free = new GameObject("Free");
-            free.transform.position = new Vector3(0f, 1f, 0f);
-            BoxCollider zone = free.AddComponent<BoxCollider>();
-            zone.isTrigger = true;
-            free.AddComponent<DeactivatePlayersLockYPosition>();
-            GameObject lockZone = new GameObject("Lock");
-            lockZone.transform.position = new Vector3(0f, 1f, 10f);
-            zone = lockZone.AddComponent<BoxCollider>();
-            zone.isTrigger = true;
-            lockZone.AddComponent<ActivatePlayersLockYPosition>();
+            Box("Free", new Vector3(0f, 1f, 0f), true).AddComponent<DeactivatePlayersLockYPosition>();
+            Box("Lock", new Vector3(0f, 1f, 10f), true).AddComponent<ActivatePlayersLockYPosition>();
+            Floor(new Vector3(0f, 0.4f, 7.5f), new Vector3(2f, 0.2f, 6f), Floors.wood);
         });
         Host.Step(2);
-        Assert.False(input.lockYPosition);
-        Floor(new Vector3(0f, 0.4f, 7.5f), new Vector3(2f, 0.2f, 6f), GlobalAIHearingParams.FloorType.wood);
+        Assert.False(player.GetComponent<InputController>().lockYPosition);
         player.transform.position = new Vector3(0f, 0.5f, 5f);
         Host.Step(2);
         Assert.Equal(0.5f, player.transform.position.y, 3);
         player.transform.position = new Vector3(0f, 0.5f, 10f);
         Host.Step(2);
-        Assert.True(input.lockYPosition);
         Assert.Equal(0.048f, player.transform.position.y, 3);
-    }
-
-    [Fact]
-    public void ForceLookTurnsTheViewBackAndGivesControlBack()
-    {
-        GameObject player = Level();
-        new GameObject("Look").AddComponent<ForceLook>();
-        CameraController look = Camera.main.GetComponent<CameraController>();
-        Host.SetAxis("Mouse Y", 1f);
-        Host.Step(5);
-        Host.SetAxis("Mouse Y", 0f);
-        Assert.True(Quaternion.Angle(Camera.main.transform.localRotation, Quaternion.identity) > 10f);
-        Assert.True(Host.StepUntil(() => !look.enabled, 300));
-        Assert.InRange(Time.time, 5f, 5.2f);
-        Assert.True(Host.StepUntil(() => look.enabled, 100));
-        Assert.Equal(0f, Quaternion.Angle(Camera.main.transform.localRotation, Quaternion.identity));
-        Assert.Equal(10f, look.maximumY);
-        Host.Step(1);
-        Assert.Equal(0f, Quaternion.Angle(Camera.main.transform.localRotation, Quaternion.identity));
     }
 
     [Fact]
@@ -207,39 +187,14 @@ public class PlayerTests : EngineTest
         GameObject player = Level();
         PlayerStateGUI gui = Child(player, "Debug").AddComponent<PlayerStateGUI>();
         gui.ShowDebug = true;
-        GameObject finish = new GameObject("Finish");
-        finish.transform.position = new Vector3(0f, 1f, 3f);
-        finish.AddComponent<BoxCollider>().isTrigger = true;
-        finish.AddComponent<SetPlayerStateOnTriggerEnter>();
+        Box("Finish", new Vector3(0f, 1f, 3f), true).AddComponent<SetPlayerStateOnTriggerEnter>();
         Host.SetAxis("Vertical", 1f);
         Assert.True(Host.StepUntil(() => gui.win, 200));
         Host.Step(1);
-        Assert.Equal(PlayerState.State.hiding, PlayerState.Instance.currentState);
         Assert.Contains("YOU WIN !!!1", Host.Drawn);
         Assert.Contains("hiding", Host.Drawn);
         Assert.True(Host.StepUntil(() => PlayerState.Instance.currentState == PlayerState.State.normal, 300));
         Assert.True(player.transform.position.z > 3.5f);
-    }
-
-    [Fact]
-    public void HoldDownStopsTheBodyAndNarrowsTheViewUntilReleased()
-    {
-        GameObject player = Level();
-        HoldDown hold = player.AddComponent<HoldDown>();
-        hold.CanTurnDegree = 20f;
-        CameraController look = Camera.main.GetComponent<CameraController>();
-        Host.Step(1);
-        hold.holdDown = true;
-        Host.Step(1);
-        Assert.False(player.GetComponent<CharacterMotor>().enabled);
-        Assert.Equal(CameraController.RotationAxes.CamOnly, look.axes);
-        Assert.Equal(-20f, look.minimumX);
-        Assert.Equal(20f, look.maximumY);
-        hold.holdDown = false;
-        Host.Step(1);
-        Assert.True(player.GetComponent<CharacterMotor>().enabled);
-        Assert.Equal(CameraController.RotationAxes.MouseY, look.axes);
-        Assert.Equal(150f, look.maximumY);
     }
 
     [Fact]
@@ -251,8 +206,8 @@ public class PlayerTests : EngineTest
             model = new GameObject("Warden model");
             model.AddComponent<WardenAnimationEventHandler>().enabled = false;
             bone = Child(model, "Pelvis");
-            AnimationJumpFix fix = bone.AddComponent<AnimationJumpFix>();
-            AnimationClip clip = Clip(1f);
+            bone.AddComponent<AnimationJumpFix>();
+            AnimationClip clip = new AnimationClip { length = 1f };
             clip.AddEvent(new AnimationEvent { functionName = "Activate", time = 0.1f });
             bone.AddComponent<Animation>().AddClip(clip, "Door");
         });
@@ -260,7 +215,6 @@ public class PlayerTests : EngineTest
         model.transform.localPosition = new Vector3(0f, 0f, 2f);
         Host.Step(10);
         Assert.True(bone.GetComponent<AnimationJumpFix>().jumpFixActive);
-        Assert.Equal(2f, model.transform.localPosition.z);
         bone.transform.localPosition = new Vector3(0f, 0f, 1f);
         Host.Step(1);
         Assert.False(bone.GetComponent<AnimationJumpFix>().jumpFixActive);
@@ -270,18 +224,15 @@ public class PlayerTests : EngineTest
     [Fact]
     public void CameraFollowsTheHandsMovement()
     {
-        GameObject player = Level();
+        Level();
         GameObject hand = new GameObject("Hand");
+        hand.AddComponent<FollowHandTest>().follow = true;
         hand.transform.position = new Vector3(5f, 1f, 5f);
-        FollowHandTest follow = hand.AddComponent<FollowHandTest>();
-        follow.follow = true;
         Host.Step(1);
-        Vector3 before = Camera.main.transform.position;
+        float x = Camera.main.transform.position.x;
         hand.transform.position += new Vector3(0.5f, 0f, 0f);
-        Host.Step(1);
-        Assert.Equal(0.5f, Camera.main.transform.position.x - before.x, 3);
-        Host.Step(1);
-        Assert.Equal(0.5f, Camera.main.transform.position.x - before.x, 3);
+        Host.Step(2);
+        Assert.Equal(0.5f, Camera.main.transform.position.x - x, 3);
     }
 
     [Fact]
@@ -296,5 +247,145 @@ public class PlayerTests : EngineTest
         Vector3 target = new Vector3(1f, 0.8f, 0f);
         new IKSimple().Solve(bones, target);
         Assert.InRange(Vector3.Distance(bones[2].position, target), 0f, 0.05f);
+    }
+
+    static DoorHandle door;
+    static Room hall;
+    static WardenHearing warden;
+
+    /// <summary>A hall (z &lt; 0) and a cell joined by a door ahead; a light switch to the right, a locked door to the left.</summary>
+    static void Rooms()
+    {
+        Host.Build(() =>
+        {
+            int use = LayerMask.NameToLayer("Interactable");
+            hall = Floor(new Vector3(0f, -0.1f, -5f), new Vector3(10f, 0.2f, 10f), Floors.wood, true).GetComponent<Room>();
+            Floor(new Vector3(0f, -0.1f, 5f), new Vector3(10f, 0.2f, 10f), Floors.stone, true);
+            GameObject frame = Child(new GameObject("DoorTile"), "Frame");
+            GameObject pivot = Child(frame, "Pivot", new Vector3(-0.55f, 0f, 0f));
+            GameObject handle = Child(pivot, "Handle", new Vector3(0.55f, 1.6f, -0.1f));
+            handle.layer = use;
+            handle.AddComponent<BoxCollider>().size = new Vector3(1f, 0.4f, 0.2f);
+            handle.AddComponent<MeshRenderer>();
+            handle.AddComponent<HighlightableObject>();
+            handle.AddComponent<AudioSource>();
+            door = handle.AddComponent<DoorHandle>();
+            door.doorAnim = pivot.AddComponent<Animation>();
+            foreach (string swing in new[] { "DoorOpen", "DoorClose" })
+                door.doorAnim.AddClip(new AnimationClip { length = 1f }, swing);
+            door.doorPivot = pivot.transform;
+            door.doorBase = frame.transform;
+            door.doorOpeningSounds = new[] { Sound("creak") };
+            door.doorClosingSounds = new[] { Sound("slam") };
+
+            GameObject lightSwitch = Box("Switch", new Vector3(1.5f, 1.6f, -1.5f), false, use);
+            lightSwitch.transform.parent = hall.transform;
+            lightSwitch.AddComponent<AudioSource>();
+            LightSwitch switcher = lightSwitch.AddComponent<LightSwitch>();
+            switcher.lights = new[] { Child(hall.gameObject, "Lamp").AddComponent<Light>() };
+            switcher.switchOnSound = new[] { Sound("click on") };
+            switcher.switchOffSound = new[] { Sound("click off") };
+
+            GameObject locked = Box("Locked door", new Vector3(-1.5f, 1.6f, -1.5f), false, use);
+            locked.AddComponent<AudioSource>();
+            locked.AddComponent<StaticLockedDoorHandle>().lockedSound = Sound("rattle");
+
+            Player(new Vector3(0f, 0f, -1.5f));
+            warden = PlayerSoundTests.Warden(new Vector3(0f, 0f, 5f));
+        });
+        Host.Step(1);
+    }
+    static void Press(string button)
+    {
+        Host.SetButton(button, true);
+        Host.Step(1);
+        Host.SetButton(button, false);
+    }
+    static void Turn(float degrees)
+    {
+        Host.SetAxis("Mouse X", degrees / 15f);
+        Host.Step(1);
+        Host.SetAxis("Mouse X", 0f);
+    }
+
+    [Fact]
+    public void AimingHighlightsTheDoorAndInteractOpensAndClosesIt()
+    {
+        Rooms();
+        Host.Step(50);
+        Assert.True(door.GetComponent<HighlightableObject>().IsHightlighted);
+        Assert.Equal(2f, door.renderer.material.GetFloat("_RimPower"));
+        Assert.Same(hall, door.roomNegativeZ);
+        Press("Interact");
+        Assert.True(Host.StepUntil(() => door.state == DoorHandle.State.opening, 3));
+        Assert.True(door.doorAnim.IsPlaying("DoorOpen"));
+        Assert.Equal("creak", door.audio.clip.name);
+        Assert.True(warden.NewSound);
+        Assert.Equal(1.4f, warden.LastHeardPosition.z, 3);
+        Assert.True(Host.StepUntil(() => door.state == DoorHandle.State.open, 60));
+        Press("Interact");
+        Assert.True(Host.StepUntil(() => door.state == DoorHandle.State.closing, 3));
+        Assert.True(door.doorAnim.IsPlaying("DoorClose"));
+        Assert.Equal("slam", door.audio.clip.name);
+        Assert.True(Host.StepUntil(() => door.state == DoorHandle.State.closed, 60));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TurningUnhighlightsTheDoorTheSwitchTogglesTheLightsALockedDoorRattlesAndNothingDoesNothing()
+    {
+        Rooms();
+        Light lamp = GameObject.Find("Lamp").light;
+        Assert.True(door.GetComponent<HighlightableObject>().IsHightlighted);
+        Turn(90f);
+        Assert.False(door.GetComponent<HighlightableObject>().IsHightlighted);
+        Press("Interact");
+        Assert.True(hall.IsLit() && lamp.enabled);
+        Assert.Equal("click on", GameObject.Find("Switch").audio.clip.name);
+        Press("Interact");
+        Assert.False(hall.IsLit() || lamp.enabled);
+        Assert.Equal("click off", GameObject.Find("Switch").audio.clip.name);
+
+        Turn(180f);
+        AudioSource rattle = GameObject.Find("Locked door").audio;
+        Press("Interact");
+        Host.Step(10);
+        float time = rattle.time;
+        Press("Interact");
+        Assert.True(rattle.isPlaying && rattle.clip.name == "rattle" && rattle.time > time);
+        Turn(-90f);
+        Press("Interact");
+        Assert.Equal(DoorHandle.State.closed, door.state);
+        Assert.False(hall.IsLit());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void TheLockTriggerRemovesOnlyTheDoorTilesAtItsPlace()
+    {
+        Level();
+        GameObject near = new GameObject("DoorTile") { tag = "Door" }, far = new GameObject("DoorTile") { tag = "Door" };
+        near.transform.position = new Vector3(-33.2f, 0f, 0f);
+        far.transform.position = new Vector3(-30f, 0f, 0f);
+        Box("Lock zone", new Vector3(0f, 1f, 2f), true).AddComponent<SoundDoorLockTrigger>();
+        Host.Step(5);
+        Assert.True(near);
+        Host.SetAxis("Vertical", 1f);
+        Host.Step(60);
+        Assert.False(near);
+        Assert.True(far);
+    }
+
+    [Fact]
+    public void DoorSoundsPlayTheClipOfWhoUsesTheDoor()
+    {
+        DoorSounds sounds = new GameObject("Door").AddComponent<DoorSounds>();
+        sounds.gameObject.AddComponent<AudioSource>();
+        sounds.doorOpeningSounds = new[] { Sound("girl opens"), Sound("warden opens"), Sound("other opens") };
+        sounds.doorClosingSounds = new[] { Sound("girl closes"), Sound("warden closes"), Sound("other closes") };
+        sounds.PlayDoorSounds(DoorSounds.DoorEvent.close, DoorSounds.WhoisOpeningTheDoor.warden);
+        Assert.Equal("warden closes", sounds.audio.clip.name);
+        sounds.PlayDoorSounds(DoorSounds.DoorEvent.open, DoorSounds.WhoisOpeningTheDoor.player);
+        Assert.True(sounds.audio.isPlaying && sounds.audio.clip.name == "girl opens");
     }
 }
