@@ -104,6 +104,8 @@ public class PlayerTests : EngineTest
         run.exhaustionPenalty = 0.5f;
         run.exhaustionSounds.Add(Sound("gasp", 0.2f));
         run.coolDownSounds.Add(Sound("pant", 0.5f));
+        Host.Step(5);
+        Assert.Equal(1f, run.stamina);
         Host.SetAxis("Vertical", 1f);
         Host.SetButton("Run", true);
         Assert.True(Host.StepUntil(() => !player.GetComponent<CharacterMotor>().movement.canrun, 100));
