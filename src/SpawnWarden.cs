@@ -33,10 +33,10 @@ public class SpawnWarden : MonoBehaviour {
 			// AIGoto is tuned here for the scripted tutorial run.
 			wardenInstance.GetComponent<AIGoto>().distancePercentageThreshold = -1.0f;
 			wardenInstance.GetComponent<AIGoto>().targetReached = 0.5f;
+			
+			// Switched off once the warden is spawned, so the trigger can only ever fire once.
+			gameObject.active = false;
 		}
-		
-		// Runs on any collider, not just the Player, so the trigger can only ever fire once.
-		gameObject.active = false;
 	}
 
 	void OnTriggerExit(Collider other)

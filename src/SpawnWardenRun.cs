@@ -16,9 +16,10 @@ public class SpawnWardenRun : MonoBehaviour {
 	private void OnTriggerEnter(Collider other)
 	{
 		
-		// Needs SpawnWarden to have fired first; otherwise warden is null and warden.transform
-		// throws.
+		// Needs SpawnWarden to have fired first; until then there is no warden to send running.
 		warden = wardenTrigger.GetComponent<SpawnWarden>().wardenInstance;
+		if(!warden)
+			return;
 		
 		if(other.gameObject.name == "Player" || other.transform == warden.transform)
 		{

@@ -21,6 +21,8 @@ public class TutorialCompleteTrigger : MonoBehaviour {
 	{
 		if(other.gameObject.tag == "Player"){
 			tutorialComplete = true;
+			// The player's TutorialController shows its last hint and switches itself off.
+			other.gameObject.SendMessage("LookWindow");
 		}
 	}
 }

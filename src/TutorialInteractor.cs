@@ -3,6 +3,7 @@ using UnityEngine;
 public class TutorialInteractor: MonoBehaviour {
 	PlayerInteracter playerInteracter;
 	GameObject player;
+	GameObject lookedAt;
 	 
 	// Use this for initialization
 	void Start () {
@@ -24,9 +25,12 @@ public class TutorialInteractor: MonoBehaviour {
 		if(hitSomething && hit.collider.gameObject.layer == LayerMask.NameToLayer("Tutorial")){
 			Debug.DrawLine(playerInteracter.playerCamera.position,hit.collider.transform.position);
 			
-			// Sent every frame the ray stays on a Tutorial object, so the receiver gets repeated
-			// events.
-			player.SendMessage("TutorialEvent",hit.collider.gameObject);
-		}	
+			// Sent once each time the ray comes onto a Tutorial object, so the hint's fade is not
+			// restarted every frame while the player keeps looking.
+			if(hit.collider.gameObject != lookedAt)
+				player.SendMessage("TutorialEvent",hit.collider.gameObject);
+			lookedAt = hit.collider.gameObject;
+		}else
+			lookedAt = null;
 	}
 }
