@@ -126,7 +126,8 @@ public class PauseGame : MonoBehaviour
 						}
 				} else {
 						// The same "Menu" button both opens and closes the menu; opening always
-						// resets to the main screen so an old exit prompt does not reappear.
+						// resets to the main screen so an old exit prompt does not reappear, and
+						// closing also takes off the settings screen, which is drawn outside showGUI.
 						if (Input.GetButtonDown ("Menu") && !showGUI) {
 								showGUI = true;
 								mainWin = true;
@@ -135,6 +136,7 @@ public class PauseGame : MonoBehaviour
 
 						} else if (Input.GetButtonDown ("Menu") && showGUI) {
 								showGUI = false;
+								settingWin = false;
 								run ();
 						}
 				}
@@ -269,6 +271,7 @@ public class PauseGame : MonoBehaviour
 										if (GUI.Button (new Rect (Screen.width * 0.5f - (2 * Btn_X), yCoord - Btn_Y_Diff, Btn_X + 25, Btn_Y_Start + 8), english ? "Resume" : resume)) {
 												// resume game
 												mainWin = false;
+												showGUI = false;
 												run ();
 										
 										}
