@@ -295,6 +295,8 @@ public class GameState : MonoBehaviour {
 			lastPlayerPosition = player.transform.position;
 		}
 		lastPlayerPosition.y = 0.1f;
+		// FindAndPlacePlayerWhenItExists restores this value in the new scene.
+		lastPlayerDrugLevel = PlayerState.Instance.currentDrugLevel;
 		
 		player.GetComponent<HideController>().ResetCameraAngles();
 
@@ -324,6 +326,8 @@ public class GameState : MonoBehaviour {
 	{
 		enemiesSeeingPlayer = 0;
 		PlayerState.Instance.currentState = PlayerState.State.normal;
+		// The loaded scene brings a new player; the one found in Awake is gone.
+		hideControllerScript = GameObject.FindWithTag("Player").GetComponent<HideController>();
 		
 		if(Application.loadedLevelName == "level1_zone1")
 		{
