@@ -86,6 +86,7 @@ public class PauseTests : EngineTest
         Assert.DoesNotContain("Kvalitet:", Host.Drawn);
         PressMenu();
         Assert.DoesNotContain("Kvalitet:", Host.Drawn);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
