@@ -154,7 +154,7 @@ namespace UnityEngine
                 float len = s.length;
                 WrapMode wrap = s.Wrap;
                 if (wrap == WrapMode.Loop || wrap == WrapMode.PingPong) { if (len > 0f && (s.time > len || s.time < 0f)) s.time = Mathf.Repeat(s.time, len); }
-                else if (wrap == WrapMode.ClampForever) s.time = Mathf.Clamp(s.time, 0f, len);
+                else if (wrap == WrapMode.ClampForever) s.time = Mathf.Max(s.time, 0f); // time runs on past the end; the pose holds the last frame
                 else if (s.time > len || s.time < 0f) { s.enabled = false; s.time = 0f; s.weight = 0f; }
             }
         }
