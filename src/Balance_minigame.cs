@@ -194,7 +194,7 @@ public class Balance_minigame : Minigame
 			{
 				if(mainSound.isPlaying == true){
 				mainSound.Stop();
-				mainSound.volume = failSoundVolume;
+				failSound.volume = failSoundVolume;
 				}
 				didLoose = true;
 				// increaseWait rate-limits the weight rise to once per increaseAlertWeightSpeed
