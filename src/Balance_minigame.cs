@@ -61,6 +61,7 @@ public class Balance_minigame : Minigame
 	private float endTime;
 	private AudioSource mainSound;
 	private AudioSource failSound;
+	private CameraController.RotationAxes startAxes;
 
 
 
@@ -279,6 +280,7 @@ public class Balance_minigame : Minigame
 	// Sets up the mini game
 	public override void StartGame()
 	{
+		startAxes = camController.axes;
 		camController.axes = CameraController.RotationAxes.CamOnly;
 		balanceComponent.forward = Camera.main.transform.forward;
 		characterMotor.enabled = false;
@@ -307,7 +309,7 @@ public class Balance_minigame : Minigame
 	public override void StopGame()
 	{
 	    Camera.main.transform.parent = player;
-		camController.axes = CameraController.RotationAxes.MouseY;
+		camController.axes = startAxes;
 		balanceComponent.gameObject.active = false;
 		foreach(Transform child in balanceComponent)
 		{
