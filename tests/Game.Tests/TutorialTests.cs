@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class TutorialTests : EngineTest
+public class TutorialTests : HidingSceneTest
 {
     /// <summary>The player with its tutorial controller on a floor, the main camera on its head, the hint text.</summary>
     internal static GameObject Player(bool english)
@@ -21,7 +21,13 @@ public class TutorialTests : EngineTest
         camera.AddComponent<BlurEffect>().enabled = false;
         camera.transform.parent = player.transform;
         camera.transform.localPosition = new Vector3(0, 1.5f, 0);
-        TutorialController tutorial = player.AddComponent<TutorialController>();
+        Hints(player.AddComponent<TutorialController>());
+        return player;
+    }
+
+    /// <summary>The hints in both languages, set before the controller wakes.</summary>
+    static void Hints(TutorialController tutorial)
+    {
         tutorial.fadeInSpeed = tutorial.fadeOutSpeed = 2f;
         tutorial.displayTime = 1f;
         tutorial.Menu = "Esc opens the menu"; tutorial.Menu_danish = "Esc åbner menuen";
@@ -29,7 +35,8 @@ public class TutorialTests : EngineTest
         tutorial.SneakHint = "Sneaking is quiet"; tutorial.SneakHint_danish = "Det er stille at snige";
         tutorial.LockDoor = "It is locked"; tutorial.LockDoor_danish = "Den er låst";
         tutorial.Out = "Find a way out"; tutorial.Out_danish = "Find en vej ud";
-        return player;
+        tutorial.Standing = "Hold Space to keep balance"; tutorial.Standing_danish = "Hold Mellemrum for at holde balancen";
+        tutorial.ExitMinigame = "Press E to get out"; tutorial.ExitMinigame_danish = "Tryk E for at komme ud";
     }
 
     static GameObject Zone(string name, Vector3 at)
@@ -92,6 +99,34 @@ public class TutorialTests : EngineTest
         Assert.Equal("Find a way out", Text.text);
         Assert.False(player.GetComponent<TutorialController>().enabled);
         Assert.True(Host.StepUntil(() => Text.material.color.a > 1f, 100));
+    }
+
+    [Fact]
+    public void InLevelOneHidingStartsTheGameWithItsHintThenTheExitHint()
+    {
+        // Level 1 made of the hiding scene: GameState turns the minigame tutorial on when it loads.
+        Host.Reset();
+        Host.RegisterScene("level1_zone1", () =>
+        {
+            new GameObject("TutorialText").AddComponent<GUIText>();
+            Objects(new Vector3(0f, 1f, 0f), new Vector3(20f, 1f, 0f));
+            Hints(player.GetComponent<TutorialController>());
+        });
+        Host.LoadScene("level1_zone1");
+        Host.Step(1);
+        Press("Interact");
+        Assert.True(Host.StepUntil(() => Text.text == "Hold Mellemrum for at holde balancen", 600));
+        Assert.True(hide.hidden);
+        Assert.True(Host.StepUntil(() => Text.material.color.a > 1f, 300));
+        Assert.True(GameObject.Find("Balance_component").activeSelf);
+        Press("Interact");
+        Assert.True(hide.hidden);
+        Assert.True(Host.StepUntil(() => Text.material.color.a < 0f, 300));
+        Assert.True(Host.StepUntil(() => Text.text == "Tryk E for at komme ud", 400));
+        Assert.True(Host.StepUntil(() => Text.material.color.a > 1f, 300));
+        Press("Interact");
+        Assert.True(Host.StepUntil(() => !hide.hidden && !hide.isMoving, 600));
+        Assert.Empty(Host.Errors);
     }
 
     /// <summary>The tutorial warden prefab: the parts SpawnWarden and SpawnWardenRun switch, a run state on its model.</summary>
