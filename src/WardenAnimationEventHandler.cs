@@ -418,6 +418,7 @@ public class WardenAnimationEventHandler : MonoBehaviour
 			tmpNeckVec = tmpNeckVec + this.addedRotationToNeck;
 
 			tmpNeck.eulerAngles = tmpNeckVec;
+			theNeck.localRotation = tmpNeck;
 		}
 
 	}

@@ -172,7 +172,7 @@ public class WardenSounds : MonoBehaviour{
 					return;
 				}
 				// pick & play a random footstep sound from the array
-				audioSource.clip = footstepRunClipsCarpet[UnityEngine.Random.Range(0, footstepRunClipsCarpet.Length-1)];
+				audioSource.clip = footstepRunClipsCarpet[UnityEngine.Random.Range(0, footstepRunClipsCarpet.Length)];
 				// The volume is set after Play, but Unity applies volume changes to a playing
 				// source, so this step still takes effect.
 				audioSource.Play();
@@ -186,7 +186,7 @@ public class WardenSounds : MonoBehaviour{
 					return;
 				}
 				// pick & play a random footstep sound from the array
-				audioSource.clip = footstepWalkClipsCarpet[UnityEngine.Random.Range(0, footstepWalkClipsCarpet.Length-1)];
+				audioSource.clip = footstepWalkClipsCarpet[UnityEngine.Random.Range(0, footstepWalkClipsCarpet.Length)];
 				audioSource.Play();
 				audioSource.volume = WalkVolume;
 			}
@@ -201,7 +201,7 @@ public class WardenSounds : MonoBehaviour{
 					return;
 				}
 				// pick & play a random footstep sound from the array
-				audioSource.clip = footstepRunClipsStone[UnityEngine.Random.Range(0, footstepRunClipsStone.Length-1)];
+				audioSource.clip = footstepRunClipsStone[UnityEngine.Random.Range(0, footstepRunClipsStone.Length)];
 				audioSource.Play();
 				audioSource.volume = RunVolume;
 			}
@@ -213,7 +213,7 @@ public class WardenSounds : MonoBehaviour{
 					return;
 				}
 				// pick & play a random footstep sound from the array
-				audioSource.clip = footstepWalkClipsStone[UnityEngine.Random.Range(0, footstepWalkClipsStone.Length-1)];
+				audioSource.clip = footstepWalkClipsStone[UnityEngine.Random.Range(0, footstepWalkClipsStone.Length)];
 				audioSource.Play();
 				audioSource.volume = WalkVolume;
 			}	
@@ -228,7 +228,7 @@ public class WardenSounds : MonoBehaviour{
 					return;
 				}
 				// pick & play a random footstep sound from the array
-				audioSource.clip = footstepRunClipsWood[UnityEngine.Random.Range(0, footstepRunClipsWood.Length-1)];
+				audioSource.clip = footstepRunClipsWood[UnityEngine.Random.Range(0, footstepRunClipsWood.Length)];
 				audioSource.Play();
 				audioSource.volume = RunVolume;
 			}
@@ -240,7 +240,7 @@ public class WardenSounds : MonoBehaviour{
 					return;
 				}
 				// pick & play a random footstep sound from the array
-				audioSource.clip = footstepWalkClipsWood[UnityEngine.Random.Range(0, footstepWalkClipsWood.Length-1)];
+				audioSource.clip = footstepWalkClipsWood[UnityEngine.Random.Range(0, footstepWalkClipsWood.Length)];
 				audioSource.Play();
 				audioSource.volume = WalkVolume;
 			}	
@@ -256,11 +256,10 @@ public class WardenSounds : MonoBehaviour{
 		}
 		if(temp == 0)
 		{
-			// Range(1,3) yields only 1 or 2, so the "what" branch below is never reached. The loop
-			// forces 1 and 2 to alternate.
-			int randomNr = UnityEngine.Random.Range(1,3);
+			// The loop never repeats the line type played last.
+			int randomNr = UnityEngine.Random.Range(1,4);
 			while(randomNr == lastSoundPlayed)
-				randomNr = UnityEngine.Random.Range(1,3);
+				randomNr = UnityEngine.Random.Range(1,4);
 			
 			lastSoundPlayed = randomNr;
 			
@@ -270,7 +269,7 @@ public class WardenSounds : MonoBehaviour{
 				{
 					if(helloSoundsLight.Length > 0)
 					{
-						int randomIndex = UnityEngine.Random.Range(0,helloSoundsLight.Length-1);
+						int randomIndex = UnityEngine.Random.Range(0,helloSoundsLight.Length);
 						AudioSource.PlayClipAtPoint(helloSoundsLight[randomIndex],transform.position,speakVolume);
 					}
 				}
@@ -278,7 +277,7 @@ public class WardenSounds : MonoBehaviour{
 				{
 					if(helloSoundsDark.Length > 0)
 					{
-						int randomIndex = UnityEngine.Random.Range(0,helloSoundsDark.Length-1);
+						int randomIndex = UnityEngine.Random.Range(0,helloSoundsDark.Length);
 						AudioSource.PlayClipAtPoint(helloSoundsDark[randomIndex],transform.position,speakVolume);
 					}
 				}
@@ -289,7 +288,7 @@ public class WardenSounds : MonoBehaviour{
 				{
 					if(whoSoundsLight.Length > 0)
 					{
-						int randomIndex = UnityEngine.Random.Range(0,whoSoundsLight.Length-1);
+						int randomIndex = UnityEngine.Random.Range(0,whoSoundsLight.Length);
 						AudioSource.PlayClipAtPoint(whoSoundsLight[randomIndex],transform.position,speakVolume);
 					}	
 				}
@@ -297,7 +296,7 @@ public class WardenSounds : MonoBehaviour{
 				{
 					if(whoSoundsDark.Length > 0)
 					{
-						int randomIndex = UnityEngine.Random.Range(0,whoSoundsDark.Length-1);
+						int randomIndex = UnityEngine.Random.Range(0,whoSoundsDark.Length);
 						AudioSource.PlayClipAtPoint(whoSoundsDark[randomIndex],transform.position,speakVolume);
 					}
 				}
@@ -308,7 +307,7 @@ public class WardenSounds : MonoBehaviour{
 				{
 					if(whatSoundsLight.Length > 0)
 					{
-						int randomIndex = UnityEngine.Random.Range(0,whatSoundsLight.Length-1);
+						int randomIndex = UnityEngine.Random.Range(0,whatSoundsLight.Length);
 						AudioSource.PlayClipAtPoint(whatSoundsLight[randomIndex],transform.position,speakVolume);
 					}	
 				}
@@ -316,7 +315,7 @@ public class WardenSounds : MonoBehaviour{
 				{
 					if(whatSoundsDark.Length > 0)
 					{
-						int randomIndex = UnityEngine.Random.Range(0,whatSoundsDark.Length-1);
+						int randomIndex = UnityEngine.Random.Range(0,whatSoundsDark.Length);
 						AudioSource.PlayClipAtPoint(whatSoundsDark[randomIndex],transform.position,speakVolume);
 					}
 				}
@@ -337,7 +336,7 @@ public class WardenSounds : MonoBehaviour{
 			{
 				if(nellieSoundsLight.Length > 0)
 				{
-					int randomIndex = UnityEngine.Random.Range(0,nellieSoundsLight.Length-1);
+					int randomIndex = UnityEngine.Random.Range(0,nellieSoundsLight.Length);
 					AudioSource.PlayClipAtPoint(nellieSoundsLight[randomIndex],transform.position,speakVolume);
 				}	
 			}
@@ -345,7 +344,7 @@ public class WardenSounds : MonoBehaviour{
 			{
 				if(nellieSoundsDark.Length > 0)
 				{
-					int randomIndex = UnityEngine.Random.Range(0,nellieSoundsDark.Length-1);
+					int randomIndex = UnityEngine.Random.Range(0,nellieSoundsDark.Length);
 					AudioSource.PlayClipAtPoint(nellieSoundsDark[randomIndex],transform.position,speakVolume);
 				}
 			}
@@ -366,17 +365,17 @@ public class WardenSounds : MonoBehaviour{
 				
 				if(temp == 0)
 				{
-					int randomIndex = UnityEngine.Random.Range(0,nellieSoundsLight.Length-1);
+					int randomIndex = UnityEngine.Random.Range(0,nellieSoundsLight.Length);
 					AudioSource.PlayClipAtPoint(nellieSoundsLight[randomIndex],transform.position,speakVolume);
 				}
 				else if(temp == 1)
 				{
-					int randomIndex = UnityEngine.Random.Range(0,whoSoundsLight.Length-1);
+					int randomIndex = UnityEngine.Random.Range(0,whoSoundsLight.Length);
 					AudioSource.PlayClipAtPoint(whoSoundsLight[randomIndex],transform.position,speakVolume);
 				}
 				else
 				{
-					int randomIndex = UnityEngine.Random.Range(0,helloSoundsLight.Length-1);
+					int randomIndex = UnityEngine.Random.Range(0,helloSoundsLight.Length);
 					AudioSource.PlayClipAtPoint(helloSoundsLight[randomIndex],transform.position,speakVolume);
 				}
 			}
@@ -389,17 +388,17 @@ public class WardenSounds : MonoBehaviour{
 			
 				if(temp == 0)
 				{
-					int randomIndex = UnityEngine.Random.Range(0,nellieSoundsDark.Length-1);
+					int randomIndex = UnityEngine.Random.Range(0,nellieSoundsDark.Length);
 					AudioSource.PlayClipAtPoint(nellieSoundsDark[randomIndex],transform.position,speakVolume);
 				}
 				else if(temp == 1)
 				{
-					int randomIndex = UnityEngine.Random.Range(0,whoSoundsDark.Length-1);
+					int randomIndex = UnityEngine.Random.Range(0,whoSoundsDark.Length);
 					AudioSource.PlayClipAtPoint(whoSoundsDark[randomIndex],transform.position,speakVolume);
 				}
 				else
 				{
-					int randomIndex = UnityEngine.Random.Range(0,helloSoundsDark.Length-1);
+					int randomIndex = UnityEngine.Random.Range(0,helloSoundsDark.Length);
 					AudioSource.PlayClipAtPoint(helloSoundsDark[randomIndex],transform.position,speakVolume);
 				}
 			}

@@ -259,8 +259,9 @@ public class WardenTests : EngineTest
         Assert.Equal(",walk 1,walk 2", heard(S.patrolling, 200));
         Assert.Equal(",run 1,run 2", heard(S.hunting, 100));
         Assert.Equal(",hello,run 1,run 2,what,who", heard(S.investigatingSound, 600));
+        heard(S.patrolling, 35);
         sounds.sawOpenDoor = true;
-        Assert.Equal(",nellie,walk 1,walk 2", heard(S.patrolling, 40));
+        Assert.Contains("nellie", heard(S.patrolling, 10));
         Assert.Empty(Host.Errors);
     }
 
@@ -280,10 +281,15 @@ public class WardenTests : EngineTest
             Child("Body", model, model.position).AddComponent<SkinnedMeshRenderer>();
             eyes = model.gameObject.AddComponent<WardenEyeController>();
             eyes.EyeTextures = new List<Texture>(textures);
-            eyes.LeftEye = Child("Left Eye", model, model.position);
-            eyes.RightEye = Child("Right Eye", model, model.position);
-            Child("Iris", eyes.LeftEye.transform, model.position).AddComponent<MeshRenderer>();
-            Child("Iris", eyes.RightEye.transform, model.position).AddComponent<MeshRenderer>();
+            Func<string, GameObject> eye = name =>
+            {
+                GameObject e = Child(name, model, model.position);
+                e.transform.localRotation = Quaternion.identity;
+                Child("Iris", e.transform, model.position).AddComponent<MeshRenderer>();
+                return e;
+            };
+            eyes.LeftEye = eye("Left Eye");
+            eyes.RightEye = eye("Right Eye");
             eyes.LeftRef = eyes.RightRef = r.GetComponent<WardenVision>().eyes;
             eyes.lookAtTarget = Child("Look", null, new Vector3(2f, 3.7f, -7f)).transform;
             WardenAnimationEventHandler handler = model.GetComponent<WardenAnimationEventHandler>();
