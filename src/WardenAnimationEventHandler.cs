@@ -554,8 +554,6 @@ public class WardenAnimationEventHandler : MonoBehaviour
 		aiGoToTransform.Reset();
 		aiGoToTransform.target = goToTransform;
 
-		behaviorRunner.stateForNextTick = BehaviorRunner.AIState.interacting;
-
 		while(!aiGoToTransform.done)
 		{
 			yield return new WaitForEndOfFrame();
