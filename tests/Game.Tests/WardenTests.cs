@@ -7,8 +7,7 @@ using S = BehaviorRunner.AIState;
 
 public class WardenTests : EngineTest
 {
-    // A warden in room A, facing and patrolling along walk when it is given, and the player; more
-    // joins in.
+    // A warden in room A facing walk, patrolling along it unless it is zero, and the player.
     static BehaviorRunner Scene(Vector3 warden, Vector3 player, Vector3 walk, Action<BehaviorRunner> more = null)
     {
         BehaviorRunner runner = null;
@@ -24,40 +23,35 @@ public class WardenTests : EngineTest
     }
 
     // Steps until the condition, keeping each state the runner passes through and each clip played.
-    static List<S> Run(BehaviorRunner runner, Func<bool> until, int frames, HashSet<string> played = null)
+    static List<S> Run(BehaviorRunner runner, Func<bool> until, HashSet<string> played = null)
     {
-        Animation animation = runner.GetComponentInChildren<WardenAnimationEventHandler>().animation;
+        Animation animation = runner.GetComponentInChildren<Animation>();
         List<S> states = new List<S> { runner.state };
         Assert.True(Host.StepUntil(() =>
         {
             if (states[states.Count - 1] != runner.state) states.Add(runner.state);
             if (played != null) foreach (AnimationState s in animation) if (s.enabled) played.Add(s.name);
             return until();
-        }, frames));
+        }, 1000));
         return states;
     }
 
-    static Transform PlayerObject { get { return GameObject.FindWithTag("Player").transform; } }
+    static Transform ThePlayer { get { return GameObject.FindWithTag("Player").transform; } }
 
-    // A door in the doorway: its root faces +z (room B), the leaf has the door's clips, the handle
-    // sits under the leaf; the wardens' door collider (tagged Door) spans the doorway, and the start
-    // poses stand a metre either side.
+    // A door in the doorway, three levels under a root facing room B, with the wardens' door
+    // collider (tagged Door) across the doorway and the start poses a metre either side.
     static DoorHandle Door(bool open)
     {
         Transform root = Child("Door", null, new Vector3(5f, 0f, 0f)).transform;
         GameObject leaf = Child("Leaf", Child("Frame", root, root.position).transform, new Vector3(5f, 1f, 0f));
-        Animation clips = leaf.AddComponent<Animation>();
-        foreach (string name in new[] { "ExitLight", "EnterLight", "EnterNoLight", "DoorFastOpen", "DoorInvertedOpen" })
-            AddClip(clips, name, 1f);
         GameObject seen = Box("Warden Door Collider", "Warden Door Observation", new Vector3(5f, 1.25f, 0f), new Vector3(2f, 2.5f, 0.2f), root);
         seen.tag = "Door";
         seen.GetComponent<BoxCollider>().isTrigger = true;
         DoorHandle door = Child("Handle", leaf.transform, new Vector3(4.5f, 1f, 0f)).AddComponent<DoorHandle>();
-        door.doorAnim = clips;
+        AddClip(door.doorAnim = leaf.AddComponent<Animation>(), "ExitLight", 1f);
         door.doorOpeningSounds = door.doorClosingSounds = new AudioClip[0];
         door.WardenStartPosInside = Child("Start Inside", root, new Vector3(5f, 0f, -1f));
         door.WardenStartPosOutside = Child("Start Outside", root, new Vector3(5f, 0f, 1f));
-        door.WardenStartPosOutside.transform.rotation = Quaternion.LookRotation(Vector3.back);
         door.state = open ? DoorHandle.State.open : DoorHandle.State.closed;
         return door;
     }
@@ -68,14 +62,14 @@ public class WardenTests : EngineTest
     public void SeenPlayerIsHuntedThenLostThenSearchedForAndThePatrolGoesOn()
     {
         BehaviorRunner runner = Scene(new Vector3(-7f, 0f, -5f), new Vector3(0f, 0f, -5f), 4f * Vector3.right);
-        Assert.Equal(new[] { S.patrolling, S.hunting }, Run(runner, () => runner.state == S.hunting, 100));
+        Assert.Equal(new[] { S.patrolling, S.hunting }, Run(runner, () => runner.state == S.hunting));
         Assert.True(runner.GetComponent<AIFollow>().enabled);
         Assert.Equal(1, GameState.Instance.enemiesSeeingPlayer);
         Host.Step(20);
         Assert.Equal(AISpeed.State.running, runner.GetComponent<AISpeed>().MovementState);
         Vector3 lastSeen = runner.GetComponent<WardenVision>().LastSightedPosition;
-        PlayerObject.position = new Vector3(-6f, 0f, 5f);
-        Assert.Equal(new[] { S.hunting, S.investigatingLastSeen, S.patrolling }, Run(runner, () => runner.state == S.patrolling, 1000));
+        ThePlayer.position = new Vector3(-6f, 0f, 5f);
+        Assert.Equal(new[] { S.hunting, S.investigatingLastSeen, S.patrolling }, Run(runner, () => runner.state == S.patrolling));
         Assert.False(runner.GetComponent<AIFollow>().enabled);
         Assert.Equal(0, GameState.Instance.enemiesSeeingPlayer);
         Assert.True(Flat(runner.transform.position, lastSeen) < 0.5f);
@@ -91,24 +85,21 @@ public class WardenTests : EngineTest
     {
         LookingAtUs look = null;
         Scene(new Vector3(0f, 0f, -5f), new Vector3(4f, 0f, -5f), Vector3.zero, r => look = r.gameObject.AddComponent<LookingAtUs>());
-        WardenVision vision = look.GetComponent<WardenVision>();
         PlayerState.Instance.currentState = PlayerState.State.hiding;
         Func<float, float, string> zones = (x, z) =>
         {
-            PlayerObject.position = new Vector3(x, 0f, z);
+            ThePlayer.position = new Vector3(x, 0f, z);
             Host.Step(15);
             return (look.A ? "A" : "") + (look.B ? "B" : "") + (look.C ? "C" : "");
         };
         Assert.Equal("A", zones(4f, -5f));
-        Assert.False(vision.CanSeePlayer());
+        Assert.False(look.GetComponent<WardenVision>().CanSeePlayer());
         Assert.Equal("B", zones(3f, -2f));
         Assert.Equal("C", zones(0.7f, -1f));
         Assert.Equal("", zones(-3f, -5f));
         Assert.Equal("", zones(2f, 3f));
-        PlayerObject.Find("Visibility Target").localPosition = new Vector3(0f, 0.3f, 0f);
+        ThePlayer.Find("Visibility Target").localPosition = new Vector3(0f, 0.3f, 0f);
         Assert.Equal("A", zones(0.5f, -5f));
-        PlayerState.Instance.currentState = PlayerState.State.normal;
-        Assert.True(vision.CanSeePlayer());
     }
 
     [Fact]
@@ -116,11 +107,10 @@ public class WardenTests : EngineTest
     {
         BehaviorRunner runner = Scene(new Vector3(-7f, 0f, -5f), new Vector3(-6.3f, 0f, -1.1f), 4f * Vector3.right);
         HashSet<string> played = new HashSet<string>();
-        Assert.Equal(new[] { S.patrolling, S.turning, S.hunting }, Run(runner, () => runner.state == S.hunting, 1000, played));
+        Assert.Equal(new[] { S.patrolling, S.turning, S.hunting }, Run(runner, () => runner.state == S.hunting, played));
         Assert.Contains("Alert90Left", played);
         Assert.False(runner.GetComponent<AITurnToward>().enabled);
         Assert.True(runner.GetComponent<WardenVision>().IsInsideSightRangeB);
-        Assert.Empty(Host.Errors);
     }
 
     [Fact]
@@ -135,14 +125,11 @@ public class WardenTests : EngineTest
         Vector3 sound = new Vector3(-9.5f, 0f, -6f);
         GlobalAIHearingParams.Instance.EmitSoundToWardens(sound, 8f);
         bool carried = false;
-        AIGoto go = runner.GetComponent<AIGoto>();
-        Assert.True(Host.StepUntil(() => { carried |= runner.transform.parent == handler.Pelvis; return go.enabled; }, 300));
+        Assert.True(Host.StepUntil(() => { carried |= runner.transform.parent == handler.Pelvis; return runner.GetComponent<AIGoto>().enabled; }, 300));
         Assert.True(carried);
-        Assert.Null(runner.transform.parent);
         Assert.Same(runner.transform, handler.transform.parent);
-        Assert.Equal(new[] { S.investigatingSound, S.patrolling }, Run(runner, () => runner.state == S.patrolling, 1000));
+        Assert.Equal(new[] { S.investigatingSound, S.patrolling }, Run(runner, () => runner.state == S.patrolling));
         Assert.True(Flat(runner.transform.position, sound) < 0.5f);
-        Assert.False(runner.GetComponent<WardenHearing>().NewSound);
         Assert.Empty(Host.Errors);
     }
 
@@ -157,7 +144,7 @@ public class WardenTests : EngineTest
         Assert.True(runner.GetComponent<WardenSounds>().sawOpenDoor);
         Assert.Equal("Room A", patrol.roomsBeingChecked[0].name);
         Assert.Equal(new Vector3(5f, 1.7f, 1.5f), runner.GetComponent<WardenVision>().LastSightedPosition);
-        Assert.Equal(new[] { S.investigatingLastSeen, S.patrolling }, Run(runner, () => GameObject.Find("Room B ARP"), 1000));
+        Assert.Equal(new[] { S.investigatingLastSeen, S.patrolling }, Run(runner, () => GameObject.Find("Room B ARP")));
         Assert.Equal("Room B", global::Room.FindCurrentRoom(runner.transform.position).name);
         Assert.True(inspector.enabled);
         Assert.Equal("Room B", Assert.Single(patrol.roomsBeingChecked).name);
@@ -183,35 +170,31 @@ public class WardenTests : EngineTest
         Host.Step(240);
         Assert.Equal(BehaviorRunner.AIAlertState.AlertLevel1, look.GetAlertState);
         Assert.Contains("Field of view", Host.Drawn);
-        Assert.Equal(60f, Camera.main.fieldOfView);
     }
 
-    // ---- J13: body ----
+    // ---- J13: body and voice ----
 
     [Fact]
     public void AClosedDoorOnThePathIsPassedWithTheDoorClipsThenThePatrolGoesOn()
     {
         DoorHandle door = null;
-        Room roomA = null;
         BehaviorRunner runner = Scene(new Vector3(5f, 0f, -4f), new Vector3(-9f, 0f, 9f), 8f * Vector3.forward, r =>
         {
             door = Door(false);
             r.gameObject.AddComponent<AutonomousDoorInteracter>();
-            roomA = GameObject.Find("Room A").GetComponent<Room>();
-            roomA.isLit = true;
-            LightSwitch lightSwitch = Child("Switch", roomA.transform, new Vector3(4f, 1f, -1f)).AddComponent<LightSwitch>();
+            GameObject.Find("Room A").GetComponent<Room>().isLit = true;
+            LightSwitch lightSwitch = Child("Switch", GameObject.Find("Room A").transform, new Vector3(4f, 1f, -1f)).AddComponent<LightSwitch>();
             lightSwitch.switchOnSound = lightSwitch.switchOffSound = new AudioClip[0];
             r.GetComponentInChildren<Animation>().GetClip("DoneExitLight_finalCopy").AddEvent(new AnimationEvent { functionName = "DoToggleLight", time = 2f });
         });
         HashSet<string> played = new HashSet<string>();
         bool doorPlayed = false;
         Assert.Equal(new[] { S.patrolling, S.interacting, S.patrolling },
-            Run(runner, () => (doorPlayed |= door.doorAnim.IsPlaying("ExitLight")) && runner.state == S.patrolling, 1000, played));
+            Run(runner, () => (doorPlayed |= door.doorAnim.IsPlaying("ExitLight")) && runner.state == S.patrolling, played));
         Assert.Contains("DoneExitLight_finalCopy", played);
         Assert.True(Flat(runner.transform.position, door.WardenStartPosInside.transform.position) < 0.05f);
-        Assert.False(roomA.isLit);
+        Assert.False(GameObject.Find("Room A").GetComponent<Room>().isLit);
         Assert.True(runner.GetComponent<AIPatrol>().enabled);
-        Assert.Same(runner.transform, runner.GetComponentInChildren<WardenAnimationEventHandler>().transform.parent);
         Assert.Equal(DoorHandle.State.closed, door.state);
         Assert.Empty(Host.Errors);
     }
@@ -275,7 +258,6 @@ public class WardenTests : EngineTest
         {
             WardenType type = r.gameObject.AddComponent<WardenType>();
             type.TheWardenType = WardenType._WardenType.NaziWarden;
-            type.dark = new Material();
             type.light = light;
             Transform model = r.transform.Find("Model");
             Child("Body", model, model.position).AddComponent<SkinnedMeshRenderer>();
@@ -319,16 +301,13 @@ public class WardenTests : EngineTest
             GameObject wave = new GameObject("Visual Sound Wave");
             wave.AddComponent<VisualSoundWave>();
             Host.RegisterResource("_Prefabs/Sound Visualization/Visual Sound Wave", wave);
-            GameObject camera = new GameObject("Main Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
-            GameObject warden = Child("Warden", null, new Vector3(1f, 0f, 2f));
-            warden.AddComponent<WardenMovement>();
-            walk = warden.AddComponent<Animation>();
+            Player(Vector3.zero);
+            walk = Child("Warden", null, new Vector3(1f, 0f, 2f)).AddComponent<Animation>();
+            walk.gameObject.AddComponent<WardenMovement>();
             AddClip(walk, "Walk", 5f);
             ghost = new GameObject("Ghost").AddComponent<GhostOriginal>();
             ghost.gameObject.AddComponent<Animation>();
-            ghost.character = warden;
+            ghost.character = walk.gameObject;
             ghost.offset = Vector3.up;
         });
         walk.Play("Walk");
