@@ -189,7 +189,7 @@ public class Room : MonoBehaviour
             
             // Door-layer renderers are never toggled, so doors shared by two rooms stay drawn
             // whichever side is culled.
-            if (r.gameObject.layer == LayerMask.NameToLayer("Door"))
+            if (r.gameObject.layer == LayerMask.NameToLayer("Doors"))
             {
                 continue;
             }
