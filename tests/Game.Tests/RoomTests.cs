@@ -82,6 +82,8 @@ public class RoomTests : EngineTest
         return player;
     }
 
+    static void Near(Vector3 expected, Vector3 actual) { Assert.True(Vector3.Distance(expected, actual) < 1E-4f, expected + " != " + actual); }
+
     static Renderer Floor(Room room) { return room.transform.GetChild(0).renderer; }
 
     Room ward, hall;
@@ -180,8 +182,12 @@ public class RoomTests : EngineTest
         sw.lights[0].color = Color.yellow;
         sw.OnPlayerInteract();
         Assert.Equal(Color.yellow, sw.lights[0].renderer.material.color);
+        LightSource spawn = null;
+        Host.Build(() => spawn = Part("Spawn Lamp", Vector3.up, null, typeof(Light), typeof(MeshRenderer), typeof(LightSource)).GetComponent<LightSource>());
+        spawn.light.color = Color.green;
         Host.Step(2);
         Assert.Equal(1f, Camera.main.GetComponent<BloomAndLensFlares>().bloomIntensity);
+        Assert.Equal(Color.green, spawn.renderer.material.color);
 
         sw.OnPlayerInteract();
         Assert.False(hall.IsLit());
@@ -218,5 +224,124 @@ public class RoomTests : EngineTest
         Assert.Equal(0f, LightUtils.ComputeLightAttenuation(5f, 5f), 4);
         Assert.Equal(0f, LightUtils.ComputeLightAttenuation(9f, 5f));
         Assert.False(LightUtils.CastVisibilityRay(null, Vector3.zero, Vector3.up * 6f, 5f));
+    }
+
+    static GameObject Part(string name, Vector3 position, Transform parent, params System.Type[] types)
+    {
+        GameObject go = Make(name, position, parent);
+        foreach (System.Type t in types) go.AddComponent(t);
+        return go;
+    }
+
+    [Fact]
+    public void RoomToolsFitTheColliderCentreOnTilesAndPaintTheTiles()
+    {
+        Room room = null;
+        Material carpet = new Material();
+        Material[] papers = { new Material(), new Material() };
+        LevelTile[] tiles = new LevelTile[2];
+        Host.Build(() =>
+        {
+            room = Part("Office", Vector3.zero, null, typeof(Room), typeof(BoxCollider)).GetComponent<Room>();
+            room.tag = "Room";
+            room.floorMaterial = carpet;
+            room.floorSoundType = GlobalAIHearingParams.FloorType.carpet;
+            room.wallpaperIndex = 1;
+            foreach (int i in new[] { 0, 1 })
+            {
+                tiles[i] = Part("Tile" + i, new Vector3(1.2f + 1.8f * i, 0f, 0.4f + 1.6f * i), room.transform, typeof(LevelTile)).GetComponent<LevelTile>();
+                Part("Floor", tiles[i].transform.position, tiles[i].transform, typeof(FloorSoundProperties), typeof(MeshRenderer))
+                    .AddComponent<BoxCollider>().size = new Vector3(2f, 0.2f, 2f);
+                tiles[i].tileInstance = Part("Instance", tiles[i].transform.position, tiles[i].transform);
+                Part("East_Wall", tiles[i].transform.position, tiles[i].tileInstance.transform, typeof(MeshRenderer));
+                tiles[i].wallMaterials = papers;
+            }
+        });
+        room.FitRoomCollider();
+        BoxCollider box = room.GetComponent<BoxCollider>();
+        Assert.True(box.isTrigger);
+        Near(new Vector3(2.1f, 0f, 1.2f), box.center);
+        Near(new Vector3(3.8f, 0.2f, 3.6f), box.size);
+
+        room.CenterOnTiles();
+        Near(new Vector3(2f, 0f, 1f), room.transform.position);
+        Near(new Vector3(1.2f, 0f, 0.4f), tiles[0].transform.position);
+        Assert.Same(room.transform, tiles[0].transform.parent);
+
+        tiles[0].RefreshMaterials();
+        FloorSoundProperties[] floors = room.GetComponentsInChildren<FloorSoundProperties>();
+        Assert.Same(carpet, floors[0].renderer.sharedMaterial);
+        Assert.Same(papers[1], tiles[0].tileInstance.transform.GetChild(0).renderer.sharedMaterial);
+        Assert.Equal(GlobalAIHearingParams.FloorType.wood, floors[1].floorType);
+        room.ApplyFloorMaterialPropertiesToTiles();
+        Assert.Equal(GlobalAIHearingParams.FloorType.carpet, floors[1].floorType);
+        Assert.Same(carpet, floors[1].renderer.material);
+    }
+
+    [Fact]
+    public void MeshCombinerMergesTheChildMeshesIntoOneStaticMesh()
+    {
+        GameObject shelf = null;
+        Material wood = new Material();
+        Host.Build(() =>
+        {
+            shelf = Make("Shelf", Vector3.zero);
+            foreach (Vector3 at in new[] { Vector3.right, Vector3.up * 2f })
+                Part("Board", at, shelf.transform, typeof(MeshRenderer)).AddComponent<MeshFilter>().sharedMesh =
+                    new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 1, 2 } };
+            MeshCombiner combiner = shelf.AddComponent<MeshCombiner>();
+            combiner.meshName = "Shelf Mesh";
+            combiner.material = wood;
+        });
+        GameObject merged = shelf.transform.Find("Shelf Mesh").gameObject;
+        Mesh mesh = merged.GetComponent<MeshFilter>().mesh;
+        Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, mesh.triangles);
+        Near(new Vector3(2f, 0f, 0f), mesh.vertices[1]);
+        Near(new Vector3(0f, 3f, 0f), mesh.vertices[5]);
+        Assert.True(merged.activeSelf && merged.isStatic);
+        Assert.Same(wood, merged.renderer.sharedMaterial);
+        Host.Step(1);
+        Assert.Single(shelf.GetComponentsInChildren<MeshFilter>());
+        Assert.Single(shelf.GetComponentsInChildren<MeshRenderer>());
+    }
+
+    [Fact]
+    public void ChangeObjectSwapsTheObjectOnceTheCameraLooksAway()
+    {
+        GameObject doll = null;
+        GameObject broken = new GameObject("Broken Doll");
+        Host.RegisterResource("Broken Doll", broken);
+        BuildWardAndHall(new Vector3(0f, 1f, 0f));
+        Host.Build(() =>
+        {
+            doll = Part("Doll", new Vector3(0f, 1f, 3f), null, typeof(MeshRenderer));
+            ChangeObject swap = Box("Swap Zone", new Vector3(0f, 1f, 0f), Vector3.one * 3f, 0).AddComponent<ChangeObject>();
+            swap.GetComponent<BoxCollider>().isTrigger = true;
+            swap.objChanged = doll;
+            swap.prefab = broken;
+        });
+        Host.Step(3);
+        Assert.True(doll);
+        player.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Host.Step(3);
+        Assert.False(doll);
+        Assert.Equal(new Vector3(0f, 1f, 3f), GameObject.Find("Broken Doll(Clone)").transform.position);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void HelpersWorkOutRangesHexColoursAndOnePixelImages()
+    {
+        Assert.Equal(0.25f, MathHelper.GetRangePercentage(0f, 10f, 2.5f), 4);
+        Assert.Equal(1f, MathHelper.GetRangePercentage(0f, 10f, 11f));
+        Assert.Equal(0f, MathHelper.GetSmoothRangePercentage(0f, 10f, 0f), 4);
+        Assert.Equal(0.5f, MathHelper.GetSmoothRangePercentage(0f, 10f, 5f), 4);
+        Assert.Equal(new Color(52f / 255f, 52f / 255f, 161f / 255f, 0f), MathHelper.ReadHexColor("3434A1"));
+        Assert.Equal(-1, MathHelper.ReadHexCharValue('a'));
+        Texture2D black = Texture2DHelper.GetBlackImage();
+        Assert.Same(black, Texture2DHelper.GetBlackImage());
+        Texture2D copy = new Texture2D(1, 1);
+        Texture2DHelper.CopyImageToImage(black, copy);
+        Assert.Equal(Color.black, copy.GetPixel(0, 0));
     }
 }
