@@ -120,6 +120,13 @@ public class Portal : BasePortal
 		exitTFM.Rotate(Vector3.up * 180);
 		exitTFM.localPosition = Vector3.zero;
 
+		// A single pair stands in for the second one, so the second-pair reads below find it.
+		if(!hasPortalNextToIt)
+		{
+			entranceTFM_2 = entranceTFM;
+			exitTFM_2 = exitTFM;
+		}
+
 		entranceRen = entrance.renderer;
 		exitRen = exit.renderer;
 
@@ -347,8 +354,8 @@ public class Portal : BasePortal
 		if(isEntrance)
 		{
 			distanceFromPortal = Vector3.Distance(entranceTFM.position,mainCameraTFM.position);
-			// The second-pair transforms are read without checking hasPortalNextToIt, so a single
-			// pair needs entranceTFM_2 and exitTFM_2 assigned.
+			// The second-pair transforms are read without checking hasPortalNextToIt; a single pair
+			// has them set to its own in NewStart.
 			distanceFromPortal_2 = Vector3.Distance(entranceTFM_2.position,mainCameraTFM.position);
 
 			_entrance_angleBetweenPortalCamera = mainCameraTFM.eulerAngles - entranceTFM.eulerAngles;
@@ -476,11 +483,11 @@ public class Portal : BasePortal
 			{
 				TeleportThroughExits(localScale,mainPlayerTFM.position, entranceTFM, entrance, localPosition, localEulerAngles, dotProduct);
 			}
-			else if(isEntrance == true && thisPortal.name == entrance_2.name)
+			else if(hasPortalNextToIt && isEntrance == true && thisPortal.name == entrance_2.name)
 			{
 				TeleportThroughEntrances(localScale, mainPlayerTFM.position, exitTFM_2, exit_2, localPosition, localEulerAngles, dotProduct_2);
 			}
-			else if(isEntrance == false && thisPortal.name == exit_2.name)
+			else if(hasPortalNextToIt && isEntrance == false && thisPortal.name == exit_2.name)
 			{
 				TeleportThroughExits(localScale, mainPlayerTFM.position, entranceTFM_2, entrance_2, localPosition, localEulerAngles, dotProduct_2);
 			}

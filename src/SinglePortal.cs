@@ -64,6 +64,7 @@ public class SinglePortal : BasePortal {
 
     private Vector3 prevPlayerLocalPosition = Vector3.zero;
     private Vector3 prevPosition = Vector3.zero;
+    private float teleportTime = 0;
 
     /// <summary>
     /// Builds the exit child transform, render texture and materials, and makes one shared portal
@@ -260,6 +261,9 @@ public class SinglePortal : BasePortal {
 
 
 
+        if(currentRoomCheck == null)
+            currentRoomCheck = new GameObject("currentRoomCheck");
+
         float normalizedDist;
         if (isEntrance)
         {
@@ -273,9 +277,6 @@ public class SinglePortal : BasePortal {
             exitDist = Vector3.Distance(exitTFM.position, mainPlayerTFM.position);
             normalizedDist = MathHelper.GetRangePercentage(minFadeDistance, maxFadeDistance, exitDist);
 
-            if(currentRoomCheck == null)
-                currentRoomCheck = new GameObject("currentRoomCheck");
-        
             //If player has moved to a different room from the room the portal is located, then make portal completely transparent -- valued at 1
 
             if(hit2.collider != null)
@@ -338,8 +339,8 @@ public class SinglePortal : BasePortal {
     }
 
     /// <summary>
-    /// Runs at most one frame. teleportTime is always 0 at the check, so Time.time must be positive
-    /// to pass.
+    /// Runs at most one frame. teleportTime keeps the time of the last teleport, so the player is
+    /// not sent back in the frame it came through.
     /// </summary>
     IEnumerator DoTeleport(Vector3 localPosition, Vector3 localEulerAngles, bool isEntrance)
     {
@@ -347,7 +348,6 @@ public class SinglePortal : BasePortal {
         Vector3 curPosition = mainPlayerTFM.position;
 
         bool isInBounds = false;
-        float teleportTime = 0;
         Bounds portalBounds;
 
         if (isEntrance)

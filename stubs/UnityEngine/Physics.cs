@@ -261,10 +261,12 @@ namespace UnityEngine
             {
                 if (c == except || (except != null && c.isTrigger) || (mask & (1 << c.gameObject.layer)) == 0) continue;
                 float d; Vector3 n;
-                if (c.Cast(ray, inflate, out d, out n) && d <= maxDistance)
+                // A collider the ray starts inside is not hit, as in Unity; one it starts on still is.
+                if (c.Cast(ray, inflate, out d, out n) && d <= maxDistance && (d > 0f || !StartsInside(c, ray.origin)))
                     yield return new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d), normal = n };
             }
         }
+        static bool StartsInside(Collider c, Vector3 p) { Bounds b = c.bounds; b.Expand(-1E-3f); return b.Contains(p); }
         internal static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int mask, Collider except)
         {
             hit = Hits(new Ray(origin, direction), maxDistance, mask, 0f, except).OrderBy(h => h.distance).FirstOrDefault();
