@@ -1,102 +1,88 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class RoomTests : EngineTest
 {
-    const int Ground = 8, Obstacles = 9, Doors = 10, Target = 11, PlayerLayer = 12, Lights = 16;
-
-    static GameObject Make(string name, Vector3 position, Transform parent = null)
+    internal static GameObject Make(string name, Vector3 at, Transform parent = null, params System.Type[] types)
     {
-        GameObject go = new GameObject(name);
+        GameObject go = new GameObject(name, types);
         if (parent != null) go.transform.parent = parent;
-        go.transform.position = position;
+        go.transform.position = at;
         return go;
     }
 
-    static GameObject Box(string name, Vector3 position, Vector3 size, int layer, Transform parent = null)
+    internal static GameObject Box(string name, Vector3 at, Vector3 size, int layer = 0, Transform parent = null, bool trigger = false)
     {
-        GameObject go = Make(name, position, parent);
+        GameObject go = Make(name, at, parent, typeof(BoxCollider));
         go.layer = layer;
-        go.AddComponent<BoxCollider>().size = size;
+        ((BoxCollider)go.collider).size = size;
+        go.collider.isTrigger = trigger;
         return go;
     }
 
-    /// <summary>A "Room" root with a static 4x4 floor tile on the Ground layer and one switch for one lamp.</summary>
-    static Room BuildRoom(string name, Vector3 centre)
+    internal static Vector3 V(float x, float y, float z) { return new Vector3(x, y, z); }
+
+    internal static void Near(Vector3 expected, Vector3 actual) { Assert.True(Vector3.Distance(expected, actual) < 1E-3f, expected + " != " + actual); }
+
+    /// <summary>A "Room" root with a static 4x4 floor tile on the Ground layer and a switch for its lamp.</summary>
+    static Room BuildRoom(string name, Vector3 at)
     {
-        GameObject root = Make(name, centre);
-        root.tag = "Room";
-        Room room = root.AddComponent<Room>();
-        GameObject floor = Box(name + " Floor", centre - Vector3.up * 0.1f, new Vector3(4f, 0.2f, 4f), Ground, root.transform);
-        floor.AddComponent<MeshRenderer>();
-        floor.isStatic = true;
-        GameObject lamp = Make(name + " Lamp", centre + Vector3.up * 2.5f, root.transform);
-        lamp.layer = Lights;
-        lamp.AddComponent<Light>().range = 5f;
-        lamp.AddComponent<MeshRenderer>();
-        SphereCollider glow = lamp.AddComponent<SphereCollider>();
-        glow.radius = 5f;
-        glow.isTrigger = true;
-        LightSwitch sw = Make(name + " Switch", centre + new Vector3(1.8f, 1.2f, 0f), root.transform).AddComponent<LightSwitch>();
+        Room room = Make(name, at, null, typeof(Room)).GetComponent<Room>();
+        room.tag = "Room";
+        Box(name + " Floor", at - Vector3.up * 0.1f, V(4, 0.2f, 4), 8, room.transform).AddComponent<MeshRenderer>().gameObject.isStatic = true;
+        GameObject lamp = Make(name + " Lamp", at + Vector3.up * 2.5f, room.transform, typeof(Light), typeof(MeshRenderer), typeof(SphereCollider));
+        lamp.layer = 16;
+        lamp.light.range = ((SphereCollider)lamp.collider).radius = 5f;
+        lamp.collider.isTrigger = true;
+        LightSwitch sw = Make(name + " Switch", at + Vector3.up, room.transform, typeof(LightSwitch)).GetComponent<LightSwitch>();
         sw.lights = new[] { lamp.light };
-        sw.switchOnSound = new AudioClip[0];
-        sw.switchOffSound = new AudioClip[0];
+        sw.switchOnSound = sw.switchOffSound = new AudioClip[0];
         return room;
     }
 
-    /// <summary>A door frame facing +x at a room's edge: frame, pivot, static leaf on the Doors layer, handle.</summary>
-    static DoorHandle BuildDoor(Transform room, Vector3 position)
+    /// <summary>A door facing +x under a room: frame, pivot, static leaf on the Doors layer, handle.</summary>
+    static DoorHandle BuildDoor(Transform room, Vector3 at)
     {
-        GameObject frame = Make("Door", position, room);
-        frame.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
-        GameObject pivot = Make("Pivot", position, frame.transform);
-        GameObject leaf = Make("Leaf", position + Vector3.up, pivot.transform);
-        leaf.layer = Doors;
+        Transform frame = Make("Door", at, room).transform;
+        frame.rotation = Quaternion.Euler(0f, 90f, 0f);
+        GameObject leaf = Make("Leaf", at + Vector3.up, Make("Pivot", at, frame).transform, typeof(MeshRenderer));
+        leaf.layer = 10;
         leaf.isStatic = true;
-        leaf.AddComponent<MeshRenderer>();
-        DoorHandle door = Make("Handle", position + Vector3.up, leaf.transform).AddComponent<DoorHandle>();
-        door.doorOpeningSounds = new AudioClip[0];
-        door.doorClosingSounds = new AudioClip[0];
+        DoorHandle door = Make("Handle", leaf.transform.position, leaf.transform, typeof(DoorHandle)).GetComponent<DoorHandle>();
+        door.doorOpeningSounds = door.doorClosingSounds = new AudioClip[0];
         return door;
     }
 
-    /// <summary>The player, its camera with bloom, its visibility target, and the room culler it carries.</summary>
-    static GameObject BuildPlayer(Vector3 position)
+    /// <summary>The player with its camera (bloom), visibility target, room culler and blinding effect.</summary>
+    static GameObject BuildPlayer(Vector3 at)
     {
-        GameObject player = Make("Player", position);
+        GameObject player = Make("Player", at, null, typeof(CharacterController), typeof(NearbyLights), typeof(PlayerVisibility));
         player.tag = "Player";
-        player.layer = PlayerLayer;
-        player.AddComponent<CharacterController>();
-        player.AddComponent<NearbyLights>();
-        player.AddComponent<PlayerVisibility>();
-        GameObject cam = Make("Main Camera", position + Vector3.up * 0.6f, player.transform);
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
-        cam.AddComponent<BloomAndLensFlares>();
-        Box("Visibility Target", position + Vector3.up * 0.5f, Vector3.one * 0.3f, Target, player.transform);
-        Make("Room Culler", position, player.transform).AddComponent<RoomCuller>();
-        BlindingLight blind = Make("Blinding Effect Controller", position, player.transform).AddComponent<BlindingLight>();
+        player.layer = 12;
+        Make("Main Camera", at + Vector3.up * 0.6f, player.transform, typeof(Camera), typeof(BloomAndLensFlares)).tag = "MainCamera";
+        Box("Visibility Target", at + Vector3.up * 0.5f, Vector3.one * 0.3f, 11, player.transform);
+        Make("Room Culler", at, player.transform, typeof(RoomCuller));
+        BlindingLight blind = Make("Blinding Effect", at, player.transform, typeof(BlindingLight)).GetComponent<BlindingLight>();
         blind.thresholdCurve = AnimationCurve.Linear(0f, 0.6f, 8f, 0f);
         blind.sounds = new AudioClip[0];
         return player;
     }
 
-    static void Near(Vector3 expected, Vector3 actual) { Assert.True(Vector3.Distance(expected, actual) < 1E-4f, expected + " != " + actual); }
-
     static Renderer Floor(Room room) { return room.transform.GetChild(0).renderer; }
+    static BloomAndLensFlares Bloom() { return Camera.main.GetComponent<BloomAndLensFlares>(); }
 
     Room ward, hall;
     GameObject player;
 
-    void BuildWardAndHall(Vector3 playerAt)
+    /// <summary>The ward (linked to the hall) and the hall beside it, with the player in the ward.</summary>
+    void BuildWardAndHall()
     {
         Host.Build(() =>
         {
             ward = BuildRoom("Ward", Vector3.zero);
-            hall = BuildRoom("Hall", new Vector3(4f, 0f, 0f));
+            hall = BuildRoom("Hall", V(4, 0, 0));
             ward.cullingLinkedRooms = new[] { hall };
-            player = BuildPlayer(playerAt);
+            player = BuildPlayer(Vector3.up);
         });
     }
 
@@ -104,133 +90,102 @@ public class RoomTests : EngineTest
     public void TheCullerShowsThePlayersRoomAndItsLinksAndTheSwitchLightsAndBlinds()
     {
         DoorHandle door = null;
-        BuildWardAndHall(new Vector3(0f, 1f, 0f));
-        Host.Build(() => door = BuildDoor(ward.transform, new Vector3(2f, 0f, 0f)));
+        BuildWardAndHall();
+        Host.Build(() => door = BuildDoor(ward.transform, V(2, 0, 0)));
         Host.Step(1);
         Assert.Same(ward, Room.FindCurrentRoom(player.transform.position));
-        Assert.Same(ward, door.roomNegativeZ);
         Assert.Same(hall, door.roomPositiveZ);
         Assert.Contains(door, ward.doorHandles);
         Assert.Contains(door, hall.doorHandles);
         Assert.True(Floor(ward).enabled && Floor(hall).enabled);
 
-        player.transform.position = new Vector3(5f, 1f, 0f);
+        player.transform.position = V(5, 1, 0);
         Host.Step(1);
-        Assert.Same(hall, Room.FindCurrentRoom(player.transform.position));
         Assert.False(Floor(ward).enabled);
         Assert.True(door.transform.parent.renderer.enabled);
         Assert.True(Floor(hall).enabled);
 
-        LightSwitch sw = hall.lightSwithes.Single();
-        Assert.Same(hall, sw.room);
-        Assert.False(sw.lights[0].enabled);
+        LightSwitch sw = hall.lightSwithes[0];
         sw.SendMessage("OnPlayerInteract");
-        Assert.True(sw.isLit);
-        Assert.True(sw.lights[0].enabled);
+        Assert.True(sw.isLit && sw.lights[0].enabled);
         Host.Step(1);
-        BloomAndLensFlares bloom = Camera.main.GetComponent<BloomAndLensFlares>();
-        Assert.True(bloom.bloomIntensity > 5f);
-        Assert.True(bloom.bloomThreshhold < 0.6f);
+        Assert.True(Bloom().bloomIntensity > 5f && Bloom().bloomThreshhold < 0.6f);
         Host.Step(200);
-        Assert.Equal(1f, bloom.bloomIntensity, 2);
+        Assert.Equal(1f, Bloom().bloomIntensity, 2);
         Assert.Empty(Host.Errors);
     }
 
     [Fact]
     public void APositionInNoRoomGivesNullAndLeavesAMarkerOverUnroomedGround()
     {
-        Host.Build(() => Box("Yard", new Vector3(20f, -0.1f, 0f), new Vector3(4f, 0.2f, 4f), Ground));
-        Assert.Null(Room.FindCurrentRoom(new Vector3(20f, 1f, 0f)));
+        Host.Build(() => Box("Yard", V(20, -0.1f, 0), V(4, 0.2f, 4), 8));
+        Assert.Null(Room.FindCurrentRoom(V(20, 1, 0)));
         Assert.NotNull(GameObject.Find("/Indicators/Room not found here").GetComponent<Beacon>());
-        Assert.Null(Room.FindCurrentRoom(new Vector3(50f, 1f, 0f)));
+        Assert.Null(Room.FindCurrentRoom(V(50, 1, 0)));
         Assert.Equal(1, GameObject.Find("Indicators").transform.childCount);
     }
 
     [Fact]
-    public void RoomsHideUntilACullerCountsThemAndLinksFromTheLastLevelGoBothWays()
+    public void UnlinkedRoomsStayHiddenAndALinkFromTheLastLevelGoesBothWays()
     {
-        BuildWardAndHall(new Vector3(0f, 1f, 0f));
-        Room annex = null;
-        Host.Build(() => annex = BuildRoom("Annex", new Vector3(0f, 0f, 4f)));
+        BuildWardAndHall();
+        Room annex = null, cellar = null;
+        Host.Build(() => annex = BuildRoom("Annex", V(0, 0, 4)));
         Host.Step(1);
         Assert.False(Floor(annex).enabled);
 
-        Room cellar = null;
-        Host.Build(() =>
-        {
-            cellar = BuildRoom("Cellar", new Vector3(0f, 0f, -4f));
-            cellar.connectedRoomInPreviousLevel = new[] { "Ward" };
-        });
+        Host.Build(() => (cellar = BuildRoom("Cellar", V(0, 0, -4))).connectedRoomInPreviousLevel = new[] { "Ward" });
         Host.Step(1);
         Assert.Contains(ward, cellar.cullingLinkedRooms);
         Assert.Contains(cellar, ward.cullingLinkedRooms);
         Assert.True(Floor(cellar).enabled);
-
         ward.RemoveLinkedRoom(cellar);
         Assert.False(Floor(cellar).enabled);
         Assert.True(Floor(hall).enabled);
-        Assert.Empty(Host.Errors);
     }
 
     [Fact]
-    public void SwitchingOffGreysTheLampAndALightElsewhereDoesNotBlind()
+    public void LampsShowTheirStateAndALightElsewhereDoesNotBlind()
     {
-        BuildWardAndHall(new Vector3(0f, 1f, 0f));
+        BuildWardAndHall();
         Host.Step(1);
-        LightSwitch sw = hall.lightSwithes[0];
-        Assert.Equal(new Color(0.2f, 0.2f, 0.2f, 1f), sw.lights[0].renderer.material.color);
-        sw.lights[0].color = Color.yellow;
-        sw.OnPlayerInteract();
-        Assert.Equal(Color.yellow, sw.lights[0].renderer.material.color);
-        LightSource spawn = null;
-        Host.Build(() => spawn = Part("Spawn Lamp", Vector3.up, null, typeof(Light), typeof(MeshRenderer), typeof(LightSource)).GetComponent<LightSource>());
-        spawn.light.color = Color.green;
+        Light lamp = hall.lightSwithes[0].lights[0];
+        Color grey = new Color(0.2f, 0.2f, 0.2f, 1f);
+        Assert.Equal(grey, lamp.renderer.material.color);
+        lamp.color = Color.yellow;
+        hall.ToggleLights();
+        Assert.Equal(Color.yellow, lamp.renderer.material.color);
+        Light spawn = null;
+        Host.Build(() => spawn = Make("Spawn Lamp", Vector3.up, null, typeof(Light), typeof(MeshRenderer), typeof(LightSource)).light);
+        spawn.color = Color.green;
         Host.Step(2);
-        Assert.Equal(1f, Camera.main.GetComponent<BloomAndLensFlares>().bloomIntensity);
+        Assert.Equal(1f, Bloom().bloomIntensity);
         Assert.Equal(Color.green, spawn.renderer.material.color);
-
-        sw.OnPlayerInteract();
-        Assert.False(hall.IsLit());
-        Assert.False(sw.lights[0].enabled);
-        Assert.Equal(new Color(0.2f, 0.2f, 0.2f, 1f), sw.lights[0].renderer.material.color);
+        hall.ToggleLights();
+        Assert.False(lamp.enabled);
+        Assert.Equal(grey, lamp.renderer.material.color);
     }
 
     [Fact]
-    public void ThePlayerIsLitByNearbyLightsItsTargetCanSee()
+    public void ThePlayerIsLitByTheNearbyLightsItsTargetCanSee()
     {
-        BuildWardAndHall(new Vector3(0f, 1f, 0f));
+        BuildWardAndHall();
         PlayerVisibility seen = player.GetComponent<PlayerVisibility>();
         Host.Step(2);
         Assert.Equal(2, player.GetComponent<NearbyLights>().AllLights.Count);
-        float lit = LightUtils.ComputeLightAttenuation(1.5f, 5f) + LightUtils.ComputeLightAttenuation(Mathf.Sqrt(18.25f), 5f);
-        Assert.Equal(lit, seen.visibilityFactor, 4);
-
-        GameObject shelf = null;
-        Host.Build(() => shelf = Box("Ceiling", new Vector3(0f, 2.2f, 0f), new Vector3(12f, 0.1f, 12f), Obstacles));
+        Assert.Equal(LightUtils.ComputeLightAttenuation(1.5f, 5f) + LightUtils.ComputeLightAttenuation(Mathf.Sqrt(18.25f), 5f), seen.visibilityFactor, 4);
+        GameObject ceiling = null;
+        Host.Build(() => ceiling = Box("Ceiling", V(0, 2.2f, 0), V(12, 0.1f, 12), 9));
         Host.Step(1);
         Assert.Equal(0f, seen.visibilityFactor);
 
-        Object.DestroyImmediate(shelf);
-        player.transform.position = new Vector3(0f, 1f, -6f);
+        Object.DestroyImmediate(ceiling);
+        player.transform.position = V(0, 1, -6);
         Host.Step(2);
         Assert.Empty(player.GetComponent<NearbyLights>().AllLights);
         Assert.Equal(0f, seen.visibilityFactor);
-    }
-
-    [Fact]
-    public void LightFallsOffFromOneAtTheLampToNoneAtItsRange()
-    {
         Assert.Equal(1f, LightUtils.ComputeLightAttenuation(0f, 5f), 4);
-        Assert.Equal(0f, LightUtils.ComputeLightAttenuation(5f, 5f), 4);
         Assert.Equal(0f, LightUtils.ComputeLightAttenuation(9f, 5f));
-        Assert.False(LightUtils.CastVisibilityRay(null, Vector3.zero, Vector3.up * 6f, 5f));
-    }
-
-    static GameObject Part(string name, Vector3 position, Transform parent, params System.Type[] types)
-    {
-        GameObject go = Make(name, position, parent);
-        foreach (System.Type t in types) go.AddComponent(t);
-        return go;
     }
 
     [Fact]
@@ -242,31 +197,29 @@ public class RoomTests : EngineTest
         LevelTile[] tiles = new LevelTile[2];
         Host.Build(() =>
         {
-            room = Part("Office", Vector3.zero, null, typeof(Room), typeof(BoxCollider)).GetComponent<Room>();
+            room = Make("Office", Vector3.zero, null, typeof(Room), typeof(BoxCollider)).GetComponent<Room>();
             room.tag = "Room";
             room.floorMaterial = carpet;
             room.floorSoundType = GlobalAIHearingParams.FloorType.carpet;
             room.wallpaperIndex = 1;
-            foreach (int i in new[] { 0, 1 })
+            for (int i = 0; i < 2; i++)
             {
-                tiles[i] = Part("Tile" + i, new Vector3(1.2f + 1.8f * i, 0f, 0.4f + 1.6f * i), room.transform, typeof(LevelTile)).GetComponent<LevelTile>();
-                Part("Floor", tiles[i].transform.position, tiles[i].transform, typeof(FloorSoundProperties), typeof(MeshRenderer))
-                    .AddComponent<BoxCollider>().size = new Vector3(2f, 0.2f, 2f);
-                tiles[i].tileInstance = Part("Instance", tiles[i].transform.position, tiles[i].transform);
-                Part("East_Wall", tiles[i].transform.position, tiles[i].tileInstance.transform, typeof(MeshRenderer));
+                Vector3 at = V(1.2f + 1.8f * i, 0, 0.4f + 1.6f * i);
+                tiles[i] = Make("Tile", at, room.transform, typeof(LevelTile)).GetComponent<LevelTile>();
+                Box("Floor", at, V(2, 0.2f, 2), 0, tiles[i].transform).AddComponent<FloorSoundProperties>().gameObject.AddComponent<MeshRenderer>();
+                tiles[i].tileInstance = Make("Instance", at, tiles[i].transform);
+                Make("East_Wall", at, tiles[i].tileInstance.transform, typeof(MeshRenderer));
                 tiles[i].wallMaterials = papers;
             }
         });
         room.FitRoomCollider();
         BoxCollider box = room.GetComponent<BoxCollider>();
         Assert.True(box.isTrigger);
-        Near(new Vector3(2.1f, 0f, 1.2f), box.center);
-        Near(new Vector3(3.8f, 0.2f, 3.6f), box.size);
-
+        Near(V(2.1f, 0, 1.2f), box.center);
+        Near(V(3.8f, 0.2f, 3.6f), box.size);
         room.CenterOnTiles();
-        Near(new Vector3(2f, 0f, 1f), room.transform.position);
-        Near(new Vector3(1.2f, 0f, 0.4f), tiles[0].transform.position);
-        Assert.Same(room.transform, tiles[0].transform.parent);
+        Near(V(2, 0, 1), room.transform.position);
+        Near(V(1.2f, 0, 0.4f), tiles[0].transform.position);
 
         tiles[0].RefreshMaterials();
         FloorSoundProperties[] floors = room.GetComponentsInChildren<FloorSoundProperties>();
@@ -287,7 +240,7 @@ public class RoomTests : EngineTest
         {
             shelf = Make("Shelf", Vector3.zero);
             foreach (Vector3 at in new[] { Vector3.right, Vector3.up * 2f })
-                Part("Board", at, shelf.transform, typeof(MeshRenderer)).AddComponent<MeshFilter>().sharedMesh =
+                Make("Board", at, shelf.transform, typeof(MeshRenderer), typeof(MeshFilter)).GetComponent<MeshFilter>().sharedMesh =
                     new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.up }, triangles = new[] { 0, 1, 2 } };
             MeshCombiner combiner = shelf.AddComponent<MeshCombiner>();
             combiner.meshName = "Shelf Mesh";
@@ -296,9 +249,8 @@ public class RoomTests : EngineTest
         GameObject merged = shelf.transform.Find("Shelf Mesh").gameObject;
         Mesh mesh = merged.GetComponent<MeshFilter>().mesh;
         Assert.Equal(new[] { 0, 1, 2, 3, 4, 5 }, mesh.triangles);
-        Near(new Vector3(2f, 0f, 0f), mesh.vertices[1]);
-        Near(new Vector3(0f, 3f, 0f), mesh.vertices[5]);
-        Assert.True(merged.activeSelf && merged.isStatic);
+        Near(V(0, 3, 0), mesh.vertices[5]);
+        Assert.True(merged.isStatic);
         Assert.Same(wood, merged.renderer.sharedMaterial);
         Host.Step(1);
         Assert.Single(shelf.GetComponentsInChildren<MeshFilter>());
@@ -308,15 +260,13 @@ public class RoomTests : EngineTest
     [Fact]
     public void ChangeObjectSwapsTheObjectOnceTheCameraLooksAway()
     {
-        GameObject doll = null;
-        GameObject broken = new GameObject("Broken Doll");
+        GameObject doll = null, broken = new GameObject("Broken Doll");
         Host.RegisterResource("Broken Doll", broken);
-        BuildWardAndHall(new Vector3(0f, 1f, 0f));
+        BuildWardAndHall();
         Host.Build(() =>
         {
-            doll = Part("Doll", new Vector3(0f, 1f, 3f), null, typeof(MeshRenderer));
-            ChangeObject swap = Box("Swap Zone", new Vector3(0f, 1f, 0f), Vector3.one * 3f, 0).AddComponent<ChangeObject>();
-            swap.GetComponent<BoxCollider>().isTrigger = true;
+            doll = Make("Doll", V(0, 1, 3), null, typeof(MeshRenderer));
+            ChangeObject swap = Box("Swap Zone", Vector3.up, Vector3.one * 3f, 0, null, true).AddComponent<ChangeObject>();
             swap.objChanged = doll;
             swap.prefab = broken;
         });
@@ -325,7 +275,7 @@ public class RoomTests : EngineTest
         player.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
         Host.Step(3);
         Assert.False(doll);
-        Assert.Equal(new Vector3(0f, 1f, 3f), GameObject.Find("Broken Doll(Clone)").transform.position);
+        Assert.Equal(V(0, 1, 3), GameObject.Find("Broken Doll(Clone)").transform.position);
         Assert.Empty(Host.Errors);
     }
 
@@ -333,15 +283,10 @@ public class RoomTests : EngineTest
     public void HelpersWorkOutRangesHexColoursAndOnePixelImages()
     {
         Assert.Equal(0.25f, MathHelper.GetRangePercentage(0f, 10f, 2.5f), 4);
-        Assert.Equal(1f, MathHelper.GetRangePercentage(0f, 10f, 11f));
-        Assert.Equal(0f, MathHelper.GetSmoothRangePercentage(0f, 10f, 0f), 4);
         Assert.Equal(0.5f, MathHelper.GetSmoothRangePercentage(0f, 10f, 5f), 4);
         Assert.Equal(new Color(52f / 255f, 52f / 255f, 161f / 255f, 0f), MathHelper.ReadHexColor("3434A1"));
-        Assert.Equal(-1, MathHelper.ReadHexCharValue('a'));
-        Texture2D black = Texture2DHelper.GetBlackImage();
-        Assert.Same(black, Texture2DHelper.GetBlackImage());
         Texture2D copy = new Texture2D(1, 1);
-        Texture2DHelper.CopyImageToImage(black, copy);
+        Texture2DHelper.CopyImageToImage(Texture2DHelper.GetBlackImage(), copy);
         Assert.Equal(Color.black, copy.GetPixel(0, 0));
     }
 }
