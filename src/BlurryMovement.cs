@@ -66,10 +66,9 @@ public class BlurryMovement : MonoBehaviour
 
 			// A startTime of 0 means no blur is running.
 			if(startTime != 0f) {
-				// blurTime is an int, so these are integer divisions. With blurTime 4, the ramp-up
-				// lasts 2 s: small steps for 1 s, then full steps.
-				if(Time.fixedTime - startTime  < blurTime/2) {
-					if(Time.fixedTime - startTime  < blurTime/4) {
+				// With blurTime 4, the ramp-up lasts 2 s: small steps for 1 s, then full steps.
+				if(Time.fixedTime - startTime  < blurTime/2f) {
+					if(Time.fixedTime - startTime  < blurTime/4f) {
 						mainCamera.GetComponent<MotionBlur>().blurAmount += trimValue/10f;
 					}
 					else {
@@ -77,7 +76,7 @@ public class BlurryMovement : MonoBehaviour
 					}
 				}
 				else {
-					if(Time.fixedTime - startTime  > blurTime/2 && Time.fixedTime - startTime  < blurTime) {			
+					if(Time.fixedTime - startTime  > blurTime/2f && Time.fixedTime - startTime  < blurTime) {			
 						if(Time.fixedTime - startTime  < blurTime*0) {
 							mainCamera.GetComponent<MotionBlur>().blurAmount -= trimValue;
 						}

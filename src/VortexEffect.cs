@@ -16,9 +16,9 @@ public class VortexEffect : ImageEffectBase
     {
         float drugLevel = PlayerState.Instance.currentDrugLevel;
         
-        // Drug level 2 gives angle * 2.2; the slow sine makes the swirl sway back and forth,
-        // reversing direction.
-        float finalAngle = angle * (1f + drugLevel*drugLevel*0.3f) * Mathf.Sin(Time.time * 0.1f) * 0.2f;
+        // Drug level 2 gives angle * (1 + 4 * effect); the sine at speed makes the swirl sway back
+        // and forth, reversing direction.
+        float finalAngle = angle * (1f + drugLevel*drugLevel*effect) * Mathf.Sin(Time.time * speed) * 0.2f;
         ImageEffects.RenderDistortion(material, source, destination, finalAngle, center, radius);
     }
 }

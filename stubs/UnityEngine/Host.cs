@@ -165,6 +165,12 @@ namespace UnityEngine
                 cam.gameObject.SendMessage("OnPreCull", null, SendMessageOptions.DontRequireReceiver);
                 cam.gameObject.SendMessage("OnPreRender", null, SendMessageOptions.DontRequireReceiver);
                 cam.gameObject.SendMessage("OnPostRender", null, SendMessageOptions.DontRequireReceiver);
+                foreach (MonoBehaviour fx in cam.GetComponents<MonoBehaviour>().Where(b => b.enabled && b.started))
+                {
+                    MethodInfo m = fx.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    try { m?.Invoke(fx, new object[] { null, null }); }
+                    catch (TargetInvocationException e) { Report(e.InnerException); }
+                }
             }
             GUI.BeginPass();
             Send("OnGUI");

@@ -261,7 +261,8 @@ namespace UnityEngine
             {
                 if (c == except || (except != null && c.isTrigger) || (mask & (1 << c.gameObject.layer)) == 0) continue;
                 float d; Vector3 n;
-                if (c.Cast(ray, inflate, out d, out n) && d <= maxDistance)
+                // A collider the ray starts inside is not hit, as in Unity.
+                if (c.Cast(ray, inflate, out d, out n) && d > 0f && d <= maxDistance)
                     yield return new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d), normal = n };
             }
         }
