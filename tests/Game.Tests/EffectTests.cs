@@ -9,6 +9,7 @@ public class EffectTests : EngineTest
     {
         GameObject go = new GameObject(name) { tag = tag };
         go.transform.parent = parent;
+        go.transform.localPosition = Vector3.zero;
         return go;
     }
 
@@ -163,5 +164,99 @@ public class EffectTests : EngineTest
         Assert.True(top > start + 0.5f);
         Host.Step(25);
         Assert.True(blur.blurAmount < top);
+    }
+    // The panic trigger around the player ("Effect tester"), its alarm sources and the game state.
+    static PanicMode Panic()
+    {
+        GameObject tester = Make("Effect tester", Player(1).transform);
+        SphereCollider sphere = tester.AddComponent<SphereCollider>();
+        sphere.isTrigger = true;
+        sphere.radius = 10f;
+        PanicMode panic = tester.AddComponent<PanicMode>();
+        tester.AddComponent<AudioSource>();
+        panic.panicStartSound = Clip("start"); panic.panicSound = Clip("panic"); panic.panicEndSound = Clip("end");
+        Make("StartSound").AddComponent<AudioSource>();
+        Make("EndSound").AddComponent<AudioSource>().clip = panic.panicEndSound;
+        Make("_GameState").AddComponent<GameState>();
+        return panic;
+    }
+
+    // A warden as far as the panic trigger reads it: its tag, body and AI state (its AI left off).
+    static BehaviorRunner Warden(float z)
+    {
+        GameObject warden = Make("Warden", null, "Warden");
+        warden.transform.position = new Vector3(0f, 1f, z);
+        warden.AddComponent<CharacterController>();
+        BehaviorRunner ai = warden.AddComponent<BehaviorRunner>();
+        ai.enabled = false;
+        return ai;
+    }
+
+    [Fact]
+    public void AWardenNearRaisesTheVignetteAHuntAddsTheAlarmAndLeavingCalmsBoth()
+    {
+        PanicMode panic = null; BehaviorRunner warden = null;
+        Host.Build(() => { panic = Panic(); warden = Warden(30f); });
+        Vignetting vig = Camera.main.GetComponent<Vignetting>();
+        AudioSource alarm = panic.audio;
+        Host.Step(1);
+        warden.transform.position = new Vector3(0f, 1f, 5f);
+        Host.Step(2);
+        Assert.Equal(5f * 6.8f / 5.2f, vig.intensity, 3);
+
+        warden.state = BehaviorRunner.AIState.hunting;
+        GameState.Instance.enemiesSeeingPlayer = 1;
+        Assert.True(Host.StepUntil(() => panic.soundPlayed && vig.intensity > panic.maxVignette, 60));
+        Assert.True(alarm.isPlaying && alarm.loop);
+        Assert.Equal("panic", alarm.clip.name);
+
+        GameState.Instance.enemiesSeeingPlayer = 0;
+        Host.Step(1);
+        warden.transform.position = new Vector3(0f, 1f, 30f);
+        Host.Step(5);
+        Assert.True(GameObject.Find("EndSound").audio.isPlaying);
+        Assert.True(Host.StepUntil(() => !alarm.isPlaying && !panic.soundPlayed && vig.intensity < 4.5f, 100));
+        Assert.False(GameObject.Find("EndSound").audio.isPlaying);
+    }
+
+    [Fact]
+    public void AnInvestigatingWardenFadesInTheStartSoundAndTheFullVignette()
+    {
+        PanicMode panic = null; BehaviorRunner warden = null;
+        Host.Build(() => { panic = Panic(); warden = Warden(8f); warden.state = BehaviorRunner.AIState.investigatingSound; });
+        AudioSource start = GameObject.Find("StartSound").audio;
+        Host.Step(1);
+        Assert.Equal(0f, start.volume);
+        Assert.True(Host.StepUntil(() => start.volume >= panic.startSoundVolume, 60));
+        Assert.True(start.isPlaying);
+        Assert.Equal("start", start.clip.name);
+        Assert.True(Host.StepUntil(() => Camera.main.GetComponent<Vignetting>().intensity > panic.maxVignette, 100));
+    }
+
+    [Fact]
+    public void RedScreenFlashesByTheWardensDistanceUntilZIsHeld()
+    {
+        GUITexture red = null; BehaviorRunner warden = null;
+        Host.Build(() => { red = Make("Red").AddComponent<GUITexture>(); Player(1).AddComponent<RedScreen>().red = red; warden = Warden(5f); });
+        Host.Step(2);
+        Assert.Equal(0.2f, red.color.a, 3);
+        warden.transform.position = new Vector3(0f, 1f, 2f);
+        Assert.True(Host.StepUntil(() => red.color.a == 0f, 30));
+        Assert.True(Host.StepUntil(() => red.color.a == 0.35f, 30));
+        Host.SetKey(KeyCode.Z, true);
+        Host.Step(60);
+        warden.transform.position = new Vector3(0f, 1f, 5f);
+        Host.Step(2);
+        Assert.NotEqual(0.2f, red.color.a, 3);
+    }
+
+    [Fact]
+    public void NoiseTestClearsTheGrainAndBothTestsDrawTheirSliders()
+    {
+        Host.Build(() => { GameObject camera = Player(1).GetComponentInChildren<Camera>().gameObject; camera.AddComponent<NoiseTest>(); camera.AddComponent<VignetteTest>(); });
+        Host.Step(1);
+        Assert.Equal(0f, Camera.main.GetComponent<NoiseEffect>().grainIntensityMax);
+        Assert.Contains("Noise", Host.Drawn);
+        Assert.Contains("Vignette", Host.Drawn);
     }
 }
