@@ -259,4 +259,101 @@ public class EffectTests : EngineTest
         Assert.Contains("Noise", Host.Drawn);
         Assert.Contains("Vignette", Host.Drawn);
     }
+    class FogProbe : MonoBehaviour { public float seen; void OnPreRender() { seen = RenderSettings.fogDensity; } }
+
+    static GameObject Place(string name, Vector3 at, Vector3 size = default(Vector3))
+    {
+        GameObject go = Make(name);
+        go.transform.position = at;
+        if (size != Vector3.zero) go.AddComponent<BoxCollider>().size = size;
+        return go;
+    }
+
+    // The hallway, a balcony beside it and one reached through the portal, with their fog markers;
+    // the player's FogChanger, the cameras' fog effects (the portal camera as SinglePortal clones it).
+    static FogChanger Fog(Vector3 at)
+    {
+        RenderSettings.fogDensity = 0.04f;
+        GameObject player = Player(1);
+        player.transform.position = at;
+        FogChanger fog = player.AddComponent<FogChanger>();
+        fog.dotThreshold = 0.5f; fog.speed = 0.01f; fog.globalFogSpeed = 1f;
+        foreach (GameObject camera in new[] { player.GetComponentInChildren<Camera>().gameObject, Make("Portal Camera", null, "PortalCamera") })
+        {
+            if (!camera.camera) camera.AddComponent<Camera>();
+            camera.AddComponent<GlobalFog>(); camera.AddComponent<GlobalFog>(); camera.AddComponent<CameraRenderSetting>();
+        }
+        player.GetComponentInChildren<Camera>().gameObject.AddComponent<FogProbe>();
+        InitializePlayerForFog markers = Make("Fog markers").AddComponent<InitializePlayerForFog>();
+        markers.house = Place("House", Vector3.zero); markers.outdoor = Place("Outdoor", new Vector3(0f, 0f, 10f));
+        markers.house_portal = Place("House portal", new Vector3(50f, 0f, 0f)); markers.outdoor_portal = Place("Outdoor portal", new Vector3(50f, 0f, 10f));
+        FogAreaActivator areas = Make("Fog areas").AddComponent<FogAreaActivator>();
+        areas.balconyArea = Place("Balcony", new Vector3(0f, -0.1f, 5f), new Vector3(20f, 0.2f, 10f));
+        areas.balconyArea_fromPortal = Place("Portal balcony", new Vector3(50f, -0.1f, 5f), new Vector3(20f, 0.2f, 10f));
+        Place("Hallway", new Vector3(0f, -0.1f, -10f), new Vector3(20f, 0.2f, 20f));
+        return fog;
+    }
+
+    [Fact]
+    public void OnTheBalconyLookingOutThinsTheSceneFogLookingBackThickensItAndTheHallwayStopsIt()
+    {
+        FogChanger fog = null;
+        Host.Build(() => fog = Fog(new Vector3(0f, 1f, 3f)));
+        Host.Step(1);
+        CameraRenderSetting scene = Camera.main.GetComponent<CameraRenderSetting>();
+        GlobalFog[] global = Camera.main.GetComponents<GlobalFog>();
+        Host.Step(20);
+        Assert.True(fog.enabled);
+        Assert.Equal(100f, Camera.main.farClipPlane);
+        Assert.True(scene.defaultFogDensity < 0.035f);
+        Assert.True(global[0].enabled && global[1].globalDensity >= 1.4f);
+        Assert.Equal(Mathf.Sqrt(10f) + 50f, global[1].startDistance, 3);
+        Assert.Equal(scene.defaultFogDensity, Camera.main.GetComponent<FogProbe>().seen);
+        Assert.Equal(0.04f, RenderSettings.fogDensity);
+
+        float thin = scene.defaultFogDensity;
+        fog.transform.position = new Vector3(0f, 1f, 8f);
+        fog.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Host.Step(20);
+        Assert.Equal(24f, Camera.main.farClipPlane);
+        Assert.True(scene.defaultFogDensity > thin);
+
+        fog.transform.position = new Vector3(0f, 1f, -5f);
+        Host.Step(1);
+        Assert.False(fog.enabled);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ThePortalBalconyGivesThePortalCameraTheMainCamerasGlobalFog()
+    {
+        FogChanger fog = null;
+        Host.Build(() => fog = Fog(new Vector3(0f, 1f, -5f)));
+        Host.Step(2);
+        Assert.False(fog.enabled);
+        fog.transform.position = new Vector3(50f, 1f, 3f);
+        Host.Step(20);
+        GameObject portal = GameObject.FindWithTag("PortalCamera");
+        GlobalFog[] main = Camera.main.GetComponents<GlobalFog>(), copy = portal.GetComponents<GlobalFog>();
+        Assert.True(fog.enabled && fog.isForPortalCameraUse);
+        Assert.Equal(Mathf.Sqrt(10f) + 70f, main[1].startDistance, 3);
+        Assert.Equal(main[1].startDistance, copy[1].startDistance);
+        Assert.True(copy[0].enabled && copy[0].globalDensity == main[0].globalDensity);
+        Assert.False(portal.GetComponent<CameraRenderSetting>().defaultFog);
+        Assert.Equal(100f, portal.camera.farClipPlane);
+    }
+
+    [Fact]
+    public void FogDensityTintsEveryFogParticleOnceChanged()
+    {
+        ParticleAnimator mist = null; FogDensity density = null;
+        Host.Build(() => { mist = Make("Mist", null, "FogParticle").AddComponent<ParticleAnimator>(); density = Make("Fog").AddComponent<FogDensity>(); });
+        density.fogColor = Color.red;
+        density.alphaSlpiderValue = 0.3f;
+        Host.Step(1);
+        Assert.Equal(default(Color), mist.colorAnimation[0]);
+        density.fogDensityChanged = true;
+        Host.Step(1);
+        Assert.Equal(new Color(1f, 0f, 0f, 0.3f), mist.colorAnimation[0]);
+    }
 }
