@@ -260,9 +260,9 @@ namespace UnityEngine
             foreach (Collider c in Active())
             {
                 if (c == except || (except != null && c.isTrigger) || (mask & (1 << c.gameObject.layer)) == 0) continue;
-                float d; Vector3 n;
-                // A collider the ray starts inside is not hit, as in Unity.
-                if (c.Cast(ray, inflate, out d, out n) && d > 0f && d <= maxDistance)
+                float d, d0; Vector3 n, n0;
+                // A collider the ray starts inside is not hit, as in Unity (one it starts on still is).
+                if (c.Cast(ray, inflate, out d, out n) && d <= maxDistance && !(d == 0f && c.Cast(ray, inflate - 1E-04f, out d0, out n0) && d0 == 0f))
                     yield return new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d), normal = n };
             }
         }
