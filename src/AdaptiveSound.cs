@@ -43,11 +43,8 @@ public class AdaptiveSound : MonoBehaviour {
 			currentstate = PlayerState.Instance.currentState;
 			startTime = Time.time;
 
-			// duration is the old value at this point; PlayOnStateChange may replace it on the
-			// next line without updating endTime.
-			endTime = startTime + duration;
-
 			PlayOnStateChange(currentstate);
+			endTime = startTime + duration;
 			nextAudio.volume = 0.0f;
 			nextAudio.Play ();
 			startFade = true;

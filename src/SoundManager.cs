@@ -52,8 +52,8 @@ public class SoundManager : MonoBehaviour {
 			if((Time.time)<fadeInEndTime){
 				float elapsedTime = Time.time - startTime;
 
-				// Example: maxVolume 0.8 and fadeIn 2 s give 0.4 after 1 s. Nothing clamps the
-				// last frame, so the volume may stop just short of the maximum.
+				// Example: maxVolume 0.8 and fadeIn 2 s give 0.4 after 1 s; the swap below sets the
+				// maximum.
 				nextSound.volume = currentMaxVolume * (elapsedTime/fadeInDuration);
 			
 			}
@@ -73,6 +73,7 @@ public class SoundManager : MonoBehaviour {
 			if((Time.time)>fadeInEndTime && (Time.time)>fadeOutEndTime){
 
 				startFade = false;	//Fade done, stop routine
+				nextSound.volume = currentMaxVolume;
 
 				AudioSource temp = currentlyPlaying;
 				currentlyPlaying = nextSound;
