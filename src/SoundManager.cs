@@ -52,10 +52,12 @@ public class SoundManager : MonoBehaviour {
 			if((Time.time)<fadeInEndTime){
 				float elapsedTime = Time.time - startTime;
 
-				// Example: maxVolume 0.8 and fadeIn 2 s give 0.4 after 1 s; the swap below sets the
-				// maximum.
+				// Example: maxVolume 0.8 and fadeIn 2 s give 0.4 after 1 s.
 				nextSound.volume = currentMaxVolume * (elapsedTime/fadeInDuration);
 			
+			}
+			else{
+				nextSound.volume = currentMaxVolume;
 			}
 			
 			//Fade out previous sound
@@ -73,7 +75,6 @@ public class SoundManager : MonoBehaviour {
 			if((Time.time)>fadeInEndTime && (Time.time)>fadeOutEndTime){
 
 				startFade = false;	//Fade done, stop routine
-				nextSound.volume = currentMaxVolume;
 
 				AudioSource temp = currentlyPlaying;
 				currentlyPlaying = nextSound;
