@@ -176,6 +176,7 @@ public class EffectController : MonoBehaviour {
 		dizzy.GetComponent<DizzyAnimationHandler>().dizzyWeight = dizzynessWeight3;
 		// Cancels a pending level Two dizzy spell so the level Three interval can be scheduled.
 		CancelInvoke("RandomDizzyness");
+		waitForEndDizzy = false;
 	}
 	
 	void StopAllEffects() {

@@ -116,8 +116,11 @@ public class EffectTests : EngineTest
         Host.Step(30);
         Assert.True(twirl.enabled && blur.enabled);
         Assert.Equal(2f, twirl.speed);
-        Assert.Equal(0.5f, fx.transform.FindChild("Dizzyness animation control").GetComponent<DizzyAnimationHandler>().dizzyWeight);
+        GameObject dizzy = fx.transform.FindChild("Dizzyness animation control").gameObject;
+        Assert.Equal(0.5f, dizzy.GetComponent<DizzyAnimationHandler>().dizzyWeight);
         Assert.NotNull(Playing(GameObject.Find("AmbientSoundManager").transform, "drug2"));
+        state.currentDrugLevel = 3;
+        Assert.True(Host.StepUntil(() => dizzy.activeSelf, 60));
     }
 
     [Fact]
