@@ -52,10 +52,12 @@ public class SoundManager : MonoBehaviour {
 			if((Time.time)<fadeInEndTime){
 				float elapsedTime = Time.time - startTime;
 
-				// Example: maxVolume 0.8 and fadeIn 2 s give 0.4 after 1 s. Nothing clamps the
-				// last frame, so the volume may stop just short of the maximum.
+				// Example: maxVolume 0.8 and fadeIn 2 s give 0.4 after 1 s.
 				nextSound.volume = currentMaxVolume * (elapsedTime/fadeInDuration);
 			
+			}
+			else{
+				nextSound.volume = currentMaxVolume;
 			}
 			
 			//Fade out previous sound

@@ -1,0 +1,208 @@
+using UnityEngine;
+using Xunit;
+using static RoomTests;
+
+public class PortalTests : EngineTest
+{
+    static float Tint(GameObject doorway) { return doorway.renderer.materials[0].GetColor("_TintColor").a; }
+
+    /// <summary>A doorway quad facing +z; for a Portal, with the trigger child that tells the portal the player came in here.</summary>
+    static GameObject Doorway(string name, Vector3 at, Portal portal = null)
+    {
+        GameObject door = Make(name, at, null, typeof(MeshRenderer));
+        if (portal != null)
+            Box(name + " Trigger", at, V(2, 2, 3), 0, door.transform, true).AddComponent<PortalActivator>().portalScript = portal;
+        return door;
+    }
+
+    GameObject player;
+
+    /// <summary>The player facing -z with its camera, walking forward.</summary>
+    void BuildPlayer(Vector3 at)
+    {
+        player = Make("Player", at, null, typeof(CharacterController));
+        player.tag = "Player";
+        Make("Main Camera", at + Vector3.up * 0.6f, player.transform, typeof(Camera)).tag = "MainCamera";
+        player.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Host.SetAxis("Vertical", 1f);
+    }
+
+    void Walk(int frames, float step)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            player.transform.position += player.transform.forward * step;
+            Host.Step(1);
+        }
+    }
+
+    Portal BuildPortal(bool secondPair)
+    {
+        Portal portal = null;
+        Host.Build(() =>
+        {
+            BuildPlayer(V(0, 1, 2.5f));
+            portal = Make("Portal", Vector3.zero).AddComponent<Portal>();
+            portal.portalProjection = Shader.Find("Portal/Projection");
+            portal.doublePortalTFM = Make("Double Portal", Vector3.zero).transform;
+            portal.doublePortalTFM.rotation = Quaternion.Euler(0f, 180f, 0f);
+            portal.entrance = Doorway("Entrance", V(0, 1, 0), portal);
+            portal.exit = Doorway("Exit", V(20, 1, 0), portal);
+            portal.thisPortal = portal.exit;
+            portal.hasPortalNextToIt = secondPair;
+            if (!secondPair) return;
+            portal.entrance_2 = Doorway("Entrance 2", V(0, 1, 6), portal);
+            portal.exit_2 = Doorway("Exit 2", V(20, 1, 6), portal);
+        });
+        return portal;
+    }
+
+    [Fact]
+    public void APortalShowsTheFarSideAndMovesThePlayerThroughIt()
+    {
+        Portal portal = BuildPortal(false);
+        Walk(16, 0.125f);
+        Assert.Same(portal.entrance, portal.thisPortal);
+        Transform view = Portal.portalCamera.transform;
+        Near(V(20, 1.6f, -0.5f), view.position);
+        Near(Vector3.forward, view.forward);
+        Assert.Same(Portal.portalCamera.targetTexture, portal.entrance.renderer.materials[0].GetTexture("_RenderToTex"));
+
+        Walk(1, 0.125f);
+        Near(V(20, 1, -0.075f), player.transform.position);
+        Near(Vector3.forward, player.transform.forward);
+        Walk(8, 0.125f);
+        Assert.Same(portal.exit, portal.thisPortal);
+        Near(V(20, 1, 0.925f), player.transform.position);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ASecondDoorwayPairTakesThePlayerToItsOwnExit()
+    {
+        Portal portal = BuildPortal(true);
+        player.transform.position = V(0, 1, 8.5f);
+        Walk(17, 0.125f);
+        Assert.Same(portal.entrance_2, portal.thisPortal);
+        Near(V(20, 1, 5.925f), player.transform.position);
+        Assert.Same(Portal.portalCamera_2.targetTexture, portal.exit_2.renderer.materials[0].GetTexture("_RenderToTex"));
+        Assert.Empty(Host.Errors);
+    }
+
+    SinglePortal BuildSinglePortal(Vector3 playerAt, Quaternion exitTurn)
+    {
+        SinglePortal portal = null;
+        Host.Build(() =>
+        {
+            BuildPlayer(playerAt);
+            GameObject root = Make("Hall Portal", Vector3.zero);
+            portal = Make("Portal Script", Vector3.zero, root.transform).AddComponent<SinglePortal>();
+            portal.enabled = false;
+            portal.portalProjection = Shader.Find("Portal/Projection");
+            portal.entrance = Doorway("Entrance", V(0, 1, 0));
+            portal.entrance.AddComponent<BoxCollider>();
+            portal.exit = Doorway("Exit", V(6, 1, 0));
+            portal.exit.transform.rotation = exitTurn;
+            ActivateCurrentPortal zone = Box("Portal Zone", Vector3.up, Vector3.one * 3f, 0, root.transform, true).AddComponent<ActivateCurrentPortal>();
+            zone.portalScript = portal;
+        });
+        return portal;
+    }
+
+    [Fact]
+    public void ASinglePortalSwitchedOnByItsZoneMovesThePlayerWithItsVelocityAndGravity()
+    {
+        SinglePortal portal = BuildSinglePortal(V(0, 1, 3), Quaternion.Euler(10f, 0f, 0f));
+        Walk(2, 0.25f);
+        Assert.False(portal.enabled);
+        Walk(4, 0.25f);
+        Assert.True(portal.enabled);
+        Assert.Null(portal.entrance.collider);
+        Rigidbody body = player.rigidbody;
+        body.velocity = V(0, 0, -2);
+
+        Walk(5, 0.25f);
+        Transform exit = portal.exit.transform;
+        Near(exit.position - exit.forward * 0.06f, player.transform.position);
+        Near(exit.forward, player.transform.forward);
+        Near(player.transform.up * -9.81f, Physics.gravity);
+        Assert.True(Physics.gravity.y > -9.8f);
+        Host.Step(1);
+        Near(exit.forward * 2f, body.velocity);
+        Assert.False(portal);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AfterATeleportTheSinglePortalDoesNotTakeThePlayerStraightBack()
+    {
+        SinglePortal portal = BuildSinglePortal(V(0, 1, 0.1f), Quaternion.identity);
+        Host.Step(1);
+        Near(V(6, 1, 0.09f), player.transform.position);
+        Host.Step(3);
+        Near(V(6, 1, 0.09f), player.transform.position);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AHallwayExitShowsOnlyOverTheRoomCheckOfItsRoom()
+    {
+        SinglePortal portal = BuildSinglePortal(V(3, 1, 4), Quaternion.identity);
+        GameObject ward = null;
+        Host.Build(() =>
+        {
+            ward = Box("Ward Check", V(3, 0, 4), V(4, 0.2f, 4));
+            Box("Hall Check", V(3, 0, -4), V(4, 0.2f, 4));
+        });
+        portal.hallwayPortal = true;
+        portal.enabled = true;
+        Host.Step(1);
+        Assert.Empty(Host.Errors);
+        Assert.Equal(1f, Tint(portal.exit));
+
+        portal.currentRoomCheck = ward;
+        Host.Step(1);
+        Assert.Equal(9f, portal.maxFadeDistance);
+        Assert.InRange(Tint(portal.exit), 0.3f, 0.9f);
+        player.transform.position = V(3, 1, -4);
+        Host.Step(1);
+        Assert.Equal(1f, Tint(portal.exit));
+    }
+
+    [Fact]
+    public void TheFloorUnderThePlayerPicksThePortalsAndTheBalconyPortalGoesWithItsMarker()
+    {
+        GameObject[] portals = null;
+        GameObject marker = null, balcony = null;
+        Host.Build(() =>
+        {
+            BuildPlayer(V(0, 1, 0));
+            Box("Ground", Vector3.down, V(40, 1, 40), 8);
+            SinglePortalActivator activator = Make("Portal Activator", Vector3.zero).AddComponent<SinglePortalActivator>();
+            portals = activator.portals = new[] { Make("Ward Portal", Vector3.zero), Make("Hall Portal", Vector3.zero) };
+            activator.portalArea = new[] { Box("Ward Area", V(0, 0.1f, 0), V(4, 0.2f, 4)), Make("Hall Area", Vector3.zero) };
+            activator.roomChecks = new[] { Make("Ward RoomCheck", Vector3.zero), Box("Hall RoomCheck", V(8, 0.1f, 0), V(4, 0.2f, 4)) };
+            foreach (GameObject p in portals) p.SetActive(false);
+            marker = Make("Balcony Door", Vector3.zero);
+            marker.tag = "DestroyBalconyPortal";
+            balcony = Make("Balcony Portal", Vector3.zero);
+            balcony.tag = "BalconyPortal";
+            Make("Balcony Watch", Vector3.zero).AddComponent<DeletionOfBalconyPortal>();
+        });
+        Host.Step(1);
+        Assert.True(portals[0].activeSelf && portals[1].activeSelf);
+        Host.Step(1);
+        Assert.True(portals[0].activeSelf);
+        Assert.False(portals[1].activeSelf);
+        player.transform.position = V(8, 1, 0);
+        Host.Step(1);
+        Assert.False(portals[0].activeSelf);
+        Assert.True(portals[1].activeSelf);
+
+        Assert.True(balcony);
+        Object.Destroy(marker);
+        Host.Step(2);
+        Assert.False(balcony);
+        Assert.Empty(Host.Errors);
+    }
+}
