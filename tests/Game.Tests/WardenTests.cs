@@ -65,7 +65,7 @@ public class WardenTests : EngineTest
         Assert.Equal(new[] { S.patrolling, S.hunting }, Run(runner, () => runner.state == S.hunting));
         Assert.True(runner.GetComponent<AIFollow>().enabled);
         Assert.Equal(1, GameState.Instance.enemiesSeeingPlayer);
-        Host.Step(20);
+        Assert.True(Host.StepUntil(() => Flat(runner.transform.position, ThePlayer.position) < 1f, 300));
         Assert.Equal(AISpeed.State.running, runner.GetComponent<AISpeed>().MovementState);
         Vector3 lastSeen = runner.GetComponent<WardenVision>().LastSightedPosition;
         ThePlayer.position = new Vector3(-6f, 0f, 5f);
