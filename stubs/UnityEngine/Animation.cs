@@ -10,7 +10,6 @@ namespace UnityEngine
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
     public enum AnimationBlendMode { Blend, Additive }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
     public enum AnimationCullingType { AlwaysAnimate, BasedOnRenderers, BasedOnClipBounds, BasedOnUserBounds }
 
     public sealed class AnimationEvent
@@ -26,7 +25,6 @@ namespace UnityEngine
     {
         internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
         public float length;
-        public float frameRate = 30f;
         public WrapMode wrapMode;
         public void AddEvent(AnimationEvent e) { events.Add(e); }
     }
@@ -44,9 +42,7 @@ namespace UnityEngine
         internal float fadeTarget = -1f, fadeSpeed;
         public float length { get { return clip != null ? clip.length : 0f; } }
         public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
-        public float normalizedSpeed { get { return length > 0f ? speed / length : 0f; } set { speed = value * length; } }
         public void AddMixingTransform(Transform mix, bool recursive = true) { }
-        public void RemoveMixingTransform(Transform mix) { }
         public static implicit operator bool(AnimationState s) { return s != null; }
         internal WrapMode Wrap { get { return wrapMode != WrapMode.Default ? wrapMode : (owner.wrapMode != WrapMode.Default ? owner.wrapMode : clip.wrapMode); } }
     }
@@ -55,13 +51,11 @@ namespace UnityEngine
     {
         List<AnimationState> states = new List<AnimationState>();
         public AnimationClip clip;
-        public bool playAutomatically = true, animatePhysics;
         public WrapMode wrapMode;
         public AnimationCullingType cullingType;
 
         public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
         public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
-        public int GetClipCount() { return states.Count; }
         public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s != null ? s.clip : null; }
         public bool isPlaying { get { return states.Any(s => s.enabled); } }
         public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
@@ -108,16 +102,6 @@ namespace UnityEngine
             Start(s);
             Fade(s, targetWeight, fadeLength);
         }
-        public AnimationState CrossFadeQueued(string name, float fadeLength = 0.3f, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
-        {
-            CrossFade(name, fadeLength, mode);
-            return this[name];
-        }
-        public AnimationState PlayQueued(string name, QueueMode queue = QueueMode.CompleteOthers, PlayMode mode = PlayMode.StopSameLayer)
-        {
-            Play(name, mode);
-            return this[name];
-        }
         static void Fade(AnimationState s, float target, float length)
         {
             if (length <= 0f) { s.weight = target; s.fadeTarget = -1f; if (target == 0f) s.enabled = false; return; }
@@ -128,8 +112,6 @@ namespace UnityEngine
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; s.weight = 0f; } }
         public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
         public void Rewind() { foreach (AnimationState s in states) s.time = 0f; }
-        public void Sample() { }
-        public void SyncLayer(int layer) { }
 
         /// <summary>Moves every playing state on by its speed, sends the events passed, and ends the ones that ran out.</summary>
         internal void Advance(float dt)
@@ -172,25 +154,11 @@ namespace UnityEngine
             states = o.states.Select(s => new AnimationState { owner = this, name = s.name, clip = s.clip, speed = s.speed, layer = s.layer, wrapMode = s.wrapMode, blendMode = s.blendMode }).ToList();
         }
     }
+}
 
-    public class ParticleSystem : Component
-    {
-        public bool isPlaying { get; private set; }
-        public bool loop = true;
-        public float startSize = 1f, startSpeed = 5f, emissionRate = 10f;
-        public Color startColor = Color.white;
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Emit(int count) { }
-    }
-    public class ParticleEmitter : Component
-    {
-        public bool emit = true;
-        public float minSize, maxSize, minEnergy, maxEnergy, minEmission, maxEmission;
-        public void Emit() { }
-        public void ClearParticles() { }
-    }
-    public class ParticleAnimator : Component { public bool autodestruct; public Color[] colorAnimation = new Color[5]; }
+namespace UnityEngine
+{
+    public class ParticleAnimator : Component { public Color[] colorAnimation = new Color[5]; }
 }
 
 namespace UnityEngine.SocialPlatforms

@@ -10,15 +10,12 @@ namespace UnityEngine
         public int samples { get { return (int)(length * frequency); } }
         public int frequency { get; internal set; }
         public int channels { get; internal set; }
-        public bool isReadyToPlay { get { return true; } }
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
         {
             return new AudioClip { name = name, length = lengthSamples / (float)frequency, channels = channels, frequency = frequency };
         }
     }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-    public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
 
     public class AudioSource : Behaviour
     {
@@ -26,8 +23,6 @@ namespace UnityEngine
         public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f, panLevel = 1f, spread, dopplerLevel = 1f, pan;
         public bool loop, mute, playOnAwake = true, bypassEffects, ignoreListenerVolume;
         public int priority = 128;
-        public AudioRolloffMode rolloffMode;
-        public AudioVelocityUpdateMode velocityUpdateMode;
         float startTime = float.NegativeInfinity, pausedAt = -1f;
         AudioClip playing;
 
@@ -46,10 +41,8 @@ namespace UnityEngine
         }
         public void Play() { playing = clip; startTime = Time.time; pausedAt = -1f; }
         public void Play(ulong delay) { Play(); }
-        public void PlayDelayed(float delay) { playing = clip; startTime = Time.time + delay; pausedAt = -1f; }
         public void Stop() { playing = null; pausedAt = -1f; }
         public void Pause() { if (isPlaying) pausedAt = time; }
-        public void UnPause() { if (pausedAt >= 0f) { startTime = Time.time - pausedAt; pausedAt = -1f; } }
         /// <summary>A one-shot sound: nothing is heard, and it does not change what the source plays.</summary>
         public void PlayOneShot(AudioClip c, float volumeScale = 1f) { lastOneShot = c; }
         internal AudioClip lastOneShot;
@@ -72,7 +65,4 @@ namespace UnityEngine
         public static bool pause;
     }
 
-    public class AudioReverbZone : Behaviour { }
-    public class AudioLowPassFilter : Behaviour { public float cutoffFrequency = 5000f; }
-    public class AudioEchoFilter : Behaviour { }
 }

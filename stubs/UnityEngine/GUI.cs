@@ -29,7 +29,6 @@ namespace UnityEngine
         public TextAnchor alignment;
         public bool wordWrap, richText;
         public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
-        public RectOffset padding = new RectOffset(), margin = new RectOffset(), border = new RectOffset();
         public float fixedWidth, fixedHeight;
         public GUIStyle() { }
         public GUIStyle(GUIStyle other)
@@ -40,17 +39,14 @@ namespace UnityEngine
         }
         public static implicit operator GUIStyle(string name) { return new GUIStyle { name = name }; }
         public static GUIStyle none { get { return new GUIStyle(); } }
-        public Vector2 CalcSize(GUIContent content) { return new Vector2(content.text.Length * Mathf.Max(fontSize, 12) * 0.6f, Mathf.Max(fontSize, 12) * 1.3f); }
     }
 
-    public class RectOffset { public int left, right, top, bottom; }
 
     public class GUISkin : Object
     {
         public Font font;
         public GUIStyle box = new GUIStyle(), button = new GUIStyle(), label = new GUIStyle(), textField = new GUIStyle(),
             toggle = new GUIStyle(), horizontalSlider = new GUIStyle(), horizontalSliderThumb = new GUIStyle(), window = new GUIStyle();
-        public GUIStyle GetStyle(string name) { return new GUIStyle { name = name }; }
     }
 
     public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
@@ -116,23 +112,15 @@ namespace UnityEngine
         public static int SelectionGrid(Rect r, int selected, string[] texts, int xCount) { return Toolbar(r, selected, texts); }
         public static float HorizontalSlider(Rect r, float value, float left, float right) { return value; }
         public static float HorizontalSlider(Rect r, float value, float left, float right, GUIStyle slider, GUIStyle thumb) { return value; }
-        public static float VerticalSlider(Rect r, float value, float top, float bottom) { return value; }
         public static void BeginGroup(Rect r) { }
         public static void BeginGroup(Rect r, GUIStyle style) { }
-        public static void EndGroup() { }
-        public static void FocusControl(string name) { }
-        public static void SetNextControlName(string name) { }
     }
 
     public class GUILayoutOption { }
 
     public static class GUILayout
     {
-        public static GUILayoutOption Width(float w) { return new GUILayoutOption(); }
         public static GUILayoutOption Height(float h) { return new GUILayoutOption(); }
-        public static GUILayoutOption MinWidth(float w) { return new GUILayoutOption(); }
-        public static GUILayoutOption MaxWidth(float w) { return new GUILayoutOption(); }
-        public static GUILayoutOption ExpandWidth(bool e) { return new GUILayoutOption(); }
         public static void BeginArea(Rect r) { }
         public static void BeginArea(Rect r, GUIStyle style) { }
         public static void BeginArea(Rect r, string text) { GUI.Draw(text); }
@@ -143,9 +131,7 @@ namespace UnityEngine
         public static void EndVertical() { }
         public static void BeginHorizontal(params GUILayoutOption[] o) { }
         public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] o) { }
-        public static void EndHorizontal() { }
         public static void Space(float pixels) { }
-        public static void FlexibleSpace() { }
         public static void Label(string text, params GUILayoutOption[] o) { GUI.Draw(text); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] o) { GUI.Draw(text); }
         public static void Label(Texture image, params GUILayoutOption[] o) { GUI.Draw(image != null ? image.name : ""); }
@@ -161,11 +147,6 @@ namespace UnityEngine
         public static string TextField(string text, params GUILayoutOption[] o) { GUI.Draw(text); return text; }
     }
 
-    public static class GUIUtility
-    {
-        public static Vector2 GUIToScreenPoint(Vector2 p) { return p; }
-        public static Vector2 ScreenToGUIPoint(Vector2 p) { return p; }
-    }
 
     public class TextAsset : Object
     {
@@ -173,6 +154,5 @@ namespace UnityEngine
         /// <summary>A text asset as the host loads it from a file.</summary>
         public TextAsset(string text) { this.text = text; }
         public TextAsset() { text = ""; }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
 }

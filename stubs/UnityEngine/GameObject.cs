@@ -124,16 +124,6 @@ namespace UnityEngine
         {
             return Host.objects.Where(g => g && g.tag == tag && g.activeInHierarchy).ToArray();
         }
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            GameObject go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>().mesh = new Mesh();
-            go.AddComponent<MeshRenderer>();
-            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
-            else if (type == PrimitiveType.Capsule) go.AddComponent<CapsuleCollider>();
-            else go.AddComponent<BoxCollider>();
-            return go;
-        }
 
         // The old component shortcuts.
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -145,7 +135,6 @@ namespace UnityEngine
         public Camera camera { get { return GetComponent<Camera>(); } }
         public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
         public GUIText guiText { get { return GetComponent<GUIText>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
     }
 
     public class Component : Object
@@ -181,7 +170,6 @@ namespace UnityEngine
         public Camera camera { get { return go.camera; } }
         public GUITexture guiTexture { get { return go.guiTexture; } }
         public GUIText guiText { get { return go.guiText; } }
-        public ParticleSystem particleSystem { get { return go.particleSystem; } }
 
         /// <summary>Copies engine-held state that a shallow copy would share (for Instantiate).</summary>
         internal virtual void CopyFrom(Component original) { }

@@ -379,7 +379,7 @@ namespace UnityEngine
             MonoBehaviour source = (MonoBehaviour)map.First(kv => kv.Value == copy).Key;
             for (Type t = copy.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
+                    if (!f.IsInitOnly && !f.IsNotSerialized && f.IsPublic)
                         f.SetValue(copy, CopyValue(f.GetValue(source), map));
         }
         static object CopyValue(object value, Dictionary<Object, Object> map)

@@ -7,7 +7,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine, null); }
         public Coroutine StartCoroutine(string methodName, object value = null)
@@ -15,7 +14,6 @@ namespace UnityEngine
             IEnumerator routine = Host.Invoke(this, methodName, value, value != null) as IEnumerator;
             return routine == null ? null : Host.StartCoroutine(this, routine, methodName);
         }
-        public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
         public void StopCoroutine(string methodName)
         {
             foreach (Coroutine c in Host.coroutines.Where(c => c.owner == this && c.methodName == methodName)) c.finished = true;
@@ -28,10 +26,6 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (Coroutine c in Host.coroutines.Where(c => c.owner == this)) c.finished = true; }
 
         public void Invoke(string methodName, float time) { Host.invokes.Add(new Host.Invocation(this, methodName, Time.time + time, -1f)); }
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Host.invokes.Add(new Host.Invocation(this, methodName, Time.time + time, repeatRate));
-        }
         public void CancelInvoke() { Host.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
         public bool IsInvoking(string methodName) { return Host.invokes.Any(i => i.owner == this && i.method == methodName); }
@@ -67,6 +61,5 @@ namespace UnityEngine
         public bool isDone { get { return done; } }
         public float progress { get { return done ? 1f : 0f; } }
         public int priority;
-        public bool allowSceneActivation = true;
     }
 }

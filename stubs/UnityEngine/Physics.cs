@@ -25,14 +25,12 @@ namespace UnityEngine
         public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
-    public class PhysicMaterial : Object { }
 
     public abstract class Collider : Component
     {
         internal bool enabledValue = true;
         public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
         public bool isTrigger;
-        public PhysicMaterial material, sharedMaterial;
         public Rigidbody attachedRigidbody
         {
             get { for (Transform t = transform; t != null; t = t.parent) { Rigidbody r = t.GetComponent<Rigidbody>(); if (r) return r; } return null; }
@@ -49,7 +47,6 @@ namespace UnityEngine
             hit = new RaycastHit { collider = this, distance = d, point = ray.GetPoint(d), normal = n };
             return true;
         }
-        public Vector3 ClosestPointOnBounds(Vector3 p) { return bounds.ClosestPoint(p); }
 
         internal static bool CastSphere(Ray ray, Vector3 c, float r, out float d, out Vector3 n)
         {
@@ -158,7 +155,6 @@ namespace UnityEngine
     public class MeshCollider : BoxCollider
     {
         public Mesh sharedMesh;
-        public bool convex;
     }
 
     public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
@@ -166,7 +162,6 @@ namespace UnityEngine
     /// <summary>An upright capsule that Move and SimpleMove move, with no sliding along walls.</summary>
     public class CharacterController : CapsuleCollider
     {
-        public float slopeLimit = 45f, stepOffset = 0.3f;
         public Vector3 velocity { get; private set; }
         public bool isGrounded { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
@@ -201,8 +196,6 @@ namespace UnityEngine
     }
 
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
 
     /// <summary>Holds its values; forces change its velocity, and nothing is simulated.</summary>
     public class Rigidbody : Component
@@ -210,8 +203,6 @@ namespace UnityEngine
         public Vector3 velocity, angularVelocity;
         public float mass = 1f, drag, angularDrag = 0.05f;
         public bool useGravity = true, isKinematic, freezeRotation, detectCollisions = true;
-        public RigidbodyInterpolation interpolation;
-        public RigidbodyConstraints constraints;
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
@@ -227,9 +218,6 @@ namespace UnityEngine
         public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += torque / (mode == ForceMode.VelocityChange || mode == ForceMode.Acceleration ? 1f : mass); }
         public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { AddTorque(transform.TransformDirection(torque), mode); }
-        public void MovePosition(Vector3 p) { transform.position = p; }
-        public void MoveRotation(Quaternion q) { transform.rotation = q; }
-        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
         public void WakeUp() { }
     }
 
@@ -237,7 +225,6 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = ~0;
-        public const int IgnoreRaycastLayer = 1 << 2;
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
 

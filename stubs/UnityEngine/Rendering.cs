@@ -22,7 +22,6 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
-        public int renderQueue;
         public void SetColor(string p, Color c) { values[p] = c; }
         public Color GetColor(string p) { object v; return values.TryGetValue(p, out v) ? (Color)v : Color.white; }
         public void SetFloat(string p, float f) { values[p] = f; }
@@ -30,20 +29,13 @@ namespace UnityEngine
         public void SetTexture(string p, Texture t) { values[p] = t; }
         public Texture GetTexture(string p) { object v; return values.TryGetValue(p, out v) ? (Texture)v : null; }
         public void SetVector(string p, Vector4 v) { values[p] = v; }
-        public void SetMatrix(string p, Matrix4x4 m) { values[p] = m; }
-        public bool HasProperty(string p) { return values.ContainsKey(p); }
-        public void CopyPropertiesFromMaterial(Material m) { foreach (var kv in m.values) values[kv.Key] = kv.Value; }
     }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode;
-        public TextureWrapMode wrapMode;
     }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
     public class Texture2D : Texture
@@ -56,20 +48,13 @@ namespace UnityEngine
         public Color[] GetPixels(int miplevel = 0) { return (Color[])pixels.Clone(); }
         public void SetPixels(Color[] c, int miplevel = 0) { Array.Copy(c, pixels, Math.Min(c.Length, pixels.Length)); }
         public void Apply() { }
-        public void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
-        public static Texture2D whiteTexture { get { Texture2D t = new Texture2D(1, 1); t.SetPixel(0, 0, Color.white); return t; } }
-        public static Texture2D blackTexture { get { Texture2D t = new Texture2D(1, 1); t.SetPixel(0, 0, Color.black); return t; } }
     }
 
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active;
-        public static RenderTexture GetTemporary(int width, int height, int depth = 0) { return new RenderTexture(width, height, depth); }
-        public static void ReleaseTemporary(RenderTexture t) { }
         public bool Create() { return true; }
-        public void Release() { }
-        public bool IsCreated() { return true; }
     }
 
     /// <summary>A movie that plays for its duration in time; no picture.</summary>
@@ -77,7 +62,6 @@ namespace UnityEngine
     {
         public float duration;
         public bool loop;
-        public AudioClip audioClip;
         float startTime = -1f;
         public bool isPlaying { get { return startTime >= 0f && (loop || Time.time - startTime < duration); } }
         public void Play() { startTime = Time.time; }
@@ -92,8 +76,6 @@ namespace UnityEngine
         public int[] triangles = new int[0];
         public Color[] colors = new Color[0];
         public Bounds bounds;
-        public int subMeshCount = 1;
-        public int vertexCount { get { return vertices.Length; } }
         public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; triangles = new int[0]; }
         public void RecalculateBounds()
         {
@@ -102,8 +84,6 @@ namespace UnityEngine
             foreach (Vector3 v in vertices) b.Encapsulate(v);
             bounds = b;
         }
-        public void RecalculateNormals() { normals = new Vector3[vertices.Length]; }
-        public void Optimize() { }
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true)
         {
             List<Vector3> vs = new List<Vector3>(); List<int> ts = new List<int>(); List<Vector2> uvs = new List<Vector2>();
@@ -123,7 +103,6 @@ namespace UnityEngine
     public struct CombineInstance
     {
         public Mesh mesh;
-        public int subMeshIndex;
         public Matrix4x4 transform;
     }
 
@@ -138,8 +117,6 @@ namespace UnityEngine
         Material m_material;
         Material[] m_materials;
         public bool enabled = true, castShadows = true, receiveShadows = true;
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
-        public int lightmapIndex = -1;
         public Material sharedMaterial { get { return m_material; } set { m_material = value; } }
         /// <summary>The renderer's own copy of its material, made on first use.</summary>
         public Material material
@@ -154,7 +131,6 @@ namespace UnityEngine
             set { m_material = value; ownMaterial = true; }
         }
         bool ownMaterial;
-        public Material[] sharedMaterials { get { return m_materials ?? (m_material != null ? new[] { m_material } : new Material[0]); } set { m_materials = value; } }
         public Material[] materials { get { return m_materials ?? new[] { material }; } set { m_materials = value; } }
         public virtual Bounds bounds
         {
@@ -175,22 +151,9 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh;
-        public bool updateWhenOffscreen;
     }
-    public class LineRenderer : Renderer
-    {
-        public bool useWorldSpace = true;
-        public void SetVertexCount(int count) { }
-        public void SetPosition(int index, Vector3 p) { }
-        public void SetWidth(float start, float end) { }
-        public void SetColors(Color start, Color end) { }
-    }
-    public class ParticleRenderer : Renderer { }
-    public class ParticleSystemRenderer : Renderer { }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     [Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit, Forward, DeferredLighting }
 
     /// <summary>Projects between world, viewport and screen with a perspective; renders nothing.</summary>
     public class Camera : Behaviour
@@ -199,13 +162,9 @@ namespace UnityEngine
         public bool orthographic, useOcclusionCulling = true, hdr;
         public int cullingMask = -1;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
         public DepthTextureMode depthTextureMode;
-        public RenderingPath renderingPath = RenderingPath.UsePlayerSettings;
         public RenderTexture targetTexture;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public float[] layerCullDistances = new float[32];
-        public bool layerCullSpherical;
 
         public static Camera main
         {
@@ -218,12 +177,8 @@ namespace UnityEngine
         }
         public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
         public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
-        public Rect pixelRect { get { return new Rect(0, 0, pixelWidth, pixelHeight); } }
         public float aspect { get { return pixelWidth / (float)pixelHeight; } set { } }
-        public Matrix4x4 worldToCameraMatrix { get { return Matrix4x4.identity; } }
-        public Matrix4x4 projectionMatrix { get; set; }
         public void Render() { }
-        public void ResetProjectionMatrix() { }
 
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
@@ -281,31 +236,20 @@ namespace UnityEngine
     }
 
     public enum LightType { Spot, Directional, Point }
-    public enum LightShadows { None, Hard, Soft }
-    public enum LightRenderMode { Auto, ForcePixel, ForceVertex }
 
     public class Light : Behaviour
     {
         public LightType type = LightType.Point;
         public Color color = Color.white;
         public float intensity = 1f, range = 10f, spotAngle = 30f, shadowStrength = 1f;
-        public LightShadows shadows;
-        public LightRenderMode renderMode;
         public int cullingMask = -1;
-        public Texture cookie;
-        public Flare flare;
     }
-    public class Flare : Object { }
-    public class LensFlare : Behaviour { public float brightness = 1f; public Color color = Color.white; }
-    public class Projector : Behaviour { public Material material; }
-    public class Skybox : Behaviour { public Material material; }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum TextAlignment { Left, Center, Right }
 
     public class GUIElement : Behaviour
     {
-        public bool HitTest(Vector3 screenPosition) { return false; }
     }
     public class GUITexture : GUIElement
     {
@@ -324,7 +268,6 @@ namespace UnityEngine
         public Vector2 pixelOffset;
         public TextAnchor anchor;
         public TextAlignment alignment;
-        public float lineSpacing = 1f;
         internal override void CopyFrom(Component original) { material = new Material(((GUIText)original).material); }
     }
     public class Font : Object { public Material material; }
@@ -337,7 +280,6 @@ namespace UnityEngine
         public Color color = Color.white;
         public Font font;
         public FontStyle fontStyle;
-        public float characterSize = 1f;
         public TextAnchor anchor;
         public TextAlignment alignment;
     }
@@ -347,13 +289,6 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass = -1) { }
         public static void DrawTexture(Rect r, Texture t) { }
-    }
-    public static class GL
-    {
-        public static void PushMatrix() { }
-        public static void PopMatrix() { }
-        public static void LoadOrtho() { }
-        public static void Clear(bool depth, bool color, Color c) { }
     }
 
     /// <summary>Editor drawing aids: they draw nothing.</summary>
@@ -366,7 +301,6 @@ namespace UnityEngine
         public static void DrawSphere(Vector3 c, float r) { }
         public static void DrawWireSphere(Vector3 c, float r) { }
         public static void DrawCube(Vector3 c, Vector3 s) { }
-        public static void DrawWireCube(Vector3 c, Vector3 s) { }
         public static void DrawIcon(Vector3 c, string name) { }
         public static void DrawIcon(Vector3 c, string name, bool allowScaling) { }
     }

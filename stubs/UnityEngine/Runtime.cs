@@ -13,10 +13,8 @@ namespace UnityEngine
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float smoothDeltaTime { get { return deltaTime; } }
         /// <summary>frameCount goes on counting, as it never goes back in a run (scripts keep it in static fields).</summary>
         internal static void Reset()
         {
@@ -43,21 +41,16 @@ namespace UnityEngine
         internal static void Reset() { axes.Clear(); buttons.Clear(); keys.Clear(); EndFrame(); mousePosition = Vector3.zero; }
 
         public static float GetAxis(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0f; }
-        public static float GetAxisRaw(string name) { float v = GetAxis(name); return v > 0f ? 1f : (v < 0f ? -1f : 0f); }
         public static bool GetButton(string name) { return buttons.Contains(name); }
         public static bool GetButtonDown(string name) { return down.Contains(name); }
         public static bool GetButtonUp(string name) { return up.Contains(name); }
         public static bool GetKey(KeyCode key) { return keys.Contains(key.ToString()); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains("key:" + key); }
-        public static bool GetKeyUp(KeyCode key) { return up.Contains("key:" + key); }
         public static bool GetKey(string key) { return GetKey(KeyName(key)); }
         public static bool GetKeyDown(string key) { return GetKeyDown(KeyName(key)); }
         static KeyCode KeyName(string key) { return (KeyCode)Enum.Parse(typeof(KeyCode), key.Replace(" ", ""), true); }
-        public static bool GetMouseButton(int b) { return buttons.Contains("mouse" + b); }
         public static bool GetMouseButtonDown(int b) { return down.Contains("mouse" + b); }
         public static bool GetMouseButtonUp(int b) { return up.Contains("mouse" + b); }
-        public static bool anyKey { get { return keys.Count > 0 || buttons.Count > 0; } }
-        public static bool anyKeyDown { get { return down.Count > 0; } }
     }
 
     public enum KeyCode
@@ -77,7 +70,6 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); Host.Errors.Add(message + ""); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception e) { LogError(e); }
         public static void DrawLine(Vector3 a, Vector3 b) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
         public static void DrawLine(Vector3 a, Vector3 b, Color c, float duration) { }
@@ -85,7 +77,6 @@ namespace UnityEngine
         public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
         public static void DrawRay(Vector3 a, Vector3 d, Color c, float duration) { }
         public static void Break() { }
-        public static bool isDebugBuild { get { return true; } }
     }
 
     public static class StackTraceUtility
@@ -94,26 +85,19 @@ namespace UnityEngine
     }
 
     public enum ThreadPriority { Low, BelowNormal, Normal, High }
-    public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer, WindowsEditor, OSXEditor }
 
     /// <summary>Levels are the scenes that the host registered, by name or by index.</summary>
     public static class Application
     {
         public static int loadedLevel { get; internal set; }
         public static string loadedLevelName { get; internal set; }
-        public static int levelCount { get { return Host.SceneCount; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isLoadingLevel { get { return false; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static ThreadPriority backgroundLoadingPriority { get; set; }
-        public static string dataPath { get { return AppContext.BaseDirectory; } }
         public static void Quit() { Host.QuitRequested = true; }
         public static void LoadLevel(string name) { Host.RequestLoad(name, false); }
         public static void LoadLevel(int index) { LoadLevel(Host.SceneName(index)); }
         public static AsyncOperation LoadLevelAsync(string name) { return Host.RequestLoad(name, false); }
         public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(Host.SceneName(index)); }
-        public static void LoadLevelAdditive(string name) { Host.RequestLoad(name, true); }
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Host.RequestLoad(name, true); }
         public static bool CanStreamedLevelBeLoaded(string name) { return Host.SceneIndex(name) >= 0; }
         public static bool CanStreamedLevelBeLoaded(int index) { return Host.SceneName(index) != null; }
@@ -127,20 +111,14 @@ namespace UnityEngine
         public static Object Load(string path) { Object o; return Host.resources.TryGetValue(path, out o) ? o : null; }
         public static Object Load(string path, Type type) { Object o = Load(path); return o != null && type.IsInstanceOfType(o) ? o : null; }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-        public static Object[] FindObjectsOfTypeAll(Type type) { return Object.FindObjectsOfType(type); }
-        public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { done = true }; }
     }
 
-    public struct Resolution { public int width, height, refreshRate; }
 
     /// <summary>A holder of values: nothing is shown.</summary>
     public static class Screen
     {
         public static int width = 1280, height = 720;
         public static bool lockCursor, showCursor = true, fullScreen;
-        public static Resolution[] resolutions { get { return new[] { new Resolution { width = width, height = height, refreshRate = 60 } }; } }
-        public static Resolution currentResolution { get { return resolutions[0]; } }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
     public enum QualityLevel { Fastest, Fast, Simple, Good, Beautiful, Fantastic }
@@ -150,14 +128,10 @@ namespace UnityEngine
     {
         public static QualityLevel currentLevel;
         public static string[] names { get { return Enum.GetNames(typeof(QualityLevel)); } }
-        public static int GetQualityLevel() { return (int)currentLevel; }
         public static void SetQualityLevel(int index) { currentLevel = (QualityLevel)index; }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
-        public static void IncreaseLevel() { if (currentLevel < QualityLevel.Fantastic) currentLevel++; }
-        public static void DecreaseLevel() { if (currentLevel > QualityLevel.Fastest) currentLevel--; }
     }
 
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
 
     /// <summary>A holder of values.</summary>
     public static class RenderSettings
@@ -165,12 +139,10 @@ namespace UnityEngine
         public static bool fog;
         public static Color fogColor, ambientLight;
         public static float fogDensity, fogStartDistance, fogEndDistance;
-        public static FogMode fogMode;
         public static Material skybox;
         internal static void Reset()
         {
             fog = false; fogColor = Color.gray; ambientLight = Color.gray; fogDensity = 0.01f; fogStartDistance = 0f; fogEndDistance = 300f;
-            fogMode = FogMode.ExponentialSquared; skybox = null;
         }
     }
 }
