@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -175,11 +176,26 @@ public static class Scenes
         camera.AddComponent<BlurVignetting>().enabled = false;
         GameObject girl = Make("Girl", Vector3.zero, player.transform);
         girl.tag = "Girl";
-        girl.AddComponent<Animation>().AddClip(new AnimationClip { length = 2f }, "StandUp");
+        Animation animation = girl.AddComponent<Animation>();
+        foreach (string clip in new[] { "StandUp", "girl_lean_left", "girl_lean_right" })
+            animation.AddClip(new AnimationClip { length = 2f }, clip);
         Make("State", Vector3.zero, player.transform).AddComponent<PlayerState>();
+        // The catch trigger reaches a metre around her, on her layer, which the wardens' arrival
+        // cast passes through: a warden who stops within a metre of her touches it.
         GameObject catcher = Make("Catch Trigger", new Vector3(0f, 1f, 0f), player.transform);
-        catcher.AddComponent<BoxCollider>().isTrigger = true;
+        catcher.layer = player.layer;
+        BoxCollider reach = catcher.AddComponent<BoxCollider>();
+        reach.isTrigger = true;
+        reach.size = new Vector3(2f, 2f, 2f);
         catcher.AddComponent<CatchThePlayer>();
+        GameObject target = Make("Visibility Target", new Vector3(0f, 1f, 0f), player.transform);
+        target.layer = LayerMask.NameToLayer("Visibility Target");
+        target.AddComponent<SphereCollider>().radius = 0.3f;
+        player.AddComponent<AudioSource>();
+        player.AddComponent<InputController>();
+        player.AddComponent<LeanToTheSide>();
+        PlayerFootstepSoundwaveEmitter steps = player.AddComponent<PlayerFootstepSoundwaveEmitter>();
+        steps.footstepRunClipsCarpet = steps.footstepRunClipsStone = steps.footstepRunClipsWood = new AudioClip[0];
         return player;
     }
 
@@ -189,24 +205,110 @@ public static class Scenes
         GameObject zone = Make(name, position);
         zone.tag = "Zone";
         if (levelName != null) zone.AddComponent<ZoneLevelName>().levelName = levelName;
-        GameObject floor = Make(name + " Floor", position + new Vector3(0f, -0.5f, 0f), zone.transform);
-        floor.layer = LayerMask.NameToLayer("Ground");
-        floor.AddComponent<BoxCollider>().size = new Vector3(10f, 1f, 10f);
+        GameObject floor = Box(name + " Floor", position + new Vector3(0f, -0.5f, 0f), new Vector3(10f, 1f, 10f), "Ground", zone.transform);
+        floor.tag = "Room";
+        floor.AddComponent<Room>();
         GameObject spawn = Make("Spawn Point", position + new Vector3(0f, 0f, -3f), zone.transform);
         spawn.tag = "Respawn";
         spawn.AddComponent<SpawnPoint>();
         return zone.transform;
     }
 
-    /// <summary>Level 1: two zones side by side, the player at the first spawn point, the fade and stand-up at the start.</summary>
+    static GameObject Box(string name, Vector3 position, Vector3 size, string layer, Transform parent = null)
+    {
+        GameObject go = Make(name, position, parent);
+        go.layer = LayerMask.NameToLayer(layer);
+        go.AddComponent<BoxCollider>().size = size;
+        return go;
+    }
+
+    /// <summary>
+    /// Level 1: two zones side by side, and north of the first a walled ward entered by a doorway at
+    /// its west end, where a warden patrols; the player at the first spawn point, the fade and
+    /// stand-up at the start.
+    /// </summary>
     public static void Level1()
     {
         Transform spawn = Zone("Zone 1", Vector3.zero, "level1_zone1").FindChild("Spawn Point");
         Zone("Zone 2", new Vector3(10f, 0f, 0f), null);
+        Zone("Ward", new Vector3(0f, 0f, 10f), null);
+        Box("Wall S", new Vector3(6f, 1.5f, 5f), new Vector3(18f, 3f, 0.2f), "Obstacles");
+        Box("Wall N", new Vector3(0f, 1.5f, 15f), new Vector3(10f, 3f, 0.2f), "Obstacles");
+        Box("Wall E", new Vector3(5f, 1.5f, 10f), new Vector3(0.2f, 3f, 10f), "Obstacles");
+        Box("Wall W", new Vector3(-5f, 1.5f, 10f), new Vector3(0.2f, 3f, 10f), "Obstacles");
+        AstarPath astar = Make("A*", new Vector3(0f, 0f, 5f)).AddComponent<AstarPath>();
+        astar.width = astar.depth = 60;
+        astar.nodeSize = 0.5f;
+        Make("Global AI Movement Parameters", Vector3.zero).AddComponent<GlobalAIMovementParameters>();
+        Make("Global AI Hearing Parameters", Vector3.zero).AddComponent<GlobalAIHearingParams>();
+        Make("Global AI Search Parameters", Vector3.zero).AddComponent<GlobalAISearchParameters>();
+        Patrol patrol = Make("Ward Patrol", Vector3.zero).AddComponent<Patrol>();
+        patrol.repeat = true;
+        foreach (float x in new[] { 3f, -3f })
+            patrol.points.Add(Make("Ward P", new Vector3(x, 0f, 12f), patrol.transform).AddComponent<PatrolPoint>());
+        Warden(new Vector3(3f, 0f, 12f));
         UnityEngine.Object.Instantiate(Resources.Load("_Prefabs/Player"), spawn.position, spawn.rotation).name = "Player";
         GameObject start = Make("Level Start", Vector3.zero);
         start.AddComponent<Fading>();
         start.AddComponent<PlayStandUpOnStart>();
+    }
+
+    // Every clip the warden's animation handler asks for, and the capture's own.
+    static readonly string[] WardenClips = { "MotionGroup1", "IdleMoving_copy", "WardenRun2_copy", "ClosetNoPlayer_finalCopy",
+        "CurtainsNoPlayer", "TableDirectNoPlayer_finalCopy", "DoneEnterLight_finalCopy", "DoneExitLight_finalCopy",
+        "DoneEnterNoLight", "Closet", "ClosetSyringe_finalCopy", "Table", "TableSyringe_finalCopy",
+        "SofaDirectNoPlayer_finalCopy", "Sofa", "SofaSyringe_finalCopy", "HeadLeftRight_copy", "Alert90Left", "Alert45Left",
+        "Alert90Right", "Alert45Right", "Alert180", "WardenRunDoor", "CatchPlayerFront", "CatchPlayerFrontSyringe",
+        "CatchPlayerFrontSyringe_finalCopy", "CatchPlayerBack", "CatchPlayerBackSyringe_finalCopy" };
+
+    /// <summary>
+    /// A warden: movers, senses, state machine and voice on the root, and the model child with the
+    /// animations (7 s clips, 22 s for the syringe captures), the bones, the eyes and the syringe.
+    /// </summary>
+    public static BehaviorRunner Warden(Vector3 at)
+    {
+        GameObject warden = Make("Warden", at);
+        warden.tag = "Warden";
+        warden.layer = LayerMask.NameToLayer("AIWardens");
+        CharacterController controller = warden.AddComponent<CharacterController>();
+        controller.center = new Vector3(0f, 1f, 0f);
+        controller.radius = 0.4f;
+        foreach (Type type in new[] { typeof(Seeker), typeof(AIPathHolder), typeof(AISpeed), typeof(AIPatrol), typeof(WardenHearing), typeof(OpenDoorInspector), typeof(AutonomousDoorInteracter), typeof(WardenSounds) })
+            warden.AddComponent(type);
+        foreach (Type type in new[] { typeof(AIGoto), typeof(AIFollow), typeof(AIMoveAlongCurrentPath), typeof(AITurnToward), typeof(AIGoToTransform) })
+            ((MonoBehaviour)warden.AddComponent(type)).enabled = false;
+        warden.AddComponent<WardenVision>().eyes = Make("Eyes", at + new Vector3(0f, 1.7f, 0f), warden.transform).transform;
+        GameObject model = Make("Model", at, warden.transform);
+        model.transform.localRotation = Quaternion.Euler(0f, 180f, 0f);
+        Animation animation = model.AddComponent<Animation>();
+        foreach (string name in WardenClips)
+            animation.AddClip(new AnimationClip { name = name, length = name.Contains("Syringe") ? 22f : 7f }, name);
+        animation["MotionGroup1"].wrapMode = WrapMode.Loop;
+        animation.Play("MotionGroup1");
+        model.AddComponent<LegAnimator>();
+        model.AddComponent<LegController>();
+        WardenAnimationEventHandler handler = model.AddComponent<WardenAnimationEventHandler>();
+        handler.Pelvis = Make("Pelvis", at, Make("Bip001", at, model.transform).transform).transform;
+        handler.lowerSpine = Make("Spine", at + Vector3.up, handler.Pelvis).transform;
+        handler.theNeck = Make("Neck", at + 1.5f * Vector3.up, handler.lowerSpine).transform;
+        handler.theHead = Make("Head", at + 1.7f * Vector3.up, handler.theNeck).transform;
+        handler.LeftHand = Make("LeftHand", at + Vector3.up, handler.lowerSpine);
+        handler.RightHand = Make("RightHand", at + Vector3.up, handler.lowerSpine);
+        handler.LeftArmIK = model.AddComponent<IKLimbCS>();
+        handler.RightArmIK = model.AddComponent<IKLimbCS>();
+        handler.SyringePartOne = Make("Syringe", at + Vector3.up, handler.RightHand.transform);
+        handler.SyringePartTwo = Make("Plunger", at + Vector3.up, handler.SyringePartOne.transform);
+        handler.SyringePartOne.AddComponent<MeshRenderer>().enabled = handler.SyringePartTwo.AddComponent<MeshRenderer>().enabled = false;
+        WardenEyeController eyes = model.AddComponent<WardenEyeController>();
+        eyes.EyeTextures = new List<Texture> { new Texture2D(2, 2) };
+        eyes.LeftEye = Make("LeftEye", handler.theHead.position, handler.theHead);
+        eyes.RightEye = Make("RightEye", handler.theHead.position, handler.theHead);
+        eyes.LeftEye.AddComponent<MeshRenderer>();
+        eyes.RightEye.AddComponent<MeshRenderer>();
+        eyes.LeftRef = eyes.RightRef = eyes.lookAtTarget = handler.theHead;
+        model.AddComponent<WardenAnimationEventCalls>();
+        warden.AddComponent<RegisterWithHideController>();
+        return warden.AddComponent<BehaviorRunner>();
     }
 
     /// <summary>The second floor: a ward with a special-case spawn point by its door, and the player.</summary>
