@@ -52,6 +52,30 @@ public class CaptureTests : EngineTest
     }
 
     [Fact]
+    public void AWardenWhoSeesHuntsAndReachesThePlayerPlaysTheCaptureThenTheReloadFollowsOnce()
+    {
+        // At the west end of zone 1 the player is seen through the ward's doorway.
+        GameObject player = Level1At(new Vector3(-4f, 0f, -3f));
+        BehaviorRunner warden = Object.FindObjectOfType<BehaviorRunner>();
+        WardenAnimationEventHandler model = warden.GetComponentInChildren<WardenAnimationEventHandler>();
+        CatchThePlayer catcher = player.GetComponentInChildren<CatchThePlayer>();
+        Assert.True(Host.StepUntil(() => warden.state == BehaviorRunner.AIState.hunting, 500));
+        Assert.True(Host.StepUntil(() => catcher.playerCaught, 500));
+        Assert.Same(warden.transform, catcher.warden);
+        Assert.True(Host.StepUntil(() => model.animation.IsPlaying("CatchPlayerFrontSyringe_finalCopy"), 200));
+        Assert.Equal(PlayerState.State.caught, PlayerState.Instance.currentState);
+        Assert.False(player.GetComponent<CharacterMotor>().enabled);
+        Assert.True(model.SyringePartOne.renderer.enabled);
+        Assert.True(Host.StepUntil(() => GameObject.FindWithTag("Girl").transform.parent == model.LeftHand.transform, 200));
+        Assert.True(Host.StepUntil(() => !player, 500));
+        Host.Step(1);
+        Assert.True(Near(Zone1Spawn, GameObject.FindWithTag("Player").transform.position));
+        Host.Step(300);
+        Assert.Equal(2f, PlayerState.Instance.currentDrugLevel);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void DrugLevelClimbsToThreeAndTheThirdCaptureReturnsToTheMenu()
     {
         Level1At(Zone1Spawn);
@@ -110,6 +134,74 @@ public class CaptureTests : EngineTest
         Host.Step(1);
         Assert.True(Near(Zone2Spawn, GameObject.FindWithTag("Player").transform.position));
         Assert.Equal(1f, PlayerState.Instance.currentDrugLevel);
+        Assert.Empty(Host.Errors);
+    }
+}
+
+/// <summary>J14 from a search: the player hidden in the closet with her game running is found by a warden's room check and caught from the closet.</summary>
+public class SearchCaptureTests : HidingSceneTest
+{
+    [Fact]
+    public void ASearchThatFindsTheHidingPlayerPlaysTheCaptureFromTheClosetThenTheReloadFollows()
+    {
+        // The hiding scene with what the capture and the reload read, reloaded as "Ward".
+        Host.RegisterScene("Ward", () =>
+        {
+            Objects(new Vector3(0f, 1f, 0f), new Vector3(20f, 1f, 0f));
+            GameObject catcher = Make("Catch", new Vector3(0f, 1f, 0f), player.transform);
+            catcher.AddComponent<BoxCollider>().isTrigger = true;
+            catcher.AddComponent<CatchThePlayer>();
+            player.AddComponent<InputController>();
+            player.AddComponent<AudioSource>();
+            PlayerFootstepSoundwaveEmitter steps = player.AddComponent<PlayerFootstepSoundwaveEmitter>();
+            steps.footstepRunClipsCarpet = steps.footstepRunClipsStone = steps.footstepRunClipsWood = new AudioClip[0];
+            cam.gameObject.AddComponent<BlurVignetting>().enabled = false;
+            girl.animation.AddClip(new AnimationClip { length = 2f }, "StandUp");
+            closet.WardenGoToFindPlayer = closet.wardenGoTo;
+            closet.GetComponentInChildren<Animation>().AddClip(new AnimationClip { length = 3f }, "PleaseDontCrash");
+            Make("Spawn Point", new Vector3(0f, 1f, 0f), null, "Respawn").AddComponent<SpawnPoint>();
+            AstarPath astar = Make("A*", Vector3.zero).AddComponent<AstarPath>();
+            astar.width = astar.depth = 40;
+            astar.nodeSize = 0.5f;
+            Make("Global AI Movement Parameters", Vector3.zero).AddComponent<GlobalAIMovementParameters>();
+            Make("Global AI Search Parameters", Vector3.zero).AddComponent<GlobalAISearchParameters>();
+            Make("Global AI Hearing Parameters", Vector3.zero).AddComponent<GlobalAIHearingParams>();
+            GameObject.Find("_GameState").GetComponent<GameState>().levelToLoad = "Ward";
+        });
+        Host.LoadScene("Ward");
+        Host.Step(1);
+        Press("Interact");
+        Assert.True(Host.StepUntil(() => hide.hidden, 600));
+        // A warden comes in on a patrol whose first point checks the bedroom; her game starts, and
+        // its board tipped over raises her spot's weight.
+        BehaviorRunner runner = null;
+        Host.Build(() =>
+        {
+            Patrol patrol = Make("Ward Patrol", Vector3.zero).AddComponent<Patrol>();
+            foreach (float x in new[] { -4f, 4f })
+                patrol.points.Add(Make("Ward P", new Vector3(x, 0f, -4f), patrol.transform).AddComponent<PatrolPoint>());
+            CheckRoomAction check = patrol.points[0].gameObject.AddComponent<CheckRoomAction>();
+            check.roomToCheck = GameObject.Find("Bedroom").GetComponent<Room>();
+            patrol.points[0].actions.Add(check);
+            runner = Scenes.Warden(new Vector3(-4f, 0f, -4f));
+        });
+        Assert.True(Host.StepUntil(() => hc.playingMinigame, 100));
+        Host.Step(60);
+        Transform board = GameObject.Find("Balance_component").transform;
+        board.rotation = Quaternion.AngleAxis(50f, board.forward) * board.rotation;
+        CatchThePlayer catcher = player.GetComponentInChildren<CatchThePlayer>();
+        float drugLevel = PlayerState.Instance.currentDrugLevel;
+        Assert.True(Host.StepUntil(() => catcher.playerCaught, 2000));
+        Assert.Same(closet, catcher.hidingPlace);
+        Animation model = runner.GetComponentInChildren<Animation>(), door = closet.GetComponentInChildren<Animation>();
+        Assert.True(Host.StepUntil(() => model.IsPlaying("ClosetSyringe_finalCopy"), 500));
+        Assert.True(Host.StepUntil(() => door.IsPlaying("PleaseDontCrash"), 200));
+        Assert.False(board.gameObject.activeSelf);
+        GameObject caught = player;
+        Assert.True(Host.StepUntil(() => !caught, 1000));
+        Host.Step(1);
+        Assert.Equal(drugLevel + 1f, PlayerState.Instance.currentDrugLevel);
+        Assert.True(GameObject.FindWithTag("Girl").animation.IsPlaying("StandUp"));
         Assert.Empty(Host.Errors);
     }
 }
