@@ -427,11 +427,14 @@ namespace UnityEngine
                 foreach (GameObject go in objects.Where(g => g && g.transform.parent == null && !g.keepOnLoad).ToList())
                     DestroyNow(go);
             int index = SceneIndex(name);
-            Build(scenes[index].Value);
             if (!additive)
             {
                 Application.loadedLevel = index;
                 Application.loadedLevelName = name;
+            }
+            Build(scenes[index].Value);
+            if (!additive)
+            {
                 foreach (MonoBehaviour mb in Behaviours())
                     if (mb.awoken) Call(mb, "OnLevelWasLoaded", index, true);
             }
