@@ -110,8 +110,6 @@ namespace UnityEngine
         }
         public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0f; s.weight = 0f; } }
         public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; s.weight = 0f; } }
-        public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0f; }
-        public void Rewind() { foreach (AnimationState s in states) s.time = 0f; }
 
         /// <summary>Moves every playing state on by its speed, sends the events passed, and ends the ones that ran out.</summary>
         internal void Advance(float dt)

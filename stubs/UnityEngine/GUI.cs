@@ -29,7 +29,6 @@ namespace UnityEngine
         public TextAnchor alignment;
         public bool wordWrap, richText;
         public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
-        public float fixedWidth, fixedHeight;
         public GUIStyle() { }
         public GUIStyle(GUIStyle other)
         {
@@ -101,19 +100,14 @@ namespace UnityEngine
         public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend, float aspect) { DrawTexture(r, image); }
         public static string TextField(Rect r, string text) { Draw(text); return text; }
         public static string TextField(Rect r, string text, GUIStyle style) { return TextField(r, text); }
-        public static bool Toggle(Rect r, bool value, string text) { return Control(new GUIContent(text)) ? !value : value; }
-        public static bool Toggle(Rect r, bool value, GUIContent content) { return Control(content) ? !value : value; }
         public static int Toolbar(Rect r, int selected, string[] texts)
         {
             for (int i = 0; i < texts.Length; i++) if (Control(new GUIContent(texts[i]))) selected = i;
             return selected;
         }
         public static int Toolbar(Rect r, int selected, string[] texts, GUIStyle style) { return Toolbar(r, selected, texts); }
-        public static int SelectionGrid(Rect r, int selected, string[] texts, int xCount) { return Toolbar(r, selected, texts); }
         public static float HorizontalSlider(Rect r, float value, float left, float right) { return value; }
         public static float HorizontalSlider(Rect r, float value, float left, float right, GUIStyle slider, GUIStyle thumb) { return value; }
-        public static void BeginGroup(Rect r) { }
-        public static void BeginGroup(Rect r, GUIStyle style) { }
     }
 
     public class GUILayoutOption { }
@@ -129,8 +123,6 @@ namespace UnityEngine
         public static void BeginVertical(params GUILayoutOption[] o) { }
         public static void BeginVertical(GUIStyle style, params GUILayoutOption[] o) { }
         public static void EndVertical() { }
-        public static void BeginHorizontal(params GUILayoutOption[] o) { }
-        public static void BeginHorizontal(GUIStyle style, params GUILayoutOption[] o) { }
         public static void Space(float pixels) { }
         public static void Label(string text, params GUILayoutOption[] o) { GUI.Draw(text); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] o) { GUI.Draw(text); }
@@ -140,9 +132,7 @@ namespace UnityEngine
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] o) { return GUI.Control(new GUIContent(text)); }
         public static bool Button(Texture image, params GUILayoutOption[] o) { return GUI.Control(new GUIContent(image)); }
         public static bool Button(GUIContent content, params GUILayoutOption[] o) { return GUI.Control(content); }
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] o) { return GUI.Control(new GUIContent(text)) ? !value : value; }
         public static int Toolbar(int selected, string[] texts, params GUILayoutOption[] o) { return GUI.Toolbar(new Rect(), selected, texts); }
-        public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] o) { return GUI.Toolbar(new Rect(), selected, texts); }
         public static float HorizontalSlider(float value, float left, float right, params GUILayoutOption[] o) { return value; }
         public static string TextField(string text, params GUILayoutOption[] o) { GUI.Draw(text); return text; }
     }

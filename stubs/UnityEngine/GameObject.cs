@@ -90,10 +90,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + method + " has no receiver!");
         }
         public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
-        public void SendMessageUpwards(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            for (Transform t = transform; t != null; t = t.parent) t.gameObject.SendMessage(method, value, SendMessageOptions.DontRequireReceiver);
-        }
         public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             foreach (Transform t in transform.SelfAndDescendants().ToList())
@@ -134,7 +130,6 @@ namespace UnityEngine
         public Light light { get { return GetComponent<Light>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-        public GUIText guiText { get { return GetComponent<GUIText>(); } }
     }
 
     public class Component : Object
@@ -157,7 +152,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
         public void SendMessage(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { go.SendMessage(m, v, o); }
         public void SendMessage(string m, SendMessageOptions o) { go.SendMessage(m, null, o); }
-        public void SendMessageUpwards(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { go.SendMessageUpwards(m, v, o); }
         public void BroadcastMessage(string m, object v = null, SendMessageOptions o = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(m, v, o); }
         public void BroadcastMessage(string m, SendMessageOptions o) { go.BroadcastMessage(m, null, o); }
 
@@ -169,7 +163,6 @@ namespace UnityEngine
         public Light light { get { return go.light; } }
         public Camera camera { get { return go.camera; } }
         public GUITexture guiTexture { get { return go.guiTexture; } }
-        public GUIText guiText { get { return go.guiText; } }
 
         /// <summary>Copies engine-held state that a shallow copy would share (for Instantiate).</summary>
         internal virtual void CopyFrom(Component original) { }

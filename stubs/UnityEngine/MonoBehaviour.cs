@@ -14,22 +14,11 @@ namespace UnityEngine
             IEnumerator routine = Host.Invoke(this, methodName, value, value != null) as IEnumerator;
             return routine == null ? null : Host.StartCoroutine(this, routine, methodName);
         }
-        public void StopCoroutine(string methodName)
-        {
-            foreach (Coroutine c in Host.coroutines.Where(c => c.owner == this && c.methodName == methodName)) c.finished = true;
-        }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Host.coroutines.Where(c => c.owner == this && c.routine == routine)) c.finished = true;
-        }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.finished = true; }
         public void StopAllCoroutines() { foreach (Coroutine c in Host.coroutines.Where(c => c.owner == this)) c.finished = true; }
 
         public void Invoke(string methodName, float time) { Host.invokes.Add(new Host.Invocation(this, methodName, Time.time + time, -1f)); }
         public void CancelInvoke() { Host.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking(string methodName) { return Host.invokes.Any(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking() { return Host.invokes.Any(i => i.owner == this); }
 
         public static void print(object message) { Debug.Log(message); }
     }

@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_name; } set { m_name = value; } }
         public HideFlags hideFlags;
-        public int GetInstanceID() { return id; }
         internal void Renew() { id = nextId++; destroyed = false; }
 
         public static implicit operator bool(Object o) { return !(o is null) && !o.destroyed; }

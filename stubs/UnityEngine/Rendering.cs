@@ -21,7 +21,6 @@ namespace UnityEngine
         public Material() { }
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
         public void SetColor(string p, Color c) { values[p] = c; }
         public Color GetColor(string p) { object v; return values.TryGetValue(p, out v) ? (Color)v : Color.white; }
         public void SetFloat(string p, float f) { values[p] = f; }
@@ -159,7 +158,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
-        public bool orthographic, useOcclusionCulling = true, hdr;
         public int cullingMask = -1;
         public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
         public DepthTextureMode depthTextureMode;

@@ -128,8 +128,6 @@ namespace UnityEngine
     {
         public static QualityLevel currentLevel;
         public static string[] names { get { return Enum.GetNames(typeof(QualityLevel)); } }
-        public static void SetQualityLevel(int index) { currentLevel = (QualityLevel)index; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) { SetQualityLevel(index); }
     }
 
 
@@ -139,7 +137,6 @@ namespace UnityEngine
         public static bool fog;
         public static Color fogColor, ambientLight;
         public static float fogDensity, fogStartDistance, fogEndDistance;
-        public static Material skybox;
         internal static void Reset()
         {
             fog = false; fogColor = Color.gray; ambientLight = Color.gray; fogDensity = 0.01f; fogStartDistance = 0f; fogEndDistance = 300f;

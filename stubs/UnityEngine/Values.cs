@@ -88,7 +88,6 @@ namespace UnityEngine
             Vector3 c = Vector3.Max(min, Vector3.Min(max, p));
             return (c - p).sqrMagnitude;
         }
-        public Vector3 ClosestPoint(Vector3 p) { return Vector3.Max(min, Vector3.Min(max, p)); }
         /// <summary>Slab test; distance is 0 when the ray starts inside.</summary>
         public bool IntersectRay(Ray ray, out float distance)
         {
