@@ -29,35 +29,15 @@ namespace Pathfinding {
 			errorLog += (errorLog.Length > 0 ? "\n" : "") + message;
 			vectorPath = new Vector3[0];
 		}
-
-		/// <summary>Sum of the lengths of vectorPath's segments.</summary>
-		public float GetTotalLength () {
-			return Length(vectorPath);
-		}
-
-		public static float Length (Vector3[] points) {
-			float d = 0;
-			for (int i = 1; points != null && i < points.Length; i++) {
-				d += Vector3.Distance(points[i - 1], points[i]);
-			}
-			return d;
-		}
 	}
 
 	/// <summary>
-	/// Paths from one start to several targets, one search per target. vectorPaths[i] is the path to
-	/// targetPoints[i] (empty when that target could not be reached, with validPaths[i] false).
-	/// vectorPath is the shortest of the paths found; error is true only when none was found.
+	/// Paths from one start to several targets: vectorPaths[i] is the path to the i-th target.
 	/// </summary>
 	public class MultiTargetPath : Path {
-		public Vector3[] targetPoints;
 		public Vector3[][] vectorPaths;
-		public bool[] validPaths;
 
-		public MultiTargetPath (Vector3 start, Vector3[] targets, OnPathDelegate callback) : base(start, start, callback) {
-			targetPoints = targets ?? new Vector3[0];
-			vectorPaths = new Vector3[targetPoints.Length][];
-			validPaths = new bool[targetPoints.Length];
+		public MultiTargetPath (Vector3 start, OnPathDelegate callback) : base(start, start, callback) {
 		}
 	}
 }
