@@ -166,7 +166,6 @@ public class SearchCaptureTests : HidingSceneTest
             Make("Global AI Movement Parameters", Vector3.zero).AddComponent<GlobalAIMovementParameters>();
             Make("Global AI Search Parameters", Vector3.zero).AddComponent<GlobalAISearchParameters>();
             Make("Global AI Hearing Parameters", Vector3.zero).AddComponent<GlobalAIHearingParams>();
-            GameObject.Find("_GameState").GetComponent<GameState>().levelToLoad = "Ward";
         });
         Host.LoadScene("Ward");
         Host.Step(1);
