@@ -166,6 +166,10 @@ public class FogChanger : MonoBehaviour {
 	
 	public void DisableGlobalFogScripts()
 	{
+		foreach(GlobalFog g in globalFogScript)
+		{
+			g.enabled = false;
+		}
 	}
 	
 	/// <summary>

@@ -277,7 +277,7 @@ public class EffectTests : EngineTest
         Assert.True(scene.defaultFogDensity > thin);
         Walk(fog.gameObject, -5f);
         Host.Step(1);
-        Assert.False(fog.enabled);
+        Assert.False(fog.enabled || global[0].enabled || global[1].enabled);
         Assert.Empty(Host.Errors);
     }
 
