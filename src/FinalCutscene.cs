@@ -194,7 +194,8 @@ public class FinalCutscene : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Polls each frame until the end scene is available to load, then loads it.
+	/// Polls each frame until the end scene is available to load, then removes the kept game state
+	/// and loads it.
 	/// </summary>
 	public System.Collections.IEnumerator NextLevel()
 	{
@@ -203,6 +204,7 @@ public class FinalCutscene : MonoBehaviour {
 			yield return new WaitForEndOfFrame();
 		}
 		
+		Destroy(GameState.Instance.gameObject);
 		Application.LoadLevel("EndScene");
 	}
 }

@@ -262,7 +262,7 @@ public class LevelTests : EngineTest
     {
         FinalCutscene final = null;
         Host.Build(() => final = DoctorsRoom());
-        Assert.NotNull(GameState.Instance); // kept from the level into the end scene and the menu
+        Assert.NotNull(GameState.Instance); // removed by the ending before the end scene
         Animation doctor = final.doctor.animation, girl = GameObject.FindWithTag("Girl").animation;
         GameObject player = GameObject.FindWithTag("Player"), pipe = final.pipe;
         Host.Step(1);
@@ -289,6 +289,8 @@ public class LevelTests : EngineTest
         Assert.True(Host.StepUntil(() => Application.loadedLevelName == "EndScene", 100, 0.05f));
 
         Host.Step(1);
+        Assert.Null(Object.FindObjectOfType(typeof(GameState)));
+        Assert.Null(GameObject.FindWithTag("Player"));
         Assert.Null(GameObject.Find("English"));
         Transform danish = GameObject.Find("Danish").transform;
         GUITexture logo = GameObject.Find("Logo").GetComponent<GUITexture>();
@@ -297,6 +299,8 @@ public class LevelTests : EngineTest
         Assert.True(danish.position.y > 15f);
         Host.Step(1);
         Assert.Equal("3DMenu", Application.loadedLevelName);
+        Assert.Null(Object.FindObjectOfType(typeof(GameState)));
+        Assert.Null(GameObject.FindWithTag("Player"));
         Assert.Empty(Host.Errors);
     }
 }
