@@ -133,6 +133,7 @@ public class HideController : MonoBehaviour
 			GetComponent<LeanToTheSide>().enabled = true;
 			gameObject.GetComponentInChildren<PlayerInteracter>().enabled = true;
 			playingMinigame = false;
+			currentMinigame = null;
 			searchPoint = null;
 			ResetCameraAngles();
 		}

@@ -148,6 +148,19 @@ public class HidingTests : HidingSceneTest
 		Host.Step(1);
 		Assert.False(balance.DidLoose());
 		Assert.Equal(55, hc.alertWeight);
+
+		Press("Interact");
+		Assert.True(Host.StepUntil(() => !hide.isMoving, 600));
+		GameObject.Find("Bed Out").tag = "Crouching";
+		player.transform.position = new Vector3(3f, 1f, 0f);
+		player.transform.rotation = Quaternion.identity;
+		Press("Interact");
+		Assert.True(Host.StepUntil(() => hide.hidden, 600));
+		Host.Step(60);
+		GameObject.Find("Bedroom").GetComponent<Room>().CreateAndAssignPatrolFromHidingPlaces();
+		Host.Step(1);
+		Assert.Equal("Bed", hc.searchPoint.hidingPlace.name);
+		Assert.Equal(0, hc.searchPoint.searchWeight);
 		Assert.Empty(Host.Errors);
 	}
 
