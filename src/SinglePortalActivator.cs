@@ -69,16 +69,9 @@ public class SinglePortalActivator : MonoBehaviour {
         {
             for (int i = 0; i < portals.Length; i++)
             {
-                portals[i].SetActive(false);
-
-
-                
                 // portalArea and roomChecks are read with the same index as portals, so they must
                 // be at least as long.
-                if(hit.collider.name == portalArea[i].name || hit.collider.name == roomChecks[i].name)
-                {
-                    portals[i].SetActive(true);
-                }
+                portals[i].SetActive(hit.collider.name == portalArea[i].name || hit.collider.name == roomChecks[i].name);
             }    
         }
     }

@@ -89,21 +89,27 @@ public class PortalTests : EngineTest
         Assert.Empty(Host.Errors);
     }
 
+    /// <summary>A SinglePortal on a child of its root, the object that is switched on and off and that a one-shot teleport removes.</summary>
+    static SinglePortal SinglePortalUnder(string root, Vector3 entrance, Vector3 exit, Quaternion exitTurn)
+    {
+        SinglePortal portal = Make(root + " Script", Vector3.zero, Make(root, Vector3.zero).transform).AddComponent<SinglePortal>();
+        portal.portalProjection = Shader.Find("Portal/Projection");
+        portal.entrance = Doorway(root + " Entrance", entrance);
+        portal.exit = Doorway(root + " Exit", exit);
+        portal.exit.transform.rotation = exitTurn;
+        return portal;
+    }
+
     SinglePortal BuildSinglePortal(Vector3 playerAt, Quaternion exitTurn)
     {
         SinglePortal portal = null;
         Host.Build(() =>
         {
             BuildPlayer(playerAt);
-            GameObject root = Make("Hall Portal", Vector3.zero);
-            portal = Make("Portal Script", Vector3.zero, root.transform).AddComponent<SinglePortal>();
+            portal = SinglePortalUnder("Hall Portal", V(0, 1, 0), V(6, 1, 0), exitTurn);
             portal.enabled = false;
-            portal.portalProjection = Shader.Find("Portal/Projection");
-            portal.entrance = Doorway("Entrance", V(0, 1, 0));
             portal.entrance.AddComponent<BoxCollider>();
-            portal.exit = Doorway("Exit", V(6, 1, 0));
-            portal.exit.transform.rotation = exitTurn;
-            ActivateCurrentPortal zone = Box("Portal Zone", Vector3.up, Vector3.one * 3f, 0, root.transform, true).AddComponent<ActivateCurrentPortal>();
+            ActivateCurrentPortal zone = Box("Portal Zone", Vector3.up, Vector3.one * 3f, 0, portal.transform.parent, true).AddComponent<ActivateCurrentPortal>();
             zone.portalScript = portal;
         });
         return portal;
@@ -174,14 +180,17 @@ public class PortalTests : EngineTest
     {
         GameObject[] portals = null;
         GameObject marker = null, balcony = null;
+        SinglePortal hall = null;
         Host.Build(() =>
         {
             BuildPlayer(V(0, 1, 0));
-            Box("Ground", Vector3.down, V(40, 1, 40), 8);
+            Box("Ground", Vector3.down, V(80, 1, 80), 8);
             SinglePortalActivator activator = Make("Portal Activator", Vector3.zero).AddComponent<SinglePortalActivator>();
-            portals = activator.portals = new[] { Make("Ward Portal", Vector3.zero), Make("Hall Portal", Vector3.zero) };
-            activator.portalArea = new[] { Box("Ward Area", V(0, 0.1f, 0), V(4, 0.2f, 4)), Make("Hall Area", Vector3.zero) };
-            activator.roomChecks = new[] { Make("Ward RoomCheck", Vector3.zero), Box("Hall RoomCheck", V(8, 0.1f, 0), V(4, 0.2f, 4)) };
+            hall = SinglePortalUnder("Hall Portal", V(8, 1, -1), V(-20, 1, 0), Quaternion.identity);
+            hall.oneShotPortal = false;
+            portals = activator.portals = new[] { SinglePortalUnder("Ward Portal", V(0, 1, -1), V(20, 1, 0), Quaternion.identity).transform.parent.gameObject, hall.transform.parent.gameObject };
+            activator.portalArea = new[] { Box("Ward Area", V(0, 0.1f, 0), V(4, 0.2f, 4)), Box("Hall Area", V(-20, 0.1f, 0), V(4, 0.2f, 4)) };
+            activator.roomChecks = new[] { Box("Ward RoomCheck", V(20, 0.1f, 0), V(4, 0.2f, 4)), Box("Hall RoomCheck", V(8, 0.1f, 0), V(4, 0.2f, 4)) };
             foreach (GameObject p in portals) p.SetActive(false);
             marker = Make("Balcony Door", Vector3.zero);
             marker.tag = "DestroyBalconyPortal";
@@ -194,10 +203,23 @@ public class PortalTests : EngineTest
         Host.Step(1);
         Assert.True(portals[0].activeSelf);
         Assert.False(portals[1].activeSelf);
-        player.transform.position = V(8, 1, 0);
+        Rigidbody body = player.rigidbody;
+        body.velocity = V(0, 0, -2);
+        Walk(4, 0.25f);
+        Near(V(20, 1, 0.19f), player.transform.position);
         Host.Step(1);
-        Assert.False(portals[0].activeSelf);
+        Near(V(0, 0, 2), body.velocity);
+        Assert.False(portals[0]);
+
+        player.transform.position = V(8, 1, 0);
+        player.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Host.Step(1);
         Assert.True(portals[1].activeSelf);
+        body.velocity = V(0, 0, -2);
+        Walk(4, 0.25f);
+        Host.Step(1);
+        Near(V(0, 0, 2), body.velocity);
+        Assert.True(portals[1] && hall.enabled);
 
         Assert.True(balcony);
         Object.Destroy(marker);
