@@ -118,6 +118,7 @@ public static class Scenes
         language.tag = "LanguageManager";
         language.AddComponent<LanguageManager>();
         language.AddComponent<CSV_Parser>().file = new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Language.txt")));
+        Make("EnglishFlag", Vector3.zero);
         GameObject menu = Make("GUI Menu", Vector3.zero);
         menu.AddComponent<GUIText>();
         MenuScript script = menu.AddComponent<MenuScript>();

@@ -139,6 +139,7 @@ public class MenuScript : MonoBehaviour {
 			if(GUI.Button(new Rect(rect_Button.x, rect_Button.y, rect_Button.width, rect_Button.height),new GUIContent(language.LookUpWord(words[0].ToString()), language.LookUpWord(words[0].ToString()))))
 			{
 				print("Start danish version of the game");	
+				DontDestroyOnLoad(GameObject.Find("EnglishFlag"));
 				Application.LoadLevelAsync("First_Cutscene");
 			}
 			

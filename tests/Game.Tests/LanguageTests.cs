@@ -59,5 +59,6 @@ public class LanguageTests : EngineTest
         Host.ClickButton("New\ngame");
         Host.Step(1);
         Assert.Equal("First_Cutscene", Application.loadedLevelName);
+        Assert.NotNull(GameObject.Find("EnglishFlag"));
     }
 }
