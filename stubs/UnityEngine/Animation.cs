@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: the legacy Animation component. Named states run through their
-// clip's length each frame, and the events the host put on a clip are sent when passed. No pose
-// is computed.
+// clip's length each frame, and the events the host put on a clip are sent when passed. Of a pose,
+// only a clip's Transform localPosition.x/.y/.z curves (SetCurve) are applied: each frame every
+// playing state samples them onto the transform at their path, lower layers first, so a higher
+// layer's value stands; the frame a clip runs out it is sampled at its end. Weights are not blended.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,9 +26,27 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
+        readonly List<(string path, int axis, AnimationCurve curve)> curves = new List<(string, int, AnimationCurve)>();
         public float length;
         public WrapMode wrapMode;
         public void AddEvent(AnimationEvent e) { events.Add(e); }
+        /// <summary>Only Transform "localPosition.x", ".y" and ".z" are taken.</summary>
+        public void SetCurve(string relativePath, System.Type type, string propertyName, AnimationCurve curve)
+        {
+            curves.Add((relativePath, "xyz".IndexOf(propertyName[propertyName.Length - 1]), curve));
+        }
+        internal bool HasCurves { get { return curves.Count > 0; } }
+        internal void Sample(Transform root, float time)
+        {
+            foreach ((string path, int axis, AnimationCurve curve) in curves)
+            {
+                Transform t = path.Length == 0 ? root : root.Find(path);
+                if (t == null) continue;
+                Vector3 local = t.localPosition;
+                local[axis] = curve.Evaluate(time);
+                t.localPosition = local;
+            }
+        }
     }
 
     public class AnimationState
@@ -114,6 +134,7 @@ namespace UnityEngine
         /// <summary>Moves every playing state on by its speed, sends the events passed, and ends the ones that ran out.</summary>
         internal void Advance(float dt)
         {
+            List<(AnimationState state, float time)> posed = new List<(AnimationState, float)>();
             foreach (AnimationState s in states.ToList())
             {
                 if (!s.enabled) continue;
@@ -133,10 +154,14 @@ namespace UnityEngine
                     }
                 float len = s.length;
                 WrapMode wrap = s.Wrap;
-                if (wrap == WrapMode.Loop || wrap == WrapMode.PingPong) { if (len > 0f && (s.time > len || s.time < 0f)) s.time = Mathf.Repeat(s.time, len); }
+                bool loops = wrap == WrapMode.Loop || wrap == WrapMode.PingPong;
+                if (s.clip != null && s.clip.HasCurves) posed.Add((s, loops ? Mathf.Repeat(s.time, len) : Mathf.Clamp(s.time, 0f, len)));
+                if (loops) { if (len > 0f && (s.time > len || s.time < 0f)) s.time = Mathf.Repeat(s.time, len); }
                 else if (wrap == WrapMode.ClampForever) s.time = Mathf.Max(s.time, 0f); // time runs on past the end; the pose holds the last frame
                 else if (s.time > len || s.time < 0f) { s.enabled = false; s.time = 0f; s.weight = 0f; }
             }
+            foreach ((AnimationState state, float time) in posed.OrderBy(p => p.state.layer))
+                state.clip.Sample(transform, time);
         }
         void SendEvent(AnimationEvent e)
         {

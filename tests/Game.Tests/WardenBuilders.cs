@@ -111,6 +111,11 @@ static class WardenBuilders
             AddClip(animation, name, name == "HeadLeftRight_copy" ? 5.5f : name == "ClosetNoPlayer_finalCopy" ? 9f : 2.5f);
         animation["MotionGroup1"].wrapMode = WrapMode.Loop;
         animation.Play("MotionGroup1");
+        // The walk cycle keeps the pelvis at rest; the door passes carry it, and the warden hung
+        // under it, 2 m on through the doorway.
+        animation.GetClip("MotionGroup1").SetCurve("Bip001/Pelvis", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0f, 0f, 1f, 0f));
+        foreach (string name in new[] { "DoneEnterLight_finalCopy", "DoneExitLight_finalCopy", "DoneEnterNoLight" })
+            animation.GetClip(name).SetCurve("Bip001/Pelvis", typeof(Transform), "localPosition.z", AnimationCurve.Linear(0f, 0f, 2.5f, 2f));
         model.AddComponent<LegAnimator>();
         WardenAnimationEventHandler handler = model.AddComponent<WardenAnimationEventHandler>();
         handler.Pelvis = Child("Pelvis", Child("Bip001", model.transform, at).transform, at).transform;

@@ -52,6 +52,7 @@ public class WardenTests : EngineTest
         door.doorOpeningSounds = door.doorClosingSounds = new AudioClip[0];
         door.WardenStartPosInside = Child("Start Inside", root, new Vector3(5f, 0f, -1f));
         door.WardenStartPosOutside = Child("Start Outside", root, new Vector3(5f, 0f, 1f));
+        door.WardenStartPosOutside.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
         door.state = open ? DoorHandle.State.open : DoorHandle.State.closed;
         return door;
     }
@@ -187,15 +188,23 @@ public class WardenTests : EngineTest
             lightSwitch.switchOnSound = lightSwitch.switchOffSound = new AudioClip[0];
             r.GetComponentInChildren<Animation>().GetClip("DoneExitLight_finalCopy").AddEvent(new AnimationEvent { functionName = "DoToggleLight", time = 2f });
         });
+        PlayerState.Instance.currentState = PlayerState.State.hiding;
         HashSet<string> played = new HashSet<string>();
         bool doorPlayed = false;
         Assert.Equal(new[] { S.patrolling, S.interacting, S.patrolling },
             Run(runner, () => (doorPlayed |= door.doorAnim.IsPlaying("ExitLight")) && runner.state == S.patrolling, played));
         Assert.Contains("DoneExitLight_finalCopy", played);
-        Assert.True(Flat(runner.transform.position, door.WardenStartPosInside.transform.position) < 0.05f);
+        Assert.True(Flat(runner.transform.position, door.WardenStartPosOutside.transform.position) < 0.2f);
         Assert.False(GameObject.Find("Room A").GetComponent<Room>().isLit);
         Assert.True(runner.GetComponent<AIPatrol>().enabled);
         Assert.Equal(DoorHandle.State.closed, door.state);
+        Assert.True(Host.StepUntil(() => Flat(runner.transform.position, new Vector3(5f, 0f, 4f)) < 0.3f, 300));
+
+        played.Clear();
+        Assert.Equal(new[] { S.patrolling, S.interacting, S.patrolling },
+            Run(runner, () => played.Contains("DoneEnterLight_finalCopy") && runner.state == S.patrolling, played));
+        Assert.True(Flat(runner.transform.position, door.WardenStartPosInside.transform.position) < 0.2f);
+        Assert.True(Host.StepUntil(() => Flat(runner.transform.position, new Vector3(5f, 0f, -4f)) < 0.3f, 300));
         Assert.Empty(Host.Errors);
     }
 
