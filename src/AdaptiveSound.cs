@@ -64,6 +64,7 @@ public class AdaptiveSound : MonoBehaviour {
 			else
 			{
 				startFade = false;
+				nextAudio.volume = 1.0f;
 				// After the fade the roles swap, so the faded-out source becomes the next one to
 				// load.
 				AudioSource temp = currentlyPlaying;

@@ -43,9 +43,13 @@ public class PlayerFootstepSoundwaveEmitter : MonoBehaviour
 
 	private void OnEnable()
 	{
-		// The coroutine restarts on every enable. Disabling the component makes the loop end at
-		// its next check.
+		// The coroutine restarts on every enable; OnDisable stops the old one.
 		StartCoroutine(DoEmitFootstepSoundToWardens());
+	}
+
+	private void OnDisable()
+	{
+		StopAllCoroutines();
 	}
 
 	private void OnDrawGizmos()
@@ -234,6 +238,10 @@ public class PlayerFootstepSoundwaveEmitter : MonoBehaviour
 				audio.loop = true;
 			}
 		}
+
+		// A loop kept from before a stop may have faded, so it plays at its volume again.
+		if (audio.clip == footstepsWalk) audio.volume = WalkVolume;
+		else if (audio.clip == footstepsSneak) audio.volume = SneakVolume;
 	}
 
 	/// <summary>

@@ -39,6 +39,8 @@ public class SoundTrigger : MonoBehaviour {
 			}
 			else
 			{
+				foreach(AudioSource source in audiosources)
+					source.volume = maxVolume;
 				fadeIn = false;
 			}
 		}
@@ -57,7 +59,7 @@ public class SoundTrigger : MonoBehaviour {
 			{
 				foreach(AudioSource source in audiosources)
 				{
-					audio.volume = 0;
+					source.volume = 0;
 					source.Stop();
 				}
 				fadeOut = false;

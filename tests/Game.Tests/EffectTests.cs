@@ -267,6 +267,7 @@ public class EffectTests : EngineTest
         Assert.Equal(100f, Camera.main.farClipPlane);
         Assert.Equal(Mathf.Sqrt(10f) + 50f, global[1].startDistance, 3);
         Assert.Equal(scene.defaultFogDensity, Camera.main.GetComponent<FogProbe>().seen);
+        Assert.Equal(fog.fogColor, scene.defaultFogColor);
         Assert.Equal(0.04f, RenderSettings.fogDensity);
 
         float thin = scene.defaultFogDensity;
@@ -363,6 +364,15 @@ public class EffectTests : EngineTest
     }
 
     [Fact]
+    public void ASoundTriggerWithNoFadesPlaysAtFullVolumeOnTheThirdEntry()
+    {
+        GameObject player = null; SoundTrigger zone = null;
+        Host.Build(() => zone = Zone<SoundTrigger>(player = Player(), "birds"));
+        for (int entry = 0; entry < 3; entry++) { Host.Step(1); Walk(player, 0f); Host.Step(2); Walk(player, -10f); }
+        Assert.Equal(1f, Playing(zone, "birds").volume);
+    }
+
+    [Fact]
     public void ThreeDSoundTriggerPlaysAClipOnEntryWithoutCuttingOneOff()
     {
         GameObject player = null; ThreeDSoundTrigger zone = null;
@@ -385,7 +395,8 @@ public class EffectTests : EngineTest
         {
             Player();
             music = Make("Music", null, "Untagged", "calm", "none").AddComponent<AdaptiveSound>();
-            music.stateSounds = new[] { new AdaptiveSound.StateSound { state = PlayerState.State.hiding, sound = Clip("tense"), duration = 1f } };
+            music.stateSounds = new[] { new AdaptiveSound.StateSound { state = PlayerState.State.hiding, sound = Clip("tense"), duration = 1f },
+                new AdaptiveSound.StateSound { state = PlayerState.State.looking, sound = Clip("alarm") } };
         });
         Host.Step(1);
         Assert.Equal(1f, Playing(music, "calm").volume);
@@ -396,6 +407,9 @@ public class EffectTests : EngineTest
         Host.Step(30);
         Assert.Null(Playing(music, "calm"));
         Assert.True(Playing(music, "tense").volume > 0.95f);
+        PlayerState.Instance.currentState = PlayerState.State.looking;
+        Host.Step(1);
+        Assert.Equal(1f, Playing(music, "alarm").volume);
     }
 
     [Fact]
