@@ -25,6 +25,14 @@ public class CameraRenderSetting : MonoBehaviour
     // Use this for initialization
     void Start()
     {
+        // Starts from the scene fog, so a fresh component changes nothing until its fields are
+        // edited.
+        defaultFog = RenderSettings.fog;
+        defaultFogColor = RenderSettings.fogColor;
+        defaultFogDensity = RenderSettings.fogDensity;
+        defaultFogStartDistance = RenderSettings.fogStartDistance;
+        defaultFogEndDistance = RenderSettings.fogEndDistance;
+
         // Record the global settings, if overridden by the user, they will be updated before the camera renders..
         _global_fog = RenderSettings.fog;
         _global_fogColor = RenderSettings.fogColor;

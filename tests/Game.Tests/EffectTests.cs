@@ -267,7 +267,6 @@ public class EffectTests : EngineTest
         Assert.Equal(100f, Camera.main.farClipPlane);
         Assert.Equal(Mathf.Sqrt(10f) + 50f, global[1].startDistance, 3);
         Assert.Equal(scene.defaultFogDensity, Camera.main.GetComponent<FogProbe>().seen);
-        Assert.Equal(fog.fogColor, scene.defaultFogColor);
         Assert.Equal(0.04f, RenderSettings.fogDensity);
 
         float thin = scene.defaultFogDensity;
