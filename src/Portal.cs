@@ -73,6 +73,7 @@ public class Portal : BasePortal
 
 	private Rigidbody rb;
 	private Vector3 prevPlayerLocalPosition = Vector3.zero;
+	private Vector3 prevPlayerLocalPosition_exit = Vector3.zero;
 	private Vector3 prevPosition = Vector3.zero;
 	public GameObject characterMotor;
 	public CharacterMotor characterMotorScript;
@@ -276,7 +277,7 @@ public class Portal : BasePortal
 		playerVelocity = Vector3.Normalize(playerVelocity);
 
 		// Each doorway is handled twice per frame with the same prevPosition, since it is only
-		// updated after the loop.
+		// updated after the loop or by a teleport.
 		for(int i = 0;i < 2;i++)
 		{
 			HandlePortal(entranceRen, true);
@@ -334,13 +335,12 @@ public class Portal : BasePortal
 		// the front side (>= 0).
 		float teleportLocalZ = Vector3.Dot(playerVelocity, thisPortal.transform.forward);
 
-			if(prevPlayerLocalPosition.z >= 0 && teleportLocalZ < 0)
+			// Entrance and exit handling each keep their own previous local position.
+			if((isEntrance ? prevPlayerLocalPosition : prevPlayerLocalPosition_exit).z >= 0 && teleportLocalZ < 0)
 			{
-				// prevPlayerLocalPosition is shared by entrance and exit handling, so the two
-				// calls each frame overwrite each other's value.
 				StartCoroutine(DoTeleport(localScale, localPosition, localEulerAngles, isEntrance, thisPortal));
 			}
-			prevPlayerLocalPosition = localPosition;
+			if(isEntrance) prevPlayerLocalPosition = localPosition; else prevPlayerLocalPosition_exit = localPosition;
 			mainPlayerTFM.parent = parentTFM;
 
 			SetPortalCameraPosition(isEntrance);
@@ -522,6 +522,8 @@ public class Portal : BasePortal
 		// leaving the player without a parent.
 		mainPlayerTFM.parent = portalGO.transform;	
 		mainPlayerTFM.parent = null;
+		// The later passes of this frame sample the path from here, not back through the doorway.
+		prevPosition = mainPlayerTFM.position;
 	}
 
 	void TeleportThroughExits(Vector3 localScale,Vector3 mainPlayerPosition, Transform portal, GameObject portalGO, Vector3 localPosition, Vector3 localEulerAngles, float dotProduct)
@@ -549,6 +551,7 @@ public class Portal : BasePortal
 		mainPlayerTFM.parent = portalGO.transform;
 		mainPlayerTFM.parent = null;
 		portal.Rotate(Vector3.up * 180); // Temporary solution. Need to find a way to rotate when altering the dot product positive instead of this.
+		prevPosition = mainPlayerTFM.position;
 	}
 
 	void OnDrawGizmos()

@@ -63,6 +63,7 @@ public class SinglePortal : BasePortal {
     public float portalSize = 1.0f;
 
     private Vector3 prevPlayerLocalPosition = Vector3.zero;
+    private Vector3 prevPlayerLocalPosition_exit = Vector3.zero;
     private Vector3 prevPosition = Vector3.zero;
     private float teleportTime = 0;
 
@@ -180,7 +181,7 @@ public class SinglePortal : BasePortal {
         playerVelocity = Vector3.Normalize(playerVelocity);
 
         // The loop runs twice, so each portal is handled twice per frame and the second pass sees
-        // prevPlayerLocalPosition left by the first.
+        // the previous local position that the first left for that portal.
         for (int i = 0; i < 2; i++) // Handle each portal (entrance, exit)
         {
             HandlePortal(entranceRen, true);
@@ -226,12 +227,12 @@ public class SinglePortal : BasePortal {
         facingDot = Vector3.Dot(playerVelocity, correctPortal.transform.forward);
         
         // Previous checks should prevent player from teleporting when near the portal and touching the collider
-        if(prevPlayerLocalPosition.z >= 0.0f && facingDot < 0.0f)
+        if((isEntrance ? prevPlayerLocalPosition : prevPlayerLocalPosition_exit).z >= 0.0f && facingDot < 0.0f)
         {
             StartCoroutine(DoTeleport(localPosition, localEulerAngles,  isEntrance));
         }
 
-        prevPlayerLocalPosition = localPosition;
+        if (isEntrance) prevPlayerLocalPosition = localPosition; else prevPlayerLocalPosition_exit = localPosition;
 
         mainPlayerTFM.parent = curParent; // make sure to reset player's parent
         SetPortalCameraPosition(isEntrance);

@@ -78,6 +78,20 @@ public class PortalTests : EngineTest
     }
 
     [Fact]
+    public void ADoorwayFacingBackAlongTheWorldAxisStillMovesThePlayerThroughIt()
+    {
+        Portal portal = BuildPortal(false);
+        portal.entrance.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        portal.exit.transform.position = V(8, 1, 0);
+        player.transform.position = V(0, 1, -2.5f);
+        player.transform.rotation = Quaternion.identity;
+        Walk(17, 0.125f);
+        Assert.Same(portal.entrance, portal.thisPortal);
+        Near(V(8, 1, -0.075f), player.transform.position);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void ASecondDoorwayPairTakesThePlayerToItsOwnExit()
     {
         Portal portal = BuildPortal(true);
@@ -136,6 +150,15 @@ public class PortalTests : EngineTest
         Host.Step(1);
         Near(exit.forward * 2f, body.velocity);
         Assert.False(portal);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ASinglePortalWhoseExitFacesBackStillMovesThePlayerThroughItsEntrance()
+    {
+        BuildSinglePortal(V(0, 1, 3), Quaternion.Euler(0f, 180f, 0f));
+        Walk(11, 0.25f);
+        Near(V(6, 1, 0.06f), player.transform.position);
         Assert.Empty(Host.Errors);
     }
 
