@@ -242,8 +242,7 @@ public class Portal : BasePortal
 			portal_1GO.GetComponent<MeshRenderer>().materials = portalMaterial;
 		}
 		
-		// portal_2GO is only set when hasPortalNextToIt, while exit_2 is checked alone; with a
-		// second exit but no neighbour, portalMaterials[1] is still null here.
+		// portal_2GO and portalMaterials[1] are only set when hasPortalNextToIt.
 		if(portal_2GO)
 		{
 			Material[] portalMaterial_2 = new Material[1];
@@ -258,7 +257,7 @@ public class Portal : BasePortal
 			exit.GetComponent<MeshRenderer>().materials = portal_exitMat;
 		}
 		
-		if(exit_2)
+		if(exit_2 && hasPortalNextToIt)
 		{
 			Material[] portal_exitMat = new Material[1];
 			portal_exitMat[0] = portalMaterials[1];
