@@ -40,7 +40,7 @@ public class GameState : MonoBehaviour {
 	void Awake () {
 		// A GameState arriving with a reloaded scene is removed, so the persistent one keeps its
 		// saved state.
-		if(instance != null)
+		if(instance != null && instance != this)
 		{
 			Destroy(this.gameObject);
 			return;
@@ -67,11 +67,18 @@ public class GameState : MonoBehaviour {
 		{ 
 			levelToLoad = Application.loadedLevelName;
 		}
-		hideControllerScript = player.GetComponent<HideController>();
+		if(player)
+		{
+			hideControllerScript = player.GetComponent<HideController>();
+		}
 		
 		DontDestroyOnLoad(this.gameObject);
-		vig = Camera.main.GetComponent<Vignetting>();
-		camController = Camera.main.GetComponent<CameraController>();
+		// The main camera may come with the player, who may not be here yet.
+		if(Camera.main)
+		{
+			vig = Camera.main.GetComponent<Vignetting>();
+			camController = Camera.main.GetComponent<CameraController>();
+		}
 	
 	}
 	#endregion
@@ -217,10 +224,14 @@ public class GameState : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		if(!player) {
-			player = GameObject.FindWithTag("Player").transform;
+			GameObject playerObj = GameObject.FindWithTag("Player");
+			if(playerObj) {
+				player = playerObj.transform;
+			}
 		}
 		
-		if(initialSpawnPoint) {
+		// A player who comes later is placed by FindAndPlacePlayerWhenItExists.
+		if(initialSpawnPoint && player) {
 			player.position = initialSpawnPoint.position;
 			player.rotation = initialSpawnPoint.rotation;
 		}

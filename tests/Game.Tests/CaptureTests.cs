@@ -136,6 +136,25 @@ public class CaptureTests : EngineTest
         Assert.Equal(1f, PlayerState.Instance.currentDrugLevel);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void AGameStateReadBeforeItWakesAndBeforeThePlayerComesStaysAndPlacesHerWhenSheDoes()
+    {
+        GameState state = null;
+        Host.Build(() =>
+        {
+            Scenes.Zone("Zone 1", Vector3.zero, null);
+            state = ((GameObject)Object.Instantiate(Resources.Load("_Prefabs/_GameState"))).GetComponent<GameState>();
+            Assert.Same(state, GameState.Instance); // as another object's Awake may, before this one's
+        });
+        Host.Step(2);
+        GameObject player = (GameObject)Object.Instantiate(Resources.Load("_Prefabs/Player"));
+        Host.Step(2);
+        Assert.True(state);
+        Assert.Same(player.transform, state.player);
+        Assert.True(Near(Zone1Spawn, player.transform.position));
+        Assert.Empty(Host.Errors);
+    }
 }
 
 /// <summary>J14 from a search: the player hidden in the closet with her game running is found by a warden's room check and caught from the closet.</summary>
