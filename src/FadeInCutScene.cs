@@ -196,6 +196,13 @@ public class FadeInCutScene : MonoBehaviour {
 		}
 	}
 	
+	// The level load destroys this object and stops its coroutines before they get past the load,
+	// so the volume that the fade dropped is put back here.
+	void OnDestroy()
+	{
+		AudioListener.volume = initialVolume;
+	}
+	
 	public IEnumerator FadeIn()
 	{
 		while (fadeOutTexture.color.a > 0f)

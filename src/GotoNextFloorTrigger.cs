@@ -5,6 +5,13 @@ public class GotoNextFloorTrigger : MonoBehaviour {
 
 	public string floorLevelName = "Second_Floor_1";
 
+	// The video shows only once NextLevel enables this on the player's entry, so Start and the
+	// DontDestroyOnLoad come then too.
+	void Awake()
+	{
+		enabled = false;
+	}
+
 	void Start() 
 	{
 		// An empty name only logs a warning; NextLevel loads the floor named here.

@@ -41,7 +41,7 @@ public class LevelTests : EngineTest
         Assert.True(AudioListener.volume < 1f);
         Assert.True(Host.StepUntil(() => picture.color.a >= 150f / 255f, 100));
         Assert.True(Host.StepUntil(() => Application.loadedLevelName == "level1_zone1", 100));
-        Assert.Equal(0f, AudioListener.volume);
+        Assert.Equal(1f, AudioListener.volume);
         Assert.Empty(Host.Errors);
     }
 
@@ -147,7 +147,6 @@ public class LevelTests : EngineTest
         {
             stairs = Trigger("Stairs", new Vector3(12f, 1f, 0f));
             stairs.AddComponent<GotoNextFloorTrigger>().video = video;
-            stairs.GetComponent<GotoNextFloorTrigger>().enabled = false;
             stairs.AddComponent<NextLevel>();
         });
         Host.Step(1);
