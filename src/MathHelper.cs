@@ -137,8 +137,8 @@ public class MathHelper : MonoBehaviour
 		color.g /= 255;
 		color.b /= 255;
 		
-		// Alpha 0 makes the returned colour fully transparent.
-		color.a = 0;
+		// The code has no alpha, so the colour is opaque.
+		color.a = 1;
 		
 		return color;
 	}
@@ -156,6 +156,10 @@ public class MathHelper : MonoBehaviour
 		if(val<1)//weighted indexes
 		{
 			int randVal = (int)(UnityEngine.Random.value*weightedIndexes.Length);
+			if(randVal == weightedIndexes.Length)
+			{
+				randVal = 0;
+			}
 			returnVal = weightedIndexes[randVal];
 			valChosen = true;
 		}

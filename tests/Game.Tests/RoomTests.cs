@@ -284,7 +284,7 @@ public class RoomTests : EngineTest
     {
         Assert.Equal(0.25f, MathHelper.GetRangePercentage(0f, 10f, 2.5f), 4);
         Assert.Equal(0.5f, MathHelper.GetSmoothRangePercentage(0f, 10f, 5f), 4);
-        Assert.Equal(new Color(52f / 255f, 52f / 255f, 161f / 255f, 0f), MathHelper.ReadHexColor("3434A1"));
+        Assert.Equal(new Color(52f / 255f, 52f / 255f, 161f / 255f, 1f), MathHelper.ReadHexColor("3434A1"));
         Texture2D copy = new Texture2D(1, 1);
         Texture2DHelper.CopyImageToImage(Texture2DHelper.GetBlackImage(), copy);
         Assert.Equal(Color.black, copy.GetPixel(0, 0));
