@@ -12,6 +12,8 @@ public class DontDestroyOnLoadScript : MonoBehaviour {
 	}
 
     void OnLevelWasLoaded() {
+        // A wait from an earlier load is dropped, so only one polls for the camera.
+        StopAllCoroutines();
         StartCoroutine(MoveToCameraWhenAvailable());
     }
 

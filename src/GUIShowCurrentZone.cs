@@ -25,6 +25,7 @@ public class GUIShowCurrentZone : MonoBehaviour {
 	}
 
 	void OnGUI () {
-		GUI.Label(new Rect(300, 10, 100, 20), zone.ToString());
+		if(zone)
+			GUI.Label(new Rect(300, 10, 100, 20), zone.ToString());
 	}
 }

@@ -21,10 +21,10 @@ public class MenuScript : MonoBehaviour {
 	public float ySize;
 	
 	/// <summary>
-	/// Field initialisers run off the main thread in Unity, where Screen is not meant to be read;
-	/// Update overwrites this anyway.
+	/// Set in Start, as Screen may not be read while the component is made; Update overwrites this
+	/// anyway.
 	/// </summary>
-	public float lbSize = Screen.width * 0.01f;
+	public float lbSize;
 	public float languageButtonSize;
 	
 	CSV_Parser language;
@@ -73,6 +73,7 @@ public class MenuScript : MonoBehaviour {
 	// Use this for initialization
 	void Start () 
 	{
+		lbSize = Screen.width * 0.01f;
 		language = GameObject.FindGameObjectWithTag("LanguageManager").GetComponent<CSV_Parser>();
 		languageToggle = GameObject.FindGameObjectWithTag("LanguageManager").GetComponent<LanguageManager>();
 		credits = GetComponent<GUIText>();

@@ -220,6 +220,10 @@ public class TutorialController : MonoBehaviour {
     /// </summary>
     public void TutorialEvent(GameObject trigger)
     {
+        if (!enabled)
+        {
+            return;
+        }
         if (trigger.gameObject.name == "Sneak Trigger")
         {
             // Stopping running fades first keeps two fade coroutines from fighting over the text
