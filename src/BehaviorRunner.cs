@@ -511,6 +511,10 @@ public class BehaviorRunner : MonoBehaviour {
 		if (PlayerState.Instance.currentState == PlayerState.State.hiding && playerGO && 
 			Room.FindCurrentRoom(position) == Room.FindCurrentRoom(playerGO.transform.position)) {
 			WardenAnimationEventHandler animationEvents = GetComponentInChildren<WardenAnimationEventHandler>();
+			// Falls back to searching up the parents when the handler is not on a child, as the alert does.
+			for (Transform t = transform.parent; !animationEvents && t; t = t.parent) {
+				animationEvents = t.GetComponent<WardenAnimationEventHandler>();
+			}
 			yield return animationEvents.StartCoroutine(animationEvents.HeadSearchLeftRight());
 			stateForNextTick = newState;
 			EnterNewState ();

@@ -138,7 +138,7 @@ public class WardenAnimationEventHandler : MonoBehaviour
 		
 		animation["Alert90Left"].layer = 20;
 		// Additive alert turns add a neck offset to whatever pose plays underneath instead of
-		// replacing it. Alert45Right is left with the default blend mode.
+		// replacing it.
 		animation["Alert90Left"].blendMode = AnimationBlendMode.Additive;
 		animation["Alert90Left"].AddMixingTransform(theNeck);
 		
@@ -151,6 +151,7 @@ public class WardenAnimationEventHandler : MonoBehaviour
 		animation["Alert90Right"].AddMixingTransform(theNeck);
 		
 		animation["Alert45Right"].layer = 20;
+		animation["Alert45Right"].blendMode = AnimationBlendMode.Additive;
 		animation["Alert45Right"].AddMixingTransform(theNeck);
 		
 		animation["Alert180"].layer = 10;
@@ -483,9 +484,9 @@ public class WardenAnimationEventHandler : MonoBehaviour
             yield return new WaitForEndOfFrame();
 		}
 		
-		// When the clip ends, the fade and reload is started a second time, in addition to the one
-		// fired at 5.9 seconds.
-		StartCoroutine(CatchThePlayer.FadeToBlackAndReload());
+		// A clip that ends before 5.9 seconds starts the fade and reload here instead.
+		if(!unChilded)
+			StartCoroutine(CatchThePlayer.FadeToBlackAndReload());
 	}
 	
 	// Catch player from the front in the hallway
@@ -982,7 +983,9 @@ public class WardenAnimationEventHandler : MonoBehaviour
 			
 			animation["MotionGroup1"].weight = 1 - animation[thisAnimation].weight;
 			
-			if(animation[thisAnimation].weight < 1f && !runningRotationPositionFix && animation[thisAnimation].time > animation[thisAnimation].length / 2f)
+			// The root fix is for a parented clip; this one plays with the model still a child of
+			// the warden.
+			if(transform.parent != warden.transform && animation[thisAnimation].weight < 1f && !runningRotationPositionFix && animation[thisAnimation].time > animation[thisAnimation].length / 2f)
 			{
 				fixInitialRotation = warden.transform.rotation.eulerAngles.y;
 				fixInitialPosition = warden.transform.position;
@@ -1085,6 +1088,7 @@ public class WardenAnimationEventHandler : MonoBehaviour
 		bool catchPlayerStarted = false;
 		bool childed = false;
 		bool unChilded = false;
+		bool didFade = false;
 		
 		string thisAnimation = "TableSyringe_finalCopy";
 		animation.CrossFade(thisAnimation, 0.5f);
@@ -1144,9 +1148,10 @@ public class WardenAnimationEventHandler : MonoBehaviour
 			}
 
 			// Fade to black (also ensures camera doesn't parent with player)
-			if(animation[thisAnimation].time > 14.00f)
+			if(animation[thisAnimation].time > 14.00f && !didFade)
 			{
 				StartCoroutine(CatchThePlayer.FadeToBlackAndReload());
+				didFade = true;
 			}
 
             yield return new WaitForEndOfFrame();
@@ -1196,6 +1201,7 @@ public class WardenAnimationEventHandler : MonoBehaviour
 		bool catchPlayerStarted = false;
 		bool childed = false;
 		bool unChilded = false;
+		bool didFade = false;
 		
 		string thisAnimation = "SofaSyringe_finalCopy";
 		animation.CrossFade(thisAnimation, 0.5f);
@@ -1258,9 +1264,10 @@ public class WardenAnimationEventHandler : MonoBehaviour
 			}
 
 			// Fade to black (also ensures camera doesn't parent with player)
-			if(animation[thisAnimation].time > 20.5f)
+			if(animation[thisAnimation].time > 20.5f && !didFade)
 			{
 				StartCoroutine(CatchThePlayer.FadeToBlackAndReload());
+				didFade = true;
 			}
 
             yield return new WaitForEndOfFrame();

@@ -129,8 +129,7 @@ public class WardenSounds : MonoBehaviour{
 				else
 				{
 					// A floor without FloorSoundProperties reuses the last known floor type. If no
-					// floor has been seen yet, that value is null and the access to floorType
-					// throws.
+					// floor has been seen yet, that value is null and no footstep plays.
 					PlayFootstepAudioClip(lastStepSoundType);
 				}
 			}
@@ -160,6 +159,8 @@ public class WardenSounds : MonoBehaviour{
 			}
 		}
 		//Play Footstep sounds depending on floor type
+		if(se == null)
+			return;
 		if(se.floorType == GlobalAIHearingParams.FloorType.carpet)
 		{
 			// The three alert states use the run clips and RunVolume. Every other state falls to

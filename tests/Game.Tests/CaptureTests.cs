@@ -138,11 +138,14 @@ public class CaptureTests : EngineTest
     }
 }
 
-/// <summary>J14 from a search: the player hidden in the closet with her game running is found by a warden's room check and caught from the closet.</summary>
+/// <summary>J14 from a search: the player hidden in the closet with her game running is found by a warden's room check and caught from her spot, taken as a closet, a bed or a desk.</summary>
 public class SearchCaptureTests : HidingSceneTest
 {
-    [Fact]
-    public void ASearchThatFindsTheHidingPlayerPlaysTheCaptureFromTheClosetThenTheReloadFollows()
+    [Theory]
+    [InlineData(HidingPlace.HidingPlaceType.closet, "ClosetSyringe_finalCopy")]
+    [InlineData(HidingPlace.HidingPlaceType.bed, "SofaSyringe_finalCopy")]
+    [InlineData(HidingPlace.HidingPlaceType.desk, "TableSyringe_finalCopy")]
+    public void ASearchThatFindsTheHidingPlayerPlaysTheCaptureFromHerSpotThenTheReloadFollowsOnce(HidingPlace.HidingPlaceType type, string capture)
     {
         // The hiding scene with what the capture and the reload read, reloaded as "Ward".
         Host.RegisterScene("Ward", () =>
@@ -158,6 +161,8 @@ public class SearchCaptureTests : HidingSceneTest
             cam.gameObject.AddComponent<BlurVignetting>().enabled = false;
             girl.animation.AddClip(new AnimationClip { length = 2f }, "StandUp");
             closet.WardenGoToFindPlayer = closet.wardenGoTo;
+            closet.hidingPlaceType = type;
+            Make("Body", Vector3.zero, girl.transform).AddComponent<SkinnedMeshRenderer>();
             closet.GetComponentInChildren<Animation>().AddClip(new AnimationClip { length = 3f }, "PleaseDontCrash");
             Make("Spawn Point", new Vector3(0f, 1f, 0f), null, "Respawn").AddComponent<SpawnPoint>();
             AstarPath astar = Make("A*", Vector3.zero).AddComponent<AstarPath>();
@@ -193,14 +198,21 @@ public class SearchCaptureTests : HidingSceneTest
         Assert.True(Host.StepUntil(() => catcher.playerCaught, 2000));
         Assert.Same(closet, catcher.hidingPlace);
         Animation model = runner.GetComponentInChildren<Animation>(), door = closet.GetComponentInChildren<Animation>();
-        Assert.True(Host.StepUntil(() => model.IsPlaying("ClosetSyringe_finalCopy"), 500));
-        Assert.True(Host.StepUntil(() => door.IsPlaying("PleaseDontCrash"), 200));
+        Assert.True(Host.StepUntil(() => model.IsPlaying(capture), 500));
+        Assert.True(Host.StepUntil(() => door.IsPlaying("PleaseDontCrash") || type != HidingPlace.HidingPlaceType.closet && !board.gameObject.activeSelf, 200));
         Assert.False(board.gameObject.activeSelf);
+        // The fade starts once: its vignette, turned off again, stays off.
+        BlurVignetting fade = cam.GetComponent<BlurVignetting>();
+        Assert.True(Host.StepUntil(() => fade.enabled, 1200));
+        fade.enabled = false;
+        Host.Step(5);
+        Assert.False(fade.enabled);
         GameObject caught = player;
-        Assert.True(Host.StepUntil(() => !caught, 1000));
+        Assert.True(Host.StepUntil(() => !caught, 1500));
         Host.Step(1);
-        Assert.Equal(drugLevel + 1f, PlayerState.Instance.currentDrugLevel);
         Assert.True(GameObject.FindWithTag("Girl").animation.IsPlaying("StandUp"));
+        Host.Step(20);
+        Assert.Equal(drugLevel + 1f, PlayerState.Instance.currentDrugLevel);
         Assert.Empty(Host.Errors);
     }
 }

@@ -147,4 +147,25 @@ public class WardenSearchTests : EngineTest
         Assert.Equal(BehaviorRunner.AIState.patrolling, runner.state);
         Assert.Empty(Host.Errors);
     }
+
+    [Fact]
+    public void TheHeadSearchAlsoStartsWhenTheSoundIsReachedWithTheWardenUnderHisModelsPelvis()
+    {
+        BehaviorRunner runner = Scene(new Vector3(-3f, 0f, -9.5f), p =>
+        {
+            WardenSounds sounds = GameObject.FindWithTag("Warden").GetComponent<WardenSounds>();
+            sounds.helloSoundsLight = sounds.whoSoundsLight = sounds.nellieSoundsLight = new AudioClip[0];
+        }, false);
+        HideAtTheDesk();
+        Animation model = runner.GetComponentInChildren<Animation>();
+        AIGoto go = runner.GetComponent<AIGoto>();
+        GlobalAIHearingParams.Instance.EmitSoundToWardens(new Vector3(-5f, 0f, -7f), 8f);
+        Assert.True(Host.StepUntil(() => go.enabled, 500));
+        // Hung under the pelvis as a door clip hangs him, the warden reaches the sound.
+        model.GetComponent<WardenAnimationEventHandler>().makeAnimationParent();
+        go.endOfPathReached = true;
+        Assert.True(Host.StepUntil(() => model.IsPlaying("HeadLeftRight_copy"), 10));
+        Assert.True(Host.StepUntil(() => runner.handleStateChange && GameObject.Find("Room A RP"), 500));
+        Assert.Empty(Host.Errors);
+    }
 }

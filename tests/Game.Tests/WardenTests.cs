@@ -220,7 +220,6 @@ public class WardenTests : EngineTest
         BehaviorRunner runner = Scene(new Vector3(0f, 0f, -5f), new Vector3(0f, 0f, 5f), Vector3.zero, r =>
         {
             r.enabled = false;
-            GameObject.Find("Room A").transform.Find("Floor").gameObject.AddComponent<FloorSoundProperties>().floorType = GlobalAIHearingParams.FloorType.stone;
             sounds = r.GetComponent<WardenSounds>();
             sounds.footstepWalkClipsStone = Sounds("walk 1", "walk 2");
             sounds.footstepRunClipsStone = Sounds("run 1", "run 2");
@@ -234,6 +233,10 @@ public class WardenTests : EngineTest
             animation["MotionGroup1"].wrapMode = WrapMode.Loop;
             animation.Play("MotionGroup1");
         });
+        // The first steps land on a floor without sound properties: no footstep plays.
+        Host.Step(50);
+        Assert.Null(sounds.audio.clip);
+        GameObject.Find("Room A").transform.Find("Floor").gameObject.AddComponent<FloorSoundProperties>().floorType = GlobalAIHearingParams.FloorType.stone;
         Func<S, int, string> heard = (state, frames) =>
         {
             runner.state = state;
