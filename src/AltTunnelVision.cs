@@ -42,6 +42,8 @@ public class AltTunnelVision : Minigame {
 	private bool startGreen ;
 	private int greenCount;
 	private bool pressedSpace;
+	private bool pressedButton;
+	private int pressFrame = -1;
 	private bool missed;
 	private float timeSpacePressed;
 	private Color newColor;
@@ -76,6 +78,7 @@ public class AltTunnelVision : Minigame {
 				greenCount = 0;
 				missOnce = true;
 				pressedSpace = false;
+				pressedButton = false;
 				pausedGame = GameObject.FindGameObjectWithTag("Player").GetComponent<PauseGame>();
 			}
 			else 
@@ -85,7 +88,13 @@ public class AltTunnelVision : Minigame {
 		}
 	}
 	
-	// Update is called once per frame
+	// A press counts once per rendered frame; one made in a frame without a physics step is
+	// kept here for the next step.
+	void Update ()
+	{
+		if (startGame && !pausedGame.pauseGame && Input.GetButtonDown("Minigames") && pressFrame != Time.frameCount) pressedButton = true;
+	}
+	
 	void FixedUpdate () 
 	{
 		// Counts physics steps, not seconds; with the defaults a pulse begins every 120 steps.
@@ -167,8 +176,10 @@ public class AltTunnelVision : Minigame {
 					vig.tint = Color.black;
 				}
 				// key down
-				if (Input.GetButtonDown("Minigames"))
+				if ((Input.GetButtonDown("Minigames") && pressFrame != Time.frameCount) || pressedButton)
 				{
+					pressFrame = Time.frameCount;
+					pressedButton = false;
 					if (startGreen && greenCount == 0)
 					{
 						// player has pressed the key while we were green
@@ -296,12 +307,12 @@ public class AltTunnelVision : Minigame {
 		return missed;
 	}
 	/// <summary>
-	/// Returns 60 only when misses exactly equals nrMisses; otherwise 10 more per 5 misses, for
-	/// example 12 misses gives 25 + 2 * 10 = 45.
+	/// Returns 60 once misses reaches nrMisses; otherwise 10 more per 5 misses, for example 12
+	/// misses gives 25 + 2 * 10 = 45.
 	/// </summary>
 	public override int GetCurrentWeight()
 	{
-		if (misses == nrMisses)
+		if (misses >= nrMisses)
 			return 60;//full strength
 		return 25 + (misses / 5)*10;//medium strength
 	}

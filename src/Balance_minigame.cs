@@ -168,7 +168,8 @@ public class Balance_minigame : Minigame
 				shakeInterval--;
 			}
 				
-			if(Input.GetButtonUp("Minigames")) 
+			// The held state is read, as a release can fall on a frame with no physics step.
+			if(!Input.GetButton("Minigames")) 
 			{
 				pushPower = originalPushPower;
 			}    

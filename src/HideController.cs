@@ -197,6 +197,8 @@ public class HideController : MonoBehaviour
 				// When the tracked guard leaves the room the game stops; with playingMinigame
 				// cleared, another guard in the room can start it again.
 				currentMinigame.StopGame();
+				// A start still pending for a guard that has already left is cancelled with it.
+				CancelInvoke("StartUpGame");
 				playingMinigame = false;
 				currentWarden = null;
 			}

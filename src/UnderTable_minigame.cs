@@ -25,14 +25,14 @@ public class UnderTable_minigame : MonoBehaviour
         // as the minigame object.
         tempVar0.z = tempVar0.z - Camera.main.transform.position.z + transform.position.z;
         mouse.position = tempVar0;
-        if(Vector3.Distance(transform.position, newPosition)>0)
+        if(Vector3.Distance(transform.position, newPosition)>0.1f)
         {
        
-        rigidbody.AddRelativeForce(Vector3.Normalize(transform.position - newPosition) *Time.deltaTime * speed, ForceMode.Impulse);
+        rigidbody.AddForce(Vector3.Normalize(newPosition - transform.position) *Time.deltaTime * speed, ForceMode.Impulse);
     }
         else
         {
-            // Picks a new random target once the object reaches the current one.
+            // Picks a new random target once the object comes within 0.1 of the current one.
             newPosition = Random.insideUnitCircle * circleSize;
             transform.LookAt(newPosition);
         }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -110,6 +111,14 @@ public class HidingTests : HidingSceneTest
 		Assert.Same(player.transform, cam.transform.parent);
 		Assert.True(hide.hidden);
 		Assert.Equal(CameraController.RotationAxes.CamOnly, Look.axes);
+
+		warden.transform.position = new Vector3(-2f, 1f, -3f);
+		Host.Step(1);
+		Assert.True(hc.playingMinigame);
+		warden.transform.position = new Vector3(20f, 1f, 0f);
+		Host.Step(100);
+		Assert.False(hc.playingMinigame);
+		Assert.Null(GameObject.Find("Balance_component"));
 	}
 
 	[Fact]
@@ -132,6 +141,20 @@ public class HidingTests : HidingSceneTest
 		Host.SetButton("Minigames", false);
 		Assert.True(Vector3.Dot(body.angularVelocity, board.forward) < 0f);
 		Assert.Equal(25, hc.alertWeight);
+		Host.Step(1);
+		body.angularVelocity = Vector3.zero;
+		Host.SetButton("Minigames", true);
+		Host.Step(1);
+		float push = Vector3.Dot(body.angularVelocity, board.forward);
+		Host.Step(50);
+		Host.SetButton("Minigames", false);
+		Host.Step(1, 0.01f);
+		Host.Step(1);
+		body.angularVelocity = Vector3.zero;
+		Host.SetButton("Minigames", true);
+		Host.Step(1);
+		Host.SetButton("Minigames", false);
+		Assert.Equal(push, Vector3.Dot(body.angularVelocity, board.forward), 3);
 
 		board.rotation = Quaternion.AngleAxis(50f, board.forward) * board.rotation;
 		Host.Step(1);
@@ -195,7 +218,24 @@ public class HidingTests : HidingSceneTest
 	}
 
 	[Fact]
-	public void UnderTableGamePutsItsMarkerOnItsDepthAndPushesItsBodyFromItsTarget()
+	public void UnderTheBedAPressCountsOnceHoweverManyPhysicsStepsItsFrameHas()
+	{
+		HideIn(new Vector3(3f, 1f, 0f));
+		WardenEnters();
+		for (int i = 0; i < 6; i++)
+		{
+			Host.SetButton("Minigames", true);
+			Host.Step(1, i == 0 ? 0.01f : 0.04f);
+			Host.SetButton("Minigames", false);
+			Host.Step(1);
+			if (i == 0) Assert.True(tunnel.DidLoose());
+		}
+		Assert.Equal(35, hc.alertWeight);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void UnderTableGamePutsItsMarkerOnItsDepthAndPushesItsBodyToItsTarget()
 	{
 		Scene(new Vector3(0f, 1f, 0f), new Vector3(20f, 1f, 0f));
 		UnderTable_minigame game = null;
@@ -203,11 +243,18 @@ public class HidingTests : HidingSceneTest
 		{
 			game = Make("Under table", new Vector3(0f, 0f, 20f)).AddComponent<UnderTable_minigame>();
 			game.gameObject.AddComponent<Rigidbody>();
+			game.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
 			game.mouse = Make("Cursor", Vector3.zero).transform;
 		});
 		Host.Step(2);
 		Assert.Equal(20f, game.mouse.position.z, 3);
-		Assert.True(game.rigidbody.velocity.z > 0f);
+		Assert.True(game.rigidbody.velocity.z < -2f * Mathf.Abs(game.rigidbody.velocity.x));
+
+		FieldInfo target = typeof(UnderTable_minigame).GetField("newPosition", BindingFlags.Instance | BindingFlags.NonPublic);
+		Vector3 reached = (Vector3)target.GetValue(game);
+		game.transform.position = reached + new Vector3(0.01f, 0f, 0f);
+		Host.Step(1);
+		Assert.NotEqual(reached, (Vector3)target.GetValue(game));
 		Assert.Empty(Host.Errors);
 	}
 }
