@@ -11,6 +11,9 @@ public class AIFollow : AIPathfindingBehaviour {
 	/// repath.
 	/// </summary>
 	public void Update () {
+		// No target set and no player found: there is nothing to follow.
+		if (!targetTransform)
+			return;
 		target = targetTransform.position;
 		
 		UpdateLowlevelPathfinding();

@@ -368,9 +368,9 @@ public class AIPatrol : AIPathfindingBehaviour {
 
 	/// <summary>
 	/// Starts every action of the current point, in list order, and marks the point as waited on;
-	/// Update moves on once all of them report isDone. They are started together because one may
-	/// only finish after a later one has run: on an adjacent-room point the search waits for the
-	/// CheckRoomAction after it to remove the point.
+	/// Update moves on once all of them report isDone. They are started together: on an
+	/// adjacent-room point the CheckRoomAction after the search runs beside it and removes the
+	/// point when its check is done.
 	/// </summary>
 	private void ArriveAtCurrentPatrolPoint() {
 		PatrolData arrivedData = data;

@@ -96,6 +96,10 @@ public class CheckRoomAction : PatrolPointAction {
     public override void Execute(AIPatrol aiPatrol, PatrolPoint patrolPoint) {
         // Another CheckRoom is already going...
         if (aiPatrol.roomsBeingChecked.Contains(roomToCheck)) {
+            // The room's mark and the adjacent-room count belong to the other check: this one
+            // counts no patrol and marks the room too, so CleanUp takes back only its own.
+            adjacentRoomPatrol = false;
+            aiPatrol.roomsBeingChecked.Add(roomToCheck);
             CleanUp(aiPatrol);
             return;
         }
@@ -233,7 +237,7 @@ public class CheckRoomAction : PatrolPointAction {
                 float rangeUpperWeight = 49f;
 
                 // Shuffle the point list = get random point each run of the following foreach-loop
-                patrolPointList.Sort((x, y) => UnityEngine.Random.Range(-Int32.MaxValue, Int32.MaxValue));
+                patrolPointList = patrolPointList.OrderBy(x => UnityEngine.Random.value).ToList();
 
                 foreach (PatrolPoint pp in patrolPointList) {
                     var point = pp.GetComponent<PerformStandardSearch>();
@@ -366,8 +370,7 @@ public class CheckRoomAction : PatrolPointAction {
     private void CleanUp(AIPatrol aiPatrol) {
         running = false;
         isDone = true;
-        // Also reached from the early exit in Execute; there adjacentRoomPatrol keeps whatever
-        // value it had from the last run.
+        // Also reached from the early exit in Execute, which clears adjacentRoomPatrol first.
         if (adjacentRoomPatrol) {
             --aiPatrol.adjacentRoomPatrols;
         }

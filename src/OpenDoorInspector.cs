@@ -21,7 +21,8 @@ public class OpenDoorInspector : MonoBehaviour {
 		StartCoroutine(CheckRoomDoors());
 	}
 
-    void Start()
+    // Awake, not Start: OnEnable runs the first check before Start.
+    void Awake()
     {
         eyes = GetComponent<WardenVision>().eyes;
         layerMask |= 1 << LayerMask.NameToLayer("Default");

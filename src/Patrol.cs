@@ -76,8 +76,11 @@ public class Patrol : MonoBehaviour {
 		points.Reverse();
 		if (points.Count > 0)
 		{
-			// The lowest-weight remaining point is flagged as the route's end.
-			points[points.Count - 1].GetComponentInChildren<PerformStandardSearch>().lastPoint = true;
+			// The lowest-weight remaining point is flagged as the route's end, if it is a search point.
+			PerformStandardSearch last = points[points.Count - 1].GetComponentInChildren<PerformStandardSearch>();
+			if(last != null){
+				last.lastPoint = true;
+			}
 		}
 	}
 
@@ -157,10 +160,10 @@ public class Patrol : MonoBehaviour {
 			Debug.LogError("No PerformStandardSearch at: "+y.gameObject.name);
 		}
 		
-		if(xSps.isSearched){
+		if(xSps!=null && xSps.isSearched){
 			xSearchWeight = Single.PositiveInfinity;
 		}
-		if(ySps.isSearched){
+		if(ySps!=null && ySps.isSearched){
 			ySearchWeight = Single.PositiveInfinity;
 		}
 		return xSearchWeight.CompareTo(ySearchWeight);

@@ -54,6 +54,9 @@ public class PerformStandardSearch : PatrolPointAction {
                         isDone = true;
                     }
                 }
+            } else {
+                // Without a hiding place there is nothing to check.
+                isDone = true;
             }
 
             // The patrol is worked out again once every action on this point reports done.

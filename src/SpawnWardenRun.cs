@@ -7,6 +7,7 @@ public class SpawnWardenRun : MonoBehaviour {
 	public Transform destination;
 	
 	GameObject warden;
+	bool activating;
 	
 	public float delay;
 	
@@ -24,6 +25,10 @@ public class SpawnWardenRun : MonoBehaviour {
 		if(other.gameObject.name == "Player" || other.transform == warden.transform)
 		{
 			
+			// The run starts once; a second entry during the delay would replay it.
+			if(activating)
+				return;
+			activating = true;
 			// Requires an "Effect tester" object with PanicMode in the scene.
 			GameObject.Find("Effect tester").GetComponent<PanicMode>().PlayAlarmSoundTutorial();
 			if(wardenTutorialSound){

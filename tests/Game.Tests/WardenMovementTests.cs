@@ -262,6 +262,25 @@ public class WardenMovementTests : EngineTest
     }
 
     [Fact]
+    public void ASearchPointOnAPatrolOfPlainPointsIsSearchedAndThePatrolGoesOn()
+    {
+        AIPatrol ai = null;
+        PerformStandardSearch search = null;
+        Host.Build(() =>
+        {
+            Level();
+            Patrol ward = MakePatrol("Ward", true, new Vector3(-6f, 0f, -5f), new Vector3(-2f, 0f, -5f));
+            search = AddAction<PerformStandardSearch>(ward.points[1]);
+            search.hidingPlace = new GameObject("Desk").AddComponent<HidingPlace>();
+            search.searchWeight = PerformStandardSearch.VisitThreshold;
+            ai = Warden<AIPatrol>(new Vector3(-6f, 0f, -6f));
+        });
+        Assert.True(Host.StepUntil(() => search.isSearched, 1500));
+        Assert.True(Host.StepUntil(() => Flat(ai.transform.position, new Vector3(-6f, 0f, -5f)) < 0.3f, 1500));
+        Assert.DoesNotContain(Host.Errors, e => e.Contains("Exception"));
+    }
+
+    [Fact]
     public void TheMonitorTellsTheBedListenerWhichWidensTheReachAtABed()
     {
         AIPatrol ai = null;

@@ -99,6 +99,34 @@ public class WardenSearchTests : EngineTest
         Assert.Equal(new[] { "MotionGroup1" }, played);
     }
 
+    [Fact]
+    public void ACheckOfARoomAnotherCheckHoldsLeavesThatChecksMarkAndTheAdjacentRoomCount()
+    {
+        BehaviorRunner runner = Scene(new Vector3(-6f, 0f, 5f), p => p.alwaysCheckAdjacentRoomsWhenNoPlayer = true);
+        AIPatrol patrol = runner.GetComponent<AIPatrol>();
+        Func<string, bool> at = name => Host.StepUntil(() => patrol.CurrentPatrolPoint && patrol.CurrentPatrolPoint.name == name, 1000);
+        Assert.True(at("Ward.P3") && GameObject.Find("Room A ARP"));
+        patrol.roomsBeingChecked.Add(GameObject.Find("Room A").GetComponent<Room>());
+        Assert.True(at("Ward.P1") && at("Ward.P3"));
+        Assert.Equal("Room A", Assert.Single(patrol.roomsBeingChecked).name);
+        Assert.Equal(0, patrol.adjacentRoomPatrols);
+    }
+
+    [Fact]
+    public void ASearchPointWithoutAHidingPlaceIsDoneAtOnceAndThePatrolGoesOn()
+    {
+        PerformStandardSearch[] spots = new PerformStandardSearch[2];
+        Host.Build(() =>
+        {
+            Level();
+            Patrol ward = MakePatrol("Ward", true, new Vector3(-6f, 0f, -5f), new Vector3(-2f, 0f, -5f));
+            for (int i = 0; i < 2; i++) (spots[i] = AddAction<PerformStandardSearch>(ward.points[i])).searchWeight = PerformStandardSearch.VisitThreshold;
+            Warden<AIPatrol>(new Vector3(-6f, 0f, -6f));
+        });
+        Assert.True(Host.StepUntil(() => Array.TrueForAll(spots, s => s.isSearched && s.isDone), 1500));
+        Assert.Empty(Host.Errors);
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]

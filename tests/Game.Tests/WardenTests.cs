@@ -154,6 +154,17 @@ public class WardenTests : EngineTest
     }
 
     [Fact]
+    public void AWardenMadeInARoomWithAnOpenDoorInvestigatesItAtOnce()
+    {
+        Host.Build(() => { Level(); Door(true); Player(new Vector3(-9f, 0f, -9f)); });
+        Host.Step(1);
+        BehaviorRunner runner = null;
+        Host.Build(() => runner = FullWarden(new Vector3(0f, 0f, -5f), Vector3.right));
+        Assert.False(runner.GetComponent<OpenDoorInspector>().enabled);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void TheAlertLevelSetThroughLookingAtUsDecaysAndTheFieldOfViewSliderIsDrawn()
     {
         LookingAtUs look = null;
