@@ -20,11 +20,11 @@ public class UnderTable_minigame : MonoBehaviour
     {
         Debug.Log(newPosition);
         // position our follower object to the relative cursor position
-        Vector3 tempVar0 =  Camera.main.ScreenToWorldPoint(Input.mousePosition);
+        Vector3 cursorPosition =  Camera.main.ScreenToWorldPoint(Input.mousePosition);
         // Moves the follower onto this object's depth, so the cursor marker sits on the same plane
         // as the minigame object.
-        tempVar0.z = tempVar0.z - Camera.main.transform.position.z + transform.position.z;
-        mouse.position = tempVar0;
+        cursorPosition.z = cursorPosition.z - Camera.main.transform.position.z + transform.position.z;
+        mouse.position = cursorPosition;
         if(Vector3.Distance(transform.position, newPosition)>0.1f)
         {
        
