@@ -7,7 +7,7 @@ using UnityEngine;
 [RequireComponent(typeof (MotionBlur))]
 public class BlurryMovement : MonoBehaviour
 {
-	private bool flaggy = false;
+	private bool blurring = false;
 	private float startTime = 0;
 	private float prevRot = 999f;
 
@@ -44,10 +44,10 @@ public class BlurryMovement : MonoBehaviour
 		if (mainCamera) {
 			CharacterController controller;
 			controller = player.GetComponent<CharacterController> ();
-			// flaggy blocks a restart while a blur runs. The turn check below has no such guard
+			// blurring blocks a restart while a blur runs. The turn check below has no such guard
 			// and restarts the timer.
-			if (controller.velocity.magnitude > blurSpeed && !flaggy) {
-					flaggy = true;
+			if (controller.velocity.magnitude > blurSpeed && !blurring) {
+					blurring = true;
 					startTime = Time.fixedTime;
 				if (motionBlur)
 					mainCamera.GetComponent<MotionBlur> ().enabled = true;
@@ -56,7 +56,7 @@ public class BlurryMovement : MonoBehaviour
 			// Compares quaternion y components, not degrees. prevRot starts at 999, so the first
 			// frame triggers.
 			if( (Mathf.Abs(this.gameObject.transform.rotation.y-prevRot))>0.5){
-				flaggy = true;
+				blurring = true;
 				startTime = Time.fixedTime;
 				if (motionBlur)
 					mainCamera.GetComponent<MotionBlur> ().enabled = true;
@@ -89,7 +89,7 @@ public class BlurryMovement : MonoBehaviour
 							// Decay continues past blurTime until blurAmount reaches 0, then the
 							// state returns to idle.
 							if(mainCamera.GetComponent<MotionBlur>().blurAmount <= 0f) {
-								flaggy = false;
+								blurring = false;
 								startTime = 0f;
 							}
 							else {
