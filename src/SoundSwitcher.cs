@@ -12,9 +12,9 @@ public class SoundSwitcher : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		GameObject soundObjecex = GameObject.Find("SoundManager");
-		if(soundObjecex)
-			soundman = soundObjecex.GetComponent<SoundManager>();
+		GameObject soundManagerObject = GameObject.Find("SoundManager");
+		if(soundManagerObject)
+			soundman = soundManagerObject.GetComponent<SoundManager>();
 		
 		cm = GameObject.FindGameObjectWithTag("Player").GetComponent<CharacterMotor>();
 	}
