@@ -8,14 +8,14 @@ public class SoundDoorLockTrigger : MonoBehaviour {
 		if(other.tag == "Player")
 		{
 			// Removes every Door-tagged object named DoorTile whose local x rounds to -33.
-			GameObject[] grav = GameObject.FindGameObjectsWithTag("Door");
+			GameObject[] doors = GameObject.FindGameObjectsWithTag("Door");
 			
-			foreach (GameObject doors in grav) {
-				if(doors.name == "DoorTile")
+			foreach (GameObject door in doors) {
+				if(door.name == "DoorTile")
 				{
-					if(Mathf.Round(doors.transform.localPosition.x) == -33)
+					if(Mathf.Round(door.transform.localPosition.x) == -33)
 					{
-						Destroy(doors);
+						Destroy(door);
 					}
 				}
 			}
