@@ -46,7 +46,7 @@ public class IKSimple : IKSolver {
         float targetDistance = (target - bones[0].position).magnitude;
         float lower, upper;
         bool targetFurther = false;
-        bool theta = false;
+        bool targetNearer = false;
 
         if (targetDistance > delta) {
             targetFurther = true;
@@ -54,7 +54,7 @@ public class IKSimple : IKSolver {
             lower = 0f;
         }
         else {
-            theta = true;
+            targetNearer = true;
             upper = 1f;
             lower = 0f;
         }
@@ -77,7 +77,7 @@ public class IKSimple : IKSolver {
             for (int i = 0; i < bones.Length - 2; i++) {
                 float psi;
 
-                if (!theta) {
+                if (!targetNearer) {
                     // alpha 0 straightens the joint to 180 and alpha 1 keeps phi. With phi 90 and
                     // alpha 0.5, psi is 135 and delPhi is -45.
                     psi = Mathf.Lerp(180f, phi[i], alpha);
