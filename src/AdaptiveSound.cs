@@ -27,9 +27,9 @@ public class AdaptiveSound : MonoBehaviour {
 	{
 		// Needs two AudioSources. The first starts at full volume and the second is the silent one
 		// to fade in.
-		AudioSource[] audio = GetComponents<AudioSource> ();
-		currentlyPlaying = audio [0];
-		nextAudio = audio [1];
+		AudioSource[] sources = GetComponents<AudioSource> ();
+		currentlyPlaying = sources [0];
+		nextAudio = sources [1];
 		currentstate = PlayerState.Instance.currentState;
 
 		currentlyPlaying.volume = 1.0f;
