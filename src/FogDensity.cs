@@ -8,7 +8,7 @@ public class FogDensity: MonoBehaviour {
 	public float alphaSlpiderValue;
 	public bool fogDensityChanged;
 	
-	private GameObject[] particleSystem;
+	private GameObject[] fogParticles;
 	private Color[] modifiedColors;
 	private ParticleAnimator particleAnimator;
 	
@@ -17,13 +17,13 @@ public class FogDensity: MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Objects are found once here, so fog particles created later are not affected.
-		particleSystem = GameObject.FindGameObjectsWithTag("FogParticle");
+		fogParticles = GameObject.FindGameObjectsWithTag("FogParticle");
     }
 	
     // Update is called once per frame
     void Update () {
         if (fogDensityChanged){
-			foreach (GameObject currentParticle in particleSystem)
+			foreach (GameObject currentParticle in fogParticles)
 			{
 				particleAnimator = currentParticle.GetComponent<ParticleAnimator>();
 				modifiedColors = particleAnimator.colorAnimation;
