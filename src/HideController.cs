@@ -236,12 +236,12 @@ public class HideController : MonoBehaviour
 	{
 		
 		//We want to know if we should play any start animation with our cupboard or not
-		Transform cBoppleGo = currentHiding.transform.FindChild("Cupboard");
+		Transform cupboard = currentHiding.transform.FindChild("Cupboard");
 
 		// Spots without a "Cupboard" child keep whatever hiding animation was set before.
-		if (cBoppleGo != null)
+		if (cupboard != null)
 		{
-			animationHandler.SetCurrentHidingAnimation(cBoppleGo.animation);
+			animationHandler.SetCurrentHidingAnimation(cupboard.animation);
 		}
         
 		//Make sure that the players cant hide, if they are in a lightbeam or being chased
