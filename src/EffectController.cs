@@ -283,17 +283,17 @@ public class EffectController : MonoBehaviour {
 	/// only on that change, after startRandomEffectAfter seconds of the movement and while no timed
 	/// effect is running.
 	/// </summary>
-	bool RandomCameraEffect (PlayerState.MovementState stateToCheck, bool flag) {
+	bool RandomCameraEffect (PlayerState.MovementState stateToCheck, bool wasInMovement) {
 
 		if (PlayerState.Instance.currentMovement == PlayerState.MovementState.walk || PlayerState.Instance.currentMovement == PlayerState.MovementState.idle) {
-			if (flag) {
-				flag = false;
+			if (wasInMovement) {
+				wasInMovement = false;
 				if ((randomEffectTimer > startRandomEffectAfter) && (Random.Range(0,probability) == 0) && (canPlayEffect)) {
 					BlackOut();
 				}
 			}
 		} 
-		return flag;
+		return wasInMovement;
 	}
 	
 	void BlackOut () {
