@@ -20,7 +20,7 @@ public class PlayerFootstepSoundwaveEmitter : MonoBehaviour
 	public float SneakVolume = 1.0f;
 	public float RunVolume = 1.0f;
 	public float WalkVolume = 1.0f;
-	private FloorSoundProperties currentSoundEmitter;
+	private FloorSoundProperties currentFloor;
 	private CharacterController charController;
 
 	private void Start()
@@ -54,9 +54,9 @@ public class PlayerFootstepSoundwaveEmitter : MonoBehaviour
 
 	private void OnDrawGizmos()
 	{
-		if (currentSoundEmitter)
+		if (currentFloor)
 		{
-			float range = ComputeHearingRange(currentSoundEmitter.floorType);
+			float range = ComputeHearingRange(currentFloor.floorType);
 			Gizmos.DrawWireSphere(transform.position, range);
 		}
 	}
@@ -90,15 +90,15 @@ public class PlayerFootstepSoundwaveEmitter : MonoBehaviour
 
 				if (hitInfo.collider)
 				{
-					FloorSoundProperties se = hitInfo.collider.GetComponent<FloorSoundProperties>();
+					FloorSoundProperties floor = hitInfo.collider.GetComponent<FloorSoundProperties>();
 
-					if (se)
+					if (floor)
 					{
-						currentSoundEmitter = se;
+						currentFloor = floor;
 						
-						PlayFootstepAudioClip(se);
+						PlayFootstepAudioClip(floor);
 
-						float range = ComputeHearingRange(se.floorType);
+						float range = ComputeHearingRange(floor.floorType);
 						GlobalAIHearingParams.Instance.EmitSoundToWardens(transform.position, range);
 					}
 				}
@@ -126,15 +126,15 @@ public class PlayerFootstepSoundwaveEmitter : MonoBehaviour
 		}
 	}
 
-	private void PlayFootstepAudioClip(FloorSoundProperties se)
+	private void PlayFootstepAudioClip(FloorSoundProperties floor)
 	{
 		// The computed volume is not used below. The fixed Sneak, Walk and Run volumes are applied
 		// instead.
 		float volume = 1.0f;
 		volume = GlobalAIHearingParams.Instance.ApplyPlayerMovementModifier(volume, PlayerState.Instance.currentMovement);
-		volume = GlobalAIHearingParams.Instance.ApplyFloorModifier(volume, se.floorType);
+		volume = GlobalAIHearingParams.Instance.ApplyFloorModifier(volume, floor.floorType);
 
-		if (se.floorType == GlobalAIHearingParams.FloorType.carpet)
+		if (floor.floorType == GlobalAIHearingParams.FloorType.carpet)
 		{
 			if(PlayerState.Instance.currentMovement == PlayerState.MovementState.sneak && footstepsSneak && audio.clip != footstepsSneak)
 			{
@@ -171,7 +171,7 @@ public class PlayerFootstepSoundwaveEmitter : MonoBehaviour
 			}
 		}
 		
-		if (se.floorType == GlobalAIHearingParams.FloorType.stone)
+		if (floor.floorType == GlobalAIHearingParams.FloorType.stone)
 		{
 			if(PlayerState.Instance.currentMovement == PlayerState.MovementState.sneak && footstepsSneak && audio.clip != footstepsSneak)
 			{
@@ -205,7 +205,7 @@ public class PlayerFootstepSoundwaveEmitter : MonoBehaviour
 			}
 		}
 		
-		if (se.floorType == GlobalAIHearingParams.FloorType.wood)
+		if (floor.floorType == GlobalAIHearingParams.FloorType.wood)
 		{
 			if(PlayerState.Instance.currentMovement == PlayerState.MovementState.sneak && footstepsSneak && audio.clip != footstepsSneak)
 			{
