@@ -83,10 +83,10 @@ public class DoorHandle : MonoBehaviour {
 	{
 		// Samples one unit either side of the door along the great-grandparent's forward axis to
 		// find the two rooms, so the door's hierarchy must be at least three levels deep.
-		Vector3 dirPositiveZ = transform.position + transform.parent.parent.parent.forward;
-		Vector3 dirNegativeZ = transform.position - transform.parent.parent.parent.forward;
-		roomNegativeZ = Room.FindCurrentRoom(dirNegativeZ);
-		roomPositiveZ = Room.FindCurrentRoom(dirPositiveZ);
+		Vector3 pointPositiveZ = transform.position + transform.parent.parent.parent.forward;
+		Vector3 pointNegativeZ = transform.position - transform.parent.parent.parent.forward;
+		roomNegativeZ = Room.FindCurrentRoom(pointNegativeZ);
+		roomPositiveZ = Room.FindCurrentRoom(pointPositiveZ);
 		// A door missing either room clears both references and disables itself, so it is never
 		// registered with only one room.
 		if( !roomNegativeZ ){
@@ -338,10 +338,10 @@ public class DoorHandle : MonoBehaviour {
 		// hiding in the room the warden is heading into.
 		var useRunningAnimation = wardenSpeed.MovementState == AISpeed.State.running && 
 									(destinationRoom != playerRoom || PlayerState.Instance.currentState != PlayerState.State.hiding);
-		var sFrame = Time.frameCount;
+		var startFrame = Time.frameCount;
 		// Forces the interacting AI state for two frames so BehaviorRunner picks it up before its
 		// own state handling is turned off.
-		while(Time.frameCount < sFrame+2){
+		while(Time.frameCount < startFrame+2){
 			behaviorRunner.stateForNextTick = BehaviorRunner.AIState.interacting;
 			yield return new WaitForEndOfFrame();
 			behaviorRunner.handleStateChange=false;
@@ -470,8 +470,8 @@ public class DoorHandle : MonoBehaviour {
 	/// </summary>
 	public Room RoomOnOtherSideOfDoor(Vector3 position){
 		Vector3 displacement = transform.parent.parent.parent.position - position;
-		Vector3 up = transform.parent.parent.parent.forward;
-		if(Vector3.Dot(up,displacement) > 0.0f)
+		Vector3 forward = transform.parent.parent.parent.forward;
+		if(Vector3.Dot(forward,displacement) > 0.0f)
 			return roomPositiveZ;
 		else
 			return roomNegativeZ;
