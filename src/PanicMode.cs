@@ -9,7 +9,7 @@ public class PanicMode: MonoBehaviour
 	private GameObject mainCamera;
 	private Vignetting vig;
 
-	private float sphCol;	//the radius of the trigger collider around the player
+	private float triggerRadius;	//the radius of the trigger collider around the player
 	private float maxDif;
 	private bool pulsating;
 	private int count;
@@ -56,11 +56,11 @@ public class PanicMode: MonoBehaviour
 
 		vig = mainCamera.GetComponent<Vignetting>();
 
-		sphCol = GetComponent<SphereCollider>().radius;	
+		triggerRadius = GetComponent<SphereCollider>().radius;	
 										
 		// Vignette scale in OnTriggerStay divides by this, so the radius must exceed 4.8 or the
 		// scale turns negative or infinite.
-		maxDif = sphCol - 4.8f;		//magical number, derived from the vignette intensity and the threshold
+		maxDif = triggerRadius - 4.8f;		//magical number, derived from the vignette intensity and the threshold
 
 		audioSource = GetComponent<AudioSource>();																	
 
@@ -300,8 +300,8 @@ public class PanicMode: MonoBehaviour
 
 				// Intensity grows as the guard nears the trigger edge's inverse; applied only
 				// above the 4.5 threshold and below the maximum.
-				if(vig.intensity < maxVignette && (Mathf.Abs(sphCol - distance) * (maxVignette / maxDif)) > 4.5f)
-					vig.intensity = (Mathf.Abs(sphCol - distance) * (maxVignette / maxDif));		//derived from maximum vignette intensity and threshold *** abs() cuts the negative values - 
+				if(vig.intensity < maxVignette && (Mathf.Abs(triggerRadius - distance) * (maxVignette / maxDif)) > 4.5f)
+					vig.intensity = (Mathf.Abs(triggerRadius - distance) * (maxVignette / maxDif));		//derived from maximum vignette intensity and threshold *** abs() cuts the negative values - 
 			}							
 			
 			if(state == BehaviorRunner.AIState.hunting)
