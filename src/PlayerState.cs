@@ -48,7 +48,7 @@ public class PlayerState : MonoBehaviour {
 				if ( !instance )
 				{
 					//Find the player
-					GameObject playerObject = GameObject.FindWithTag("Player") as GameObject;
+					GameObject playerObject = GameObject.FindWithTag("Player");
 					if ( playerObject ) {
 						//Set the instance to our playerstate of the player, then finish their set ups (Stats)
 						instance = playerObject.GetComponentInChildren<PlayerState>();
