@@ -37,11 +37,6 @@ public class BreathingSounds : MonoBehaviour {
 
     private PanicMode panicMode;
 
-    /// <summary>
-    /// hz is never read or written here.
-    /// </summary>
-    private static Dictionary<string, int> hz = null;
-
     void Start()
     {
         if (walkBreathingClips.Length < 1)
