@@ -65,17 +65,17 @@ public class AIGoToTransform : MonoBehaviour
 		
 		targetPosition.y = transform.position.y;
 
-		float magn = Vector3.Distance(targetPosition, transform.position);
+		float distance = Vector3.Distance(targetPosition, transform.position);
 		
 		// Within 0.1 units it snaps onto the target, removing the last small gap.
-		if(magn < 0.1f)
+		if(distance < 0.1f)
 		{
 			reachedTargetPosition = true;
 			transform.position = targetPosition;
 		}
 		else if (!reachedTargetPosition)
 		{
-			CharacterController cc = GetComponent<CharacterController>() as CharacterController;
+			CharacterController cc = GetComponent<CharacterController>();
 			cc.SimpleMove(dir * speed);
 		}
 		
