@@ -46,8 +46,7 @@ public class AIGoto : AIPathfindingBehaviour {
 		while (enabled) {
 			// Keeps about distanceSamples values in the window and the running sum matching it.
 			if (distances.Count > distanceSamples) {
-				float d = distances.Dequeue();
-				runningDistance -= d;
+				runningDistance -= distances.Dequeue();
 			}
 			float distance = Vector3.Distance(lastPosition, transform.position);
 			runningDistance += distance;
