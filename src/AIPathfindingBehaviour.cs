@@ -219,15 +219,15 @@ public abstract class AIPathfindingBehaviour : MonoBehaviour {
 				float sqrDistanceToTarget = (finalTarget-tr.position).sqrMagnitude;
 				distanceToGoal = Mathf.Sqrt(sqrDistanceToTarget);
 				
-				Vector3 floor1 = tr.position;floor1.y = 0.1f;
+				Vector3 capsuleBottom = tr.position;capsuleBottom.y = 0.1f;
 				
 				if(distanceToGoal < 1f)
 				{
-					Vector3 floor2 = finalTarget - tr.position;
+					Vector3 toTarget = finalTarget - tr.position;
 					RaycastHit hit;
 					// Within 1 unit, a non-ground obstacle between agent and goal counts as
 					// arrival.
-					if (Physics.CapsuleCast(floor1, floor1 + controller.height * Vector3.up, controller.radius, floor2, out hit, floor2.magnitude, obstaclesLayerMaskWithoutDoors)) {
+					if (Physics.CapsuleCast(capsuleBottom, capsuleBottom + controller.height * Vector3.up, controller.radius, toTarget, out hit, toTarget.magnitude, obstaclesLayerMaskWithoutDoors)) {
 						if (hit.transform.gameObject.layer != LayerMask.NameToLayer("Ground")) {
 							Debug.Log ("Impossible to get to goal point (hit " + hit.transform.gameObject.name + "), so will consider it good enough from here", hit.transform);
 							Debug.DrawLine(tr.position, finalTarget, Color.green, 3);
