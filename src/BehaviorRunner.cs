@@ -136,7 +136,7 @@ public class BehaviorRunner : MonoBehaviour {
 	/// enabled.
 	/// </summary>
 	private void OnEnable() {
-		StartCoroutine(OnStart());
+		StartCoroutine(StepEveryFrame());
 	}
 	
 	public enum AIAlertState {
@@ -179,7 +179,7 @@ public class BehaviorRunner : MonoBehaviour {
 	/// Runs at end of frame, after every Update, so percepts set during the frame are seen in the
 	/// same frame.
 	/// </summary>
-	private IEnumerator OnStart() {
+	private IEnumerator StepEveryFrame() {
 		while (enabled) {
 			Step();
 			yield return new WaitForEndOfFrame();
@@ -385,7 +385,7 @@ public class BehaviorRunner : MonoBehaviour {
 		case AIState.hunting:
             // Paired with the increment when hunting is entered; the exit must run once for each
             // enter or the shared count drifts.
-            GameState.Instance.enemiesSeeingPlayer = GameState.Instance.enemiesSeeingPlayer - 1;
+            GameState.Instance.enemiesSeeingPlayer--;
 			aiFollow.enabled = false;
 			break;
 		case AIState.investigatingSound:
@@ -429,7 +429,7 @@ public class BehaviorRunner : MonoBehaviour {
 			break;
 		case AIState.hunting:
 			wardenHearing.ConsumeNewSound();
-			GameState.Instance.enemiesSeeingPlayer = GameState.Instance.enemiesSeeingPlayer + 1;
+			GameState.Instance.enemiesSeeingPlayer++;
 			aiFollow.enabled = true;
 			aiFollow.ResetFollowPath();
 			break;
@@ -461,7 +461,7 @@ public class BehaviorRunner : MonoBehaviour {
 			break;
 		case AIState.caughtPlayer:
 			// Counted as seeing the player, though no exit step for caughtPlayer decrements it.
-			GameState.Instance.enemiesSeeingPlayer = GameState.Instance.enemiesSeeingPlayer + 1;
+			GameState.Instance.enemiesSeeingPlayer++;
 			break;
 		case AIState.interacting:
 			break;
