@@ -35,10 +35,10 @@ public class CheckRoomAction : PatrolPointAction {
                 if (point.actions.TrueForAll(y => y.isDone) && point.GetComponent<PerformStandardSearch>().isSearched) {
                     Gizmos.color = Color.green;
                 }
-                else if (point.GetComponent<PerformStandardSearch>().searchWeight >= 50) {
+                else if (point.GetComponent<PerformStandardSearch>().searchWeight >= PerformStandardSearch.SearchThreshold) {
                     Gizmos.color = Color.yellow;
                 }
-                else if (point.GetComponent<PerformStandardSearch>().searchWeight >= 25) {
+                else if (point.GetComponent<PerformStandardSearch>().searchWeight >= PerformStandardSearch.VisitThreshold) {
                     Gizmos.color = Color.blue;
                 }
                 else {
@@ -76,7 +76,7 @@ public class CheckRoomAction : PatrolPointAction {
         float denominator = maxPathLength - minPathLength;
 
         foreach (var kv in pathLengths) {
-            PerformStandardSearch w = pointList[kv.Value.Key].GetComponent<PerformStandardSearch>();
+            PerformStandardSearch search = pointList[kv.Value.Key].GetComponent<PerformStandardSearch>();
             float pathLength = kv.Value.Value;
             // Normalises the path length to 0..1; for lengths 4, 7 and 10 that gives 0, 0.5 and 1.
             float newPathLength = (pathLength - minPathLength) / denominator;
@@ -87,7 +87,7 @@ public class CheckRoomAction : PatrolPointAction {
             }
             // Lerp from 38 to 49 and floor it: 0.5 gives 43. Every result stays at or above
             // VisitThreshold and below SearchThreshold, so the point is visited but not searched.
-            w.searchWeight = Mathf.FloorToInt(Mathf.Lerp(rangeLowerWeight, rangeUpperWeight, newPathLength));
+            search.searchWeight = Mathf.FloorToInt(Mathf.Lerp(rangeLowerWeight, rangeUpperWeight, newPathLength));
         }
 
         StartCoroutine(WaitForRoomPatrolToFinish(currentAIPatrol));
@@ -147,16 +147,16 @@ public class CheckRoomAction : PatrolPointAction {
 
             foreach (DoorHandle door in doors) {
                 Room adjacentRoom;
-                Vector3 temp;
+                Vector3 startPosition;
                 // The room on the other side of the door is the one to check, and the guard starts
                 // from that door's matching side.
                 if (roomToCheck == door.roomPositiveZ) {
                     adjacentRoom = door.roomNegativeZ;
-                    temp = door.WardenStartPosInside.transform.position;
+                    startPosition = door.WardenStartPosInside.transform.position;
                 }
                 else {
                     adjacentRoom = door.roomPositiveZ;
-                    temp = door.WardenStartPosOutside.transform.position;
+                    startPosition = door.WardenStartPosOutside.transform.position;
                 }
 
                 bool inUse = aiPatrol.roomsBeingChecked.Contains(adjacentRoom);
@@ -173,15 +173,15 @@ public class CheckRoomAction : PatrolPointAction {
 
                 PerformStandardSearch pss = temporaryPoint.AddComponent<PerformStandardSearch>();
                 // Weight 25 equals VisitThreshold, so the point is visited but never searched.
-                pss.searchWeight = 25;
+                pss.searchWeight = PerformStandardSearch.VisitThreshold;
 
                 PatrolPoint pp = temporaryPoint.AddComponent<PatrolPoint>();
                 CheckRoomAction cra = temporaryPoint.AddComponent<CheckRoomAction>();
                 cra.roomToCheck = adjacentRoom;
                 cra.isTemporary = true;
 
-                temp.y = 0.2f;
-                temporaryPoint.transform.position = temp;
+                startPosition.y = 0.2f;
+                temporaryPoint.transform.position = startPosition;
 
                 pp.actions.Add(pss);
                 pp.actions.Add(cra);
@@ -226,7 +226,7 @@ public class CheckRoomAction : PatrolPointAction {
                         PerformStandardSearch pss = patrolPointList.Select(x => x.GetComponent<PerformStandardSearch>()).First(x => x.playerIsHere);
                         // The player's own spot is given visit weight and taken out of the random
                         // pick, so it is visited but not searched here.
-                        pss.searchWeight = 25;
+                        pss.searchWeight = PerformStandardSearch.VisitThreshold;
                         PatrolPoint pp = pss.GetComponent<PatrolPoint>();
                         patrolPointList.Remove(pp);
                         desiredAmountOfPoints--;
@@ -253,7 +253,7 @@ public class CheckRoomAction : PatrolPointAction {
 
                 // Keeps points at or above VisitThreshold, leaving out the player's spot, which
                 // keeps its weight of 25.
-                pointList = new List<PatrolPoint>(patrol.points.Where(x => x.GetComponent<PerformStandardSearch>().searchWeight >= 25 && !x.GetComponent<PerformStandardSearch>().playerIsHere));
+                pointList = new List<PatrolPoint>(patrol.points.Where(x => x.GetComponent<PerformStandardSearch>().searchWeight >= PerformStandardSearch.VisitThreshold && !x.GetComponent<PerformStandardSearch>().playerIsHere));
                 Vector3[] v = new Vector3[pointList.Count];
                 for (int i = 0; i < v.Length; i++) {
                     v[i] = pointList[i].transform.position;
@@ -286,7 +286,7 @@ public class CheckRoomAction : PatrolPointAction {
                         if (specialCount > 0) {
                             // The first specialCount points in list order get 50, which reaches
                             // SearchThreshold and makes the guard really search the hiding place.
-                            point.searchWeight = 50;
+                            point.searchWeight = PerformStandardSearch.SearchThreshold;
                             specialCount--;
                         } else {
                             point.searchWeight = Mathf.FloorToInt(Mathf.Lerp(rangeLowerWeight, rangeUpperWeight, distance));
