@@ -59,7 +59,7 @@ public class Patrol : MonoBehaviour {
 			}
 			s.lastPoint = false;
 			// Points with weight below 25 are set aside and left out of the route.
-			if(s.searchWeight < 25){
+			if(s.searchWeight < PerformStandardSearch.VisitThreshold){
 				unusedPoints.Add(p);
 				indicesToRemove.Add(points.IndexOf(p));
 			}
@@ -114,13 +114,13 @@ public class Patrol : MonoBehaviour {
 			while (j < this.points.Count) {
 				Vector3 position = this.points[j].transform.position;
 				Gizmos.DrawLine(start, position);
-				Vector3 vector31 = Vector3.MoveTowards(position, start, 1f);
-				Vector3 vector32 = vector31;
+				Vector3 leftBarb = Vector3.MoveTowards(position, start, 1f);
+				Vector3 rightBarb = leftBarb;
 				// Two short side lines near each point form an arrowhead showing direction.
-				vector31 = Vector3.Lerp(position + Vector3.Cross(position - start, Vector3.up).normalized, vector31, 0.8f);
-				Gizmos.DrawLine(position, vector31);
-				vector32 = Vector3.Lerp(position + Vector3.Cross(position - start, Vector3.down).normalized, vector32, 0.8f);
-				Gizmos.DrawLine(position, vector32);
+				leftBarb = Vector3.Lerp(position + Vector3.Cross(position - start, Vector3.up).normalized, leftBarb, 0.8f);
+				Gizmos.DrawLine(position, leftBarb);
+				rightBarb = Vector3.Lerp(position + Vector3.Cross(position - start, Vector3.down).normalized, rightBarb, 0.8f);
+				Gizmos.DrawLine(position, rightBarb);
 				start = this.points[j].transform.position;
 				j++;
 			}
@@ -131,13 +131,13 @@ public class Patrol : MonoBehaviour {
 		if (this.points.Count == 0) {
 			return;
 		}
-		Vector3 vector = Enumerable.Aggregate<PatrolPoint,Vector3>(this.points, Vector3.zero, (total,next) => total + next.transform.position) / (float)this.points.Count;
-		Vector3 vector1 = vector - this.transform.position;
+		Vector3 centre = this.points.Aggregate(Vector3.zero, (total,next) => total + next.transform.position) / this.points.Count;
+		Vector3 offset = centre - this.transform.position;
 		// Moves the parent to the points' average position and moves the points back, so their
 		// world positions stay the same.
-		this.transform.position += vector1;
+		this.transform.position += offset;
 		foreach (PatrolPoint point in this.points) {
-			point.transform.position -= vector1;
+			point.transform.position -= offset;
 		}
 	}
 	
