@@ -14,19 +14,19 @@ public class GhostOriginal : MonoBehaviour {
     /// every call.
     /// </summary>
     public void Synch() {
-        foreach(AnimationState s in character.animation) {
-            AnimationState s2 = animation[s.name];
-            if(s2 == null) {
-                animation.AddClip(s.clip, s.name);
-                s2 = animation[s.name];
+        foreach(AnimationState source in character.animation) {
+            AnimationState mirror = animation[source.name];
+            if(mirror == null) {
+                animation.AddClip(source.clip, source.name);
+                mirror = animation[source.name];
             }
-            if(s2.enabled != s.enabled) {
-                s2.wrapMode = s.wrapMode;
-                s2.enabled = s.enabled;
-                s2.speed = s.speed;
+            if(mirror.enabled != source.enabled) {
+                mirror.wrapMode = source.wrapMode;
+                mirror.enabled = source.enabled;
+                mirror.speed = source.speed;
             }
-            s2.weight = s.weight;
-            s2.time = s.time;
+            mirror.weight = source.weight;
+            mirror.time = source.time;
         }
     }
 
