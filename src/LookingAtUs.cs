@@ -25,16 +25,16 @@ public class LookingAtUs : MonoBehaviour {
             SetState = false;
         }
         GetAlertState = gameObject.GetComponent<BehaviorRunner>().AlertState;
-        WardenVision mTheVision = gameObject.GetComponent<WardenVision>();
-        if (mTheVision.IsInsideSightRangeA)
+        WardenVision vision = gameObject.GetComponent<WardenVision>();
+        if (vision.IsInsideSightRangeA)
             A = true;
         else
             A = false;
-        if (mTheVision.IsInsideSightRangeB)
+        if (vision.IsInsideSightRangeB)
             B = true;
         else
             B = false;
-        if (mTheVision.IsInsideSightRangeC)
+        if (vision.IsInsideSightRangeC)
             C = true;
         else
             C = false;
