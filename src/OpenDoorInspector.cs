@@ -87,8 +87,7 @@ public class OpenDoorInspector : MonoBehaviour {
                 bool didHitOtherDoor =  didHit && (hit.collider.gameObject.layer == LayerMask.NameToLayer("Warden Door Observation")
                         || hit.collider.gameObject.layer == LayerMask.NameToLayer("Doors"));
 
-                bool warden_only_door_hit = didHitOurDoor || didHitOtherDoor;
-                if (warden_only_door_hit) {
+                if (didHitOurDoor || didHitOtherDoor) {
 					ReactOnOpenDoor(door, currentRoom);
 					// Reacts to at most one door per check.
 					return;
