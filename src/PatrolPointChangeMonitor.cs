@@ -26,9 +26,9 @@ public class PatrolPointChangeMonitor : MonoBehaviour {
         // Listeners hear only real changes to a non-null point; prev may be null on the first
         // change.
         if (cur && prev != cur) {
-            foreach (PatrolPointChangeListener x in listeners) {
-                if (x && x.enabled) { // Check editor errors - would sometimes produce MissingRefs.
-                    x.PatrolPointChanged(prev, cur);
+            foreach (PatrolPointChangeListener listener in listeners) {
+                if (listener && listener.enabled) { // Check editor errors - would sometimes produce MissingRefs.
+                    listener.PatrolPointChanged(prev, cur);
                 }
             }
         }
