@@ -13,10 +13,10 @@ public class WaitAction : PatrolPointAction{
     /// </summary>
     public override void Execute(AIPatrol aiPatrol, PatrolPoint patrolPoint) {
         isDone = false;
-        StartCoroutine(DoStuff(aiPatrol));
+        StartCoroutine(StopForTime(aiPatrol));
     }
 
-    private IEnumerator DoStuff(AIPatrol aiPatrol) {
+    private IEnumerator StopForTime(AIPatrol aiPatrol) {
         aiPatrol.enabled = false;
         yield return new WaitForSeconds(time);
         aiPatrol.enabled = true;
