@@ -106,12 +106,12 @@ public class WardenAnimationEventHandler : MonoBehaviour
 		
 		// The list can hold null entries for AI components the warden lacks. The enable checks in
 		// deactivateMovingScripts would then fail on them.
-		aiMoveScripts.Add(warden.GetComponent<AIFollow>() as MonoBehaviour);
-		aiMoveScripts.Add(warden.GetComponent<AIGoto>() as MonoBehaviour);
-		aiMoveScripts.Add(warden.GetComponent<AIMoveAlongCurrentPath>() as MonoBehaviour);
-		aiMoveScripts.Add(warden.GetComponent<AITurnToward>() as MonoBehaviour);
-		aiMoveScripts.Add(warden.GetComponent<AIGoToTransform>() as MonoBehaviour);
-		aiMoveScripts.Add(warden.GetComponent<AIPatrol>() as MonoBehaviour);
+		aiMoveScripts.Add(warden.GetComponent<AIFollow>());
+		aiMoveScripts.Add(warden.GetComponent<AIGoto>());
+		aiMoveScripts.Add(warden.GetComponent<AIMoveAlongCurrentPath>());
+		aiMoveScripts.Add(warden.GetComponent<AITurnToward>());
+		aiMoveScripts.Add(warden.GetComponent<AIGoToTransform>());
+		aiMoveScripts.Add(warden.GetComponent<AIPatrol>());
 
 		// This is the rest offset that Update eases back toward after a parented clip ends.
 		animationLocalPositionAtStart = transform.localPosition;
