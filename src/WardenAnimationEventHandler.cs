@@ -277,80 +277,80 @@ public class WardenAnimationEventHandler : MonoBehaviour
 			// axis is clamped so it never passes the start value.
 			float moveSpeed = 0.05f * Time.deltaTime;
 			
-			Vector3 angles = animationLocalPositionAtStart;
+			Vector3 restPosition = animationLocalPositionAtStart;
 			
-			Vector3 target = transform.localPosition;
+			Vector3 localPosition = transform.localPosition;
 			
-			if(target.x != angles.x)
+			if(localPosition.x != restPosition.x)
 			{
-				if(target.x < angles.x)
+				if(localPosition.x < restPosition.x)
 				{
-					target.x += moveSpeed;
+					localPosition.x += moveSpeed;
 					
-					if(target.x > angles.x)
+					if(localPosition.x > restPosition.x)
 					{
-						target.x = angles.x;
+						localPosition.x = restPosition.x;
 					}
 				}
 				
-				if(target.x > angles.x)
+				if(localPosition.x > restPosition.x)
 				{
-					target.x -= moveSpeed;
+					localPosition.x -= moveSpeed;
 
-					if(target.x < angles.x)
+					if(localPosition.x < restPosition.x)
 					{
-						target.x = angles.x;
+						localPosition.x = restPosition.x;
 					}
 				}
 			}
 			
-			if(target.y != angles.y)
+			if(localPosition.y != restPosition.y)
 			{
-				if(target.y < angles.y)
+				if(localPosition.y < restPosition.y)
 				{
-					target.y += moveSpeed;
+					localPosition.y += moveSpeed;
 					
-					if(target.y > angles.y)
+					if(localPosition.y > restPosition.y)
 					{
-						target.y = angles.y;
+						localPosition.y = restPosition.y;
 					}
 				}
 				
-				if(target.y > angles.y)
+				if(localPosition.y > restPosition.y)
 				{
-					target.y -= moveSpeed;
+					localPosition.y -= moveSpeed;
 
-					if(target.y < angles.y)
+					if(localPosition.y < restPosition.y)
 					{
-						target.y = angles.y;
+						localPosition.y = restPosition.y;
 					}
 				}
 			}
 			
-			if(target.z != angles.z)
+			if(localPosition.z != restPosition.z)
 			{
-				if(target.z < angles.z)
+				if(localPosition.z < restPosition.z)
 				{
-					target.z += moveSpeed;
+					localPosition.z += moveSpeed;
 					
-					if(target.z > angles.z)
+					if(localPosition.z > restPosition.z)
 					{
-						target.z = angles.z;
+						localPosition.z = restPosition.z;
 					}
 				}
 				
-				if(target.z > angles.z)
+				if(localPosition.z > restPosition.z)
 				{
-					target.z -= moveSpeed;
+					localPosition.z -= moveSpeed;
 
-					if(target.z < angles.z)
+					if(localPosition.z < restPosition.z)
 					{
-						target.z = angles.z;
+						localPosition.z = restPosition.z;
 					}
 				}
 			}
 												
-			transform.localPosition = target;
+			transform.localPosition = localPosition;
 		}
 
 
