@@ -1355,12 +1355,12 @@ public class WardenAnimationEventHandler : MonoBehaviour
 		animationLocalPos = this.transform.localPosition;
 		animationLocalRot = this.transform.localRotation;
 		
-		GameObject Renamer = transform.parent.gameObject;
+		GameObject wardenObject = transform.parent.gameObject;
 		
 		// This object must be detached before the warden is put under Pelvis, because Pelvis is
 		// part of this model and the warden would otherwise become a child of its own descendant.
 		transform.parent = null;
-		Renamer.transform.parent = Pelvis;
+		wardenObject.transform.parent = Pelvis;
 	}
 	
 	/// <summary>
