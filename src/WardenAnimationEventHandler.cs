@@ -848,9 +848,8 @@ public class WardenAnimationEventHandler : MonoBehaviour
 			animation["IdleMoving_copy"].weight = 1 - animation[thisAnimation].weight;
 			animation["MotionGroup1"].weight = 1 - animation[thisAnimation].weight;
 			
-			// Although the constant is named for a hallway distance, here it is used as a clip
-			// time of 2.4 seconds.
-			if(animation[thisAnimation].time > CatchPlayerHallwayFrontStartDistance && !IKEnabled)
+			// Right hand IK starts 2.4 seconds into the clip.
+			if(animation[thisAnimation].time > 2.4f && !IKEnabled)
 			{
 				RightArmIK.target = IKHandTarget;
 				RightArmIK.elbowTarget = IKElbowTarget;
