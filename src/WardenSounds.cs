@@ -84,9 +84,9 @@ public class WardenSounds : MonoBehaviour{
 			RaycastHit hitInfo;
 			Physics.Raycast(new Ray(transform.position, Vector3.down), out hitInfo, 2);
 			if (hitInfo.collider){
-				FloorSoundProperties se = hitInfo.collider.GetComponent<FloorSoundProperties>();
-				if(se)
-					PlayFootstepAudioClip(se);
+				FloorSoundProperties floorSound = hitInfo.collider.GetComponent<FloorSoundProperties>();
+				if(floorSound)
+					PlayFootstepAudioClip(floorSound);
 			}
 			BehaviorRunner.AIState state = gameObject.GetComponent<BehaviorRunner>().state;
 			if(state == BehaviorRunner.AIState.patrolling)
@@ -119,12 +119,12 @@ public class WardenSounds : MonoBehaviour{
 			Physics.Raycast(new Ray(pos, Vector3.down), out hitInfo, 2);
 			Debug.DrawLine(pos, pos + Vector3.down, Color.black, 5);
 			if (hitInfo.collider){
-				FloorSoundProperties se = hitInfo.collider.GetComponent<FloorSoundProperties>();
+				FloorSoundProperties floorSound = hitInfo.collider.GetComponent<FloorSoundProperties>();
 
-				if(se != null)
+				if(floorSound != null)
 				{
-					PlayFootstepAudioClip(se);
-					lastStepSoundType = se;
+					PlayFootstepAudioClip(floorSound);
+					lastStepSoundType = floorSound;
 				}
 				else
 				{
@@ -136,7 +136,7 @@ public class WardenSounds : MonoBehaviour{
 		}
 		
 	}
-	void PlayFootstepAudioClip(FloorSoundProperties se)
+	void PlayFootstepAudioClip(FloorSoundProperties floorSound)
 	{
 		// Speech is decided per footstep, so voice lines are heard only while steps are being
 		// played.
@@ -159,9 +159,9 @@ public class WardenSounds : MonoBehaviour{
 			}
 		}
 		//Play Footstep sounds depending on floor type
-		if(se == null)
+		if(floorSound == null)
 			return;
-		if(se.floorType == GlobalAIHearingParams.FloorType.carpet)
+		if(floorSound.floorType == GlobalAIHearingParams.FloorType.carpet)
 		{
 			// The three alert states use the run clips and RunVolume. Every other state falls to
 			// the walk branch.
@@ -192,7 +192,7 @@ public class WardenSounds : MonoBehaviour{
 				audioSource.volume = WalkVolume;
 			}
 		}
-		if(se.floorType == GlobalAIHearingParams.FloorType.stone)
+		if(floorSound.floorType == GlobalAIHearingParams.FloorType.stone)
 		{
 			if(state == BehaviorRunner.AIState.hunting || state == BehaviorRunner.AIState.investigatingSound || state == BehaviorRunner.AIState.investigatingLastSeen)
 			{
@@ -219,7 +219,7 @@ public class WardenSounds : MonoBehaviour{
 				audioSource.volume = WalkVolume;
 			}	
 		}
-		if(se.floorType == GlobalAIHearingParams.FloorType.wood)
+		if(floorSound.floorType == GlobalAIHearingParams.FloorType.wood)
 		{
 			if(state == BehaviorRunner.AIState.hunting || state == BehaviorRunner.AIState.investigatingSound || state == BehaviorRunner.AIState.investigatingLastSeen)
 			{
@@ -250,12 +250,12 @@ public class WardenSounds : MonoBehaviour{
 	void PlayWardenSpeaks()
 	{
 		// A 50% chance to speak at all, unless wardenSpeaksALot forces speech.
-		int temp = UnityEngine.Random.Range(0,2);
+		int chance = UnityEngine.Random.Range(0,2);
 		if(wardenSpeaksALot)
 		{
-			temp = 0;	
+			chance = 0;	
 		}
-		if(temp == 0)
+		if(chance == 0)
 		{
 			// The loop never repeats the line type played last.
 			int randomNr = UnityEngine.Random.Range(1,4);
@@ -326,12 +326,12 @@ public class WardenSounds : MonoBehaviour{
 	void PlayNellieSound()
 	{
 		// A 25% chance of a Nellie line, or always when wardenSpeaksALot is set.
-		int temp = UnityEngine.Random.Range(0,4);
+		int chance = UnityEngine.Random.Range(0,4);
 		if(wardenSpeaksALot)
 		{
-			temp = 0;	
+			chance = 0;	
 		}
-		if(temp == 0)
+		if(chance == 0)
 		{
 			if(WardenType == wardenType.light)
 			{
@@ -362,14 +362,14 @@ public class WardenSounds : MonoBehaviour{
 			if(nellieSoundsLight.Length > 0 && whoSoundsLight.Length > 0 && helloSoundsLight.Length > 0)
 			{
 				// 0 picks nellie, 1 picks who, 2 picks hello, each equally likely.
-				int temp = UnityEngine.Random.Range(0,3);
+				int lineType = UnityEngine.Random.Range(0,3);
 				
-				if(temp == 0)
+				if(lineType == 0)
 				{
 					int randomIndex = UnityEngine.Random.Range(0,nellieSoundsLight.Length);
 					AudioSource.PlayClipAtPoint(nellieSoundsLight[randomIndex],transform.position,speakVolume);
 				}
-				else if(temp == 1)
+				else if(lineType == 1)
 				{
 					int randomIndex = UnityEngine.Random.Range(0,whoSoundsLight.Length);
 					AudioSource.PlayClipAtPoint(whoSoundsLight[randomIndex],transform.position,speakVolume);
@@ -385,14 +385,14 @@ public class WardenSounds : MonoBehaviour{
 		{
 			if(nellieSoundsDark.Length > 0 && whoSoundsDark.Length > 0 && helloSoundsDark.Length > 0)
 			{
-				int temp = UnityEngine.Random.Range(0,3);
+				int lineType = UnityEngine.Random.Range(0,3);
 			
-				if(temp == 0)
+				if(lineType == 0)
 				{
 					int randomIndex = UnityEngine.Random.Range(0,nellieSoundsDark.Length);
 					AudioSource.PlayClipAtPoint(nellieSoundsDark[randomIndex],transform.position,speakVolume);
 				}
-				else if(temp == 1)
+				else if(lineType == 1)
 				{
 					int randomIndex = UnityEngine.Random.Range(0,whoSoundsDark.Length);
 					AudioSource.PlayClipAtPoint(whoSoundsDark[randomIndex],transform.position,speakVolume);
