@@ -20,10 +20,10 @@ public class WardenMovement : MonoBehaviour {
 	/// </summary>
 	IEnumerator SpawnFootstepWaves() {
 		while (enabled) {
-			VisualSoundWave sws = SoundWaveManager.Instance.SpawnSoundWaveFromNumberOfWavesAndWavelength(transform.position, numWaves, 0.4f, waveSpeed);
+			VisualSoundWave wave = SoundWaveManager.Instance.SpawnSoundWaveFromNumberOfWavesAndWavelength(transform.position, numWaves, 0.4f, waveSpeed);
 			// Each footstep gives a single burst, not a continuous wave.
-			sws.isContineous = false;
-			sws.name = "Warden foot step wave";
+			wave.isContineous = false;
+			wave.name = "Warden foot step wave";
 			yield return new WaitForSeconds(1);
 		}
 	}

@@ -24,19 +24,19 @@ public class WardenType : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-        WardenSounds w = gameObject.GetComponent<WardenSounds>();
+        WardenSounds sounds = gameObject.GetComponent<WardenSounds>();
 
 		meshRenderer = gameObject.GetComponentInChildren<SkinnedMeshRenderer> ();
         // EmoWarden maps to the dark material and sounds, NaziWarden to light.
         if (TheWardenType == _WardenType.EmoWarden)
 		{
 			meshRenderer.material = dark;
-            w.WardenType = WardenSounds.wardenType.dark;
+            sounds.WardenType = WardenSounds.wardenType.dark;
 		}
         if (TheWardenType == _WardenType.NaziWarden)
 		{
 			meshRenderer.material = light;
-            w.WardenType = WardenSounds.wardenType.light;
+            sounds.WardenType = WardenSounds.wardenType.light;
         }
 	}
 
