@@ -106,12 +106,12 @@ public class WardenAnimationEventHandler : MonoBehaviour
 		
 		// The list can hold null entries for AI components the warden lacks. The enable checks in
 		// deactivateMovingScripts would then fail on them.
-		aiMoveScripts.Add(warden.GetComponent<AIFollow>() as MonoBehaviour);
-		aiMoveScripts.Add(warden.GetComponent<AIGoto>() as MonoBehaviour);
-		aiMoveScripts.Add(warden.GetComponent<AIMoveAlongCurrentPath>() as MonoBehaviour);
-		aiMoveScripts.Add(warden.GetComponent<AITurnToward>() as MonoBehaviour);
-		aiMoveScripts.Add(warden.GetComponent<AIGoToTransform>() as MonoBehaviour);
-		aiMoveScripts.Add(warden.GetComponent<AIPatrol>() as MonoBehaviour);
+		aiMoveScripts.Add(warden.GetComponent<AIFollow>());
+		aiMoveScripts.Add(warden.GetComponent<AIGoto>());
+		aiMoveScripts.Add(warden.GetComponent<AIMoveAlongCurrentPath>());
+		aiMoveScripts.Add(warden.GetComponent<AITurnToward>());
+		aiMoveScripts.Add(warden.GetComponent<AIGoToTransform>());
+		aiMoveScripts.Add(warden.GetComponent<AIPatrol>());
 
 		// This is the rest offset that Update eases back toward after a parented clip ends.
 		animationLocalPositionAtStart = transform.localPosition;
@@ -277,80 +277,80 @@ public class WardenAnimationEventHandler : MonoBehaviour
 			// axis is clamped so it never passes the start value.
 			float moveSpeed = 0.05f * Time.deltaTime;
 			
-			Vector3 angles = animationLocalPositionAtStart;
+			Vector3 restPosition = animationLocalPositionAtStart;
 			
-			Vector3 target = transform.localPosition;
+			Vector3 localPosition = transform.localPosition;
 			
-			if(target.x != angles.x)
+			if(localPosition.x != restPosition.x)
 			{
-				if(target.x < angles.x)
+				if(localPosition.x < restPosition.x)
 				{
-					target.x += moveSpeed;
+					localPosition.x += moveSpeed;
 					
-					if(target.x > angles.x)
+					if(localPosition.x > restPosition.x)
 					{
-						target.x = angles.x;
+						localPosition.x = restPosition.x;
 					}
 				}
 				
-				if(target.x > angles.x)
+				if(localPosition.x > restPosition.x)
 				{
-					target.x -= moveSpeed;
+					localPosition.x -= moveSpeed;
 
-					if(target.x < angles.x)
+					if(localPosition.x < restPosition.x)
 					{
-						target.x = angles.x;
+						localPosition.x = restPosition.x;
 					}
 				}
 			}
 			
-			if(target.y != angles.y)
+			if(localPosition.y != restPosition.y)
 			{
-				if(target.y < angles.y)
+				if(localPosition.y < restPosition.y)
 				{
-					target.y += moveSpeed;
+					localPosition.y += moveSpeed;
 					
-					if(target.y > angles.y)
+					if(localPosition.y > restPosition.y)
 					{
-						target.y = angles.y;
+						localPosition.y = restPosition.y;
 					}
 				}
 				
-				if(target.y > angles.y)
+				if(localPosition.y > restPosition.y)
 				{
-					target.y -= moveSpeed;
+					localPosition.y -= moveSpeed;
 
-					if(target.y < angles.y)
+					if(localPosition.y < restPosition.y)
 					{
-						target.y = angles.y;
+						localPosition.y = restPosition.y;
 					}
 				}
 			}
 			
-			if(target.z != angles.z)
+			if(localPosition.z != restPosition.z)
 			{
-				if(target.z < angles.z)
+				if(localPosition.z < restPosition.z)
 				{
-					target.z += moveSpeed;
+					localPosition.z += moveSpeed;
 					
-					if(target.z > angles.z)
+					if(localPosition.z > restPosition.z)
 					{
-						target.z = angles.z;
+						localPosition.z = restPosition.z;
 					}
 				}
 				
-				if(target.z > angles.z)
+				if(localPosition.z > restPosition.z)
 				{
-					target.z -= moveSpeed;
+					localPosition.z -= moveSpeed;
 
-					if(target.z < angles.z)
+					if(localPosition.z < restPosition.z)
 					{
-						target.z = angles.z;
+						localPosition.z = restPosition.z;
 					}
 				}
 			}
 												
-			transform.localPosition = target;
+			transform.localPosition = localPosition;
 		}
 
 
@@ -848,9 +848,8 @@ public class WardenAnimationEventHandler : MonoBehaviour
 			animation["IdleMoving_copy"].weight = 1 - animation[thisAnimation].weight;
 			animation["MotionGroup1"].weight = 1 - animation[thisAnimation].weight;
 			
-			// Although the constant is named for a hallway distance, here it is used as a clip
-			// time of 2.4 seconds.
-			if(animation[thisAnimation].time > CatchPlayerHallwayFrontStartDistance && !IKEnabled)
+			// Right hand IK starts 2.4 seconds into the clip.
+			if(animation[thisAnimation].time > 2.4f && !IKEnabled)
 			{
 				RightArmIK.target = IKHandTarget;
 				RightArmIK.elbowTarget = IKElbowTarget;
@@ -1355,12 +1354,12 @@ public class WardenAnimationEventHandler : MonoBehaviour
 		animationLocalPos = this.transform.localPosition;
 		animationLocalRot = this.transform.localRotation;
 		
-		GameObject Renamer = transform.parent.gameObject;
+		GameObject wardenObject = transform.parent.gameObject;
 		
 		// This object must be detached before the warden is put under Pelvis, because Pelvis is
 		// part of this model and the warden would otherwise become a child of its own descendant.
 		transform.parent = null;
-		Renamer.transform.parent = Pelvis;
+		wardenObject.transform.parent = Pelvis;
 	}
 	
 	/// <summary>
