@@ -88,9 +88,9 @@ public class CatchThePlayer : MonoBehaviour {
 					animationEventsBehavior.deactivateMovingScripts();
 					
 					// turn towards player
-					Vector3 player = transform.parent.position;
-					player.y = this.warden.transform.position.y;
-					this.warden.transform.LookAt(player, Vector3.up);
+					Vector3 playerPosition = transform.parent.position;
+					playerPosition.y = this.warden.transform.position.y;
+					this.warden.transform.LookAt(playerPosition, Vector3.up);
 					
 					this.warden.GetComponent<AISpeed>().StopRunning();
 					DoCatchThePlayer();
@@ -121,11 +121,9 @@ public class CatchThePlayer : MonoBehaviour {
 		// The child carrying Animation is forced to a local yaw of 180 before the capture
 		// animation plays.
 		if (warden.GetComponentInChildren<Animation>().gameObject.transform.localRotation.eulerAngles != new Vector3 (0,180,0)) {
-			Quaternion TQ = warden.GetComponentInChildren<Animation>().gameObject.transform.localRotation;
-			Vector3 TE = TQ.eulerAngles;
-			TE = new Vector3 (0,180,0);
-			TQ.eulerAngles = TE;
-			warden.GetComponentInChildren<Animation>().gameObject.transform.localRotation = TQ;
+			Quaternion rotation = warden.GetComponentInChildren<Animation>().gameObject.transform.localRotation;
+			rotation.eulerAngles = new Vector3 (0,180,0);
+			warden.GetComponentInChildren<Animation>().gameObject.transform.localRotation = rotation;
 		}
 		GameObject animObj = warden.GetComponentInChildren<Animation>().gameObject;
 		animObj.animation["MotionGroup1"].weight = 0;
