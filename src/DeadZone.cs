@@ -11,7 +11,7 @@ public class DeadZone : MonoBehaviour {
 	/// </summary>
 	void OnTriggerEnter(Collider other){
 		if(other.tag == "Player"){
-			GameState.Instance.GetComponent<GameState>().LoadFromCheckpointSameDrugLevel();
+			GameState.Instance.LoadFromCheckpointSameDrugLevel();
 		}
 	}
 }
