@@ -84,8 +84,7 @@ public class LevelLoading : MonoBehaviour {
         if(loadAdditively) {
             Debug.Log("Loading level " + SceneName + " additively starting now");
 
-            var async = Application.LoadLevelAdditiveAsync(SceneName);
-            yield return async;
+            yield return Application.LoadLevelAdditiveAsync(SceneName);
 
             yield return new WaitForEndOfFrame();
             if(SceneName == "level1_zone1") { // Start tutorial minigame
