@@ -71,10 +71,10 @@ public class Main : MonoBehaviour
 
 		//Set disactive and active
 		setAllActive (false, danishMenu);
-		string[] labels = {"Tilbage","DanishMaterial"};
-		setDisactive (labels, controls);
-		string[] labels2 = {"Tilbage","DanishMaterial"};
-		setDisactive (labels2, credits);
+		string[] controlsLabels = {"Tilbage","DanishMaterial"};
+		setDisactive (controlsLabels, controls);
+		string[] creditsLabels = {"Tilbage","DanishMaterial"};
+		setDisactive (creditsLabels, credits);
 
 
 		//Fading effect settings
