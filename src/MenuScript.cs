@@ -137,7 +137,7 @@ public class MenuScript : MonoBehaviour {
 			
 			// words[0..2] are the tags for start, credits and controls; the array needs at least
 			// three entries.
-			if(GUI.Button(new Rect(rect_Button.x, rect_Button.y, rect_Button.width, rect_Button.height),new GUIContent(language.LookUpWord(words[0].ToString()), language.LookUpWord(words[0].ToString()))))
+			if(GUI.Button(new Rect(rect_Button.x, rect_Button.y, rect_Button.width, rect_Button.height),new GUIContent(language.LookUpWord(words[0]), language.LookUpWord(words[0]))))
 			{
 				print("Start danish version of the game");	
 				DontDestroyOnLoad(GameObject.Find("EnglishFlag"));
@@ -170,7 +170,7 @@ public class MenuScript : MonoBehaviour {
 			languageToggle.gameLanguage = LanguageManager.Language.Danish;
 			language.LoadLanguage();
 			
-			if(GUI.Button(new Rect(rect_Button.x, rect_Button.y, rect_Button.width, rect_Button.height), new GUIContent(language.LookUpWord(words[0].ToString()),language.LookUpWord(words[0].ToString()))))
+			if(GUI.Button(new Rect(rect_Button.x, rect_Button.y, rect_Button.width, rect_Button.height), new GUIContent(language.LookUpWord(words[0]),language.LookUpWord(words[0]))))
 			{
 				print("Start");	
 				Application.LoadLevelAsync("First_Cutscene");
