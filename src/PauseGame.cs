@@ -152,13 +152,13 @@ public class PauseGame : MonoBehaviour
 
 				GUI.skin.button = Style;
 				GUI.skin.label = Style;
-				float Btn_X;
-				int Btn_Y_Start = 45;
-				float Btn_Y_Diff = 25;
+				float buttonWidth;
+				int buttonHeight = 45;
+				float buttonYOffset = 25;
 				// Font scales with width but stays in 16..35; at 1920 px wide, 1920/50 = 38 clamps
 				// to 35, giving a button width of 35 * 3.5 = 122.5.
 				Style.fontSize = Mathf.Clamp (Screen.width / 50, 16, 35);
-				Btn_X = Style.fontSize * 3.5f; 
+				buttonWidth = Style.fontSize * 3.5f; 
 				// Buttons sit at three quarters of the screen height, for example 810 on a 1080 px
 				// screen.
 				float yCoord = Screen.height * 0.75f;
@@ -193,15 +193,15 @@ public class PauseGame : MonoBehaviour
 						} else {
 								GUI.DrawTexture (new Rect (0, 0, Screen.width, Screen.height), settingTextureDanish, ScaleMode.ScaleToFit, true, 0);
 						}
-						GUI.Label (new Rect (Screen.width * 0.5f - 2.8f * Btn_X, yCoord * 0.5f, 250, 55), english ? "Quality:" : "Kvalitet:");
+						GUI.Label (new Rect (Screen.width * 0.5f - 2.8f * buttonWidth, yCoord * 0.5f, 250, 55), english ? "Quality:" : "Kvalitet:");
 						string[] qualityCommands =  {english ? "Low" : "Lav", "Medium", english ? "High" : high};
-						qualityInt = GUI.Toolbar (new Rect (Screen.width * 0.5f - 1f * Btn_X, yCoord * 0.5f, Screen.width * 0.4f, 40), qualityInt, qualityCommands);
-						GUI.Label (new Rect (Screen.width * 0.5f - 2.8f * Btn_X, yCoord * 0.7f, 250, 55), english ? "Language:" : "Sprog:");
+						qualityInt = GUI.Toolbar (new Rect (Screen.width * 0.5f - 1f * buttonWidth, yCoord * 0.5f, Screen.width * 0.4f, 40), qualityInt, qualityCommands);
+						GUI.Label (new Rect (Screen.width * 0.5f - 2.8f * buttonWidth, yCoord * 0.7f, 250, 55), english ? "Language:" : "Sprog:");
 						string[] languageCommands =  {"English", "Dansk"};
-						languageInt = GUI.Toolbar (new Rect (Screen.width * 0.5f - 1f * Btn_X, yCoord * 0.7f, Screen.width * 0.3f, 55), languageInt, languageCommands);
+						languageInt = GUI.Toolbar (new Rect (Screen.width * 0.5f - 1f * buttonWidth, yCoord * 0.7f, Screen.width * 0.3f, 55), languageInt, languageCommands);
 						
 						
-						if (GUI.Button (new Rect (Screen.width * 0.5f + 2.8f * Btn_X, yCoord * 0.9f, 250, 55), english ? "Back" : "Tilbage")) {
+						if (GUI.Button (new Rect (Screen.width * 0.5f + 2.8f * buttonWidth, yCoord * 0.9f, 250, 55), english ? "Back" : "Tilbage")) {
 								if (!web) {
 										mainWin = true;
 										settingWin = false;
@@ -231,14 +231,14 @@ public class PauseGame : MonoBehaviour
 				if (web) {
 						if (webWin) {
 								GUI.DrawTexture (new Rect (0, 0, Screen.width, Screen.height), webControlTexture, ScaleMode.ScaleToFit, true, 0);
-								if (GUI.Button (new Rect (Screen.width * 0.5f - (2 * Btn_X), yCoord - Btn_Y_Diff, Btn_X, Btn_Y_Start), english ? "Resume" : resume)) {
+								if (GUI.Button (new Rect (Screen.width * 0.5f - (2 * buttonWidth), yCoord - buttonYOffset, buttonWidth, buttonHeight), english ? "Resume" : resume)) {
 										// resume game
 										webWin = false;
 										run ();
 								
 								}
 								
-								if (GUI.Button (new Rect (Screen.width * 0.5f - (0 * Btn_X), yCoord - Btn_Y_Diff, Btn_X + 40, Btn_Y_Start + 8), english ? "Setting" : "Indstillinger")) {
+								if (GUI.Button (new Rect (Screen.width * 0.5f - (0 * buttonWidth), yCoord - buttonYOffset, buttonWidth + 40, buttonHeight + 8), english ? "Setting" : "Indstillinger")) {
 										// setting options
 										webWin = false;
 										settingWin = true;
@@ -246,7 +246,7 @@ public class PauseGame : MonoBehaviour
 								// The label names the mode a click switches to, and is only
 								// updated when clicked, so it starts as "Fullscreen" whatever the
 								// current mode.
-								if (GUI.Button (new Rect (Screen.width * 0.5f + (2 * Btn_X), yCoord - Btn_Y_Diff, Btn_X + 60, Btn_Y_Start), FullScreen)) {
+								if (GUI.Button (new Rect (Screen.width * 0.5f + (2 * buttonWidth), yCoord - buttonYOffset, buttonWidth + 60, buttonHeight), FullScreen)) {
 										// switch to fullscreen mode
 										Screen.fullScreen = !Screen.fullScreen;
 										if (Screen.fullScreen)
@@ -268,7 +268,7 @@ public class PauseGame : MonoBehaviour
 								if (mainWin) {
 										GUI.DrawTexture (new Rect (0, 0, Screen.width, Screen.height), controlTexture, ScaleMode.ScaleToFit, true, 0);
 										
-										if (GUI.Button (new Rect (Screen.width * 0.5f - (2 * Btn_X), yCoord - Btn_Y_Diff, Btn_X + 25, Btn_Y_Start + 8), english ? "Resume" : resume)) {
+										if (GUI.Button (new Rect (Screen.width * 0.5f - (2 * buttonWidth), yCoord - buttonYOffset, buttonWidth + 25, buttonHeight + 8), english ? "Resume" : resume)) {
 												// resume game
 												mainWin = false;
 												showGUI = false;
@@ -276,12 +276,12 @@ public class PauseGame : MonoBehaviour
 										
 										}
 										
-										if (GUI.Button (new Rect (Screen.width * 0.5f - (0 * Btn_X), yCoord - Btn_Y_Diff, Btn_X + 40, Btn_Y_Start + 8), english ? "Setting" : "Indstillinger")) {
+										if (GUI.Button (new Rect (Screen.width * 0.5f - (0 * buttonWidth), yCoord - buttonYOffset, buttonWidth + 40, buttonHeight + 8), english ? "Setting" : "Indstillinger")) {
 												// setting options
 												mainWin = false;
 												settingWin = true;
 										}
-										if (GUI.Button (new Rect (Screen.width * 0.5f + (2 * Btn_X), yCoord - Btn_Y_Diff, Btn_X + 10, Btn_Y_Start), english ? "Exit" : "Afslut")) {
+										if (GUI.Button (new Rect (Screen.width * 0.5f + (2 * buttonWidth), yCoord - buttonYOffset, buttonWidth + 10, buttonHeight), english ? "Exit" : "Afslut")) {
 												// back to menu
 												mainWin = false;
 												exitWin = true;
@@ -291,10 +291,10 @@ public class PauseGame : MonoBehaviour
 								
 								if (exitWin) {
 										GUI.DrawTexture (new Rect (0, 0, Screen.width, Screen.height), exitTexture, ScaleMode.ScaleToFit, true, 0);
-										if (GUI.Button (new Rect (Screen.width * 0.5f - (1 * Btn_X), yCoord - 42, 100, 40), english ? "YES" : "JA")) {
+										if (GUI.Button (new Rect (Screen.width * 0.5f - (1 * buttonWidth), yCoord - 42, 100, 40), english ? "YES" : "JA")) {
 												Application.Quit ();
 										}
-										if (GUI.Button (new Rect (Screen.width * 0.5f + (1 * Btn_X), yCoord - 42, 100, 40), english ? "NO" : "NEJ")) {
+										if (GUI.Button (new Rect (Screen.width * 0.5f + (1 * buttonWidth), yCoord - 42, 100, 40), english ? "NO" : "NEJ")) {
 												mainWin = true;
 												exitWin = false;
 										}
