@@ -25,16 +25,16 @@ public class TileHelper
             // In play mode a marker object holding the call stack is left at the failed spot,
             // grouped under "Indicators".
             if (Application.isPlaying) {
-                var b = new GameObject (targetTag + " not found here");
-                b.transform.position = position;
-                b.AddComponent<Beacon> ().stackTrace = StackTraceUtility.ExtractStackTrace ();
+                var beacon = new GameObject (targetTag + " not found here");
+                beacon.transform.position = position;
+                beacon.AddComponent<Beacon> ().stackTrace = StackTraceUtility.ExtractStackTrace ();
 
                 var indicators = GameObject.Find ("Indicators");
                 if (!indicators) {
                     indicators = new GameObject ("Indicators");
                 }
 
-                b.transform.parent = indicators.transform;
+                beacon.transform.parent = indicators.transform;
             }
 
             Debug.LogWarning ("Cannot find " + targetTag + " from " + position + "!");
