@@ -5,7 +5,7 @@ public class EndScene : MonoBehaviour {
 	public float speed;
 	private GameObject english;
 	private GameObject danish;
-	private GameObject flag;
+	private GameObject englishFlag;
 	public GUITexture dadiu;
 	public AudioClip sound;
 	
@@ -16,13 +16,13 @@ public class EndScene : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		flag = GameObject.Find("EnglishFlag");
+		englishFlag = GameObject.Find("EnglishFlag");
 		danish = GameObject.Find("Danish");
 		english = GameObject.Find("English");
 		
 		// The EnglishFlag object left over from the menu selects the language; without it the
 		// Danish credits play.
-		if(flag) {
+		if(englishFlag) {
 			danish.active = false;
 		} else {
 			english.active = false;
