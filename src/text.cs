@@ -26,14 +26,14 @@ public class text : MonoBehaviour {
         Highlight = new Color(92.0f/255f, 158.0f/255f, 189.0f/255f);
         Mouseover = new Color(55.0f/255f, 167.0f/255f, 152.0f/255f);
         cam = GameObject.Find("/Main Camera");
-        menu = cam.gameObject.GetComponent<Main>();
+        menu = cam.GetComponent<Main>();
         audioHover = GameObject.Find("/AudioMouseHover");
         audioClick = GameObject.Find("/AudioMouseClick");
 	}
 
     void OnMouseOver()
     {
-		running = cam.gameObject.GetComponent<Main>().running;
+		running = cam.GetComponent<Main>().running;
 		// Hover effects are skipped while Main reports running; click and exit handling below
 		// still run.
 		if (!running) {
@@ -49,7 +49,7 @@ public class text : MonoBehaviour {
 
     void OnMouseEnter()
     {
-		running = cam.gameObject.GetComponent<Main>().running;
+		running = cam.GetComponent<Main>().running;
 		if (!running) {
 			if(gameObject.renderer.material.color != Highlight){
 				gameObject.renderer.material.color = Mouseover;
