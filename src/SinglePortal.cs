@@ -248,7 +248,7 @@ public class SinglePortal : BasePortal {
         float entranceDist = 0;
 
         RaycastHit hit;
-        RaycastHit hit2;
+        RaycastHit floorHit;
 
         Vector3 forward = mainPlayerTFM.TransformDirection(Vector3.forward);
         Vector3 down = mainPlayerTFM.TransformDirection(Vector3.down);
@@ -258,7 +258,7 @@ public class SinglePortal : BasePortal {
         Physics.Raycast(mainPlayerTFM.position, forward, out hit);
         // The floor ray ignores Ground, Lights and Rooms, so it hits room-marker colliders under
         // the player; it reaches 5 units at most.
-        Physics.Raycast(mainPlayerTFM.position, down, out hit2, 5.0f, ~layerMask);
+        Physics.Raycast(mainPlayerTFM.position, down, out floorHit, 5.0f, ~layerMask);
 
 
 
@@ -280,11 +280,11 @@ public class SinglePortal : BasePortal {
 
             //If player has moved to a different room from the room the portal is located, then make portal completely transparent -- valued at 1
 
-            if(hit2.collider != null)
+            if(floorHit.collider != null)
             {
                 // The exit is hidden whenever the floor collider's name differs from
                 // currentRoomCheck's, or equals "RoomCheck".
-                if(hit2.collider.name != currentRoomCheck.name || hit2.collider.name == "RoomCheck")
+                if(floorHit.collider.name != currentRoomCheck.name || floorHit.collider.name == "RoomCheck")
                 {
                     normalizedDist = 1.0f;
                 }
@@ -294,7 +294,7 @@ public class SinglePortal : BasePortal {
 
         // Check to see if player is currently in the same room as the portal.
         // If they are in the room, then set the max fade distance so the effect is more smooth
-        if(hit2.collider != null && hallwayPortal && hit2.collider.name == currentRoomCheck.name)
+        if(floorHit.collider != null && hallwayPortal && floorHit.collider.name == currentRoomCheck.name)
         {
             // This changes the public field for good, and later teleports set it to 9 or 30 as
             // well.
