@@ -76,17 +76,17 @@ public class BlindingLight : MonoBehaviour {
 
         while (enabled)
         {
-            float L = 1f;
+            float lightIntensity = 1f;
             
 
             //Check Lights Intensity
-            if (L > intensity)
+            if (lightIntensity > intensity)
             {
-                intensity = L;
+                intensity = lightIntensity;
             }
             else
             {
-                if (L < intensity)
+                if (lightIntensity < intensity)
                 {
                     intensity -= Time.deltaTime * recoverSpeed;
                     // Intensity never drops below 1, the resting level.
