@@ -271,7 +271,7 @@ public class Portal : BasePortal
 			return;
 
 		// Normalized input direction, not physical velocity; with no input Normalize yields zero,
-		// so teleportLocalZ below is 0 and no crossing is detected.
+		// so facingDot below is 0 and no crossing is detected.
 		playerVelocity = mainPlayerTFM.forward * Input.GetAxis("Vertical") + mainPlayerTFM.right* Input.GetAxis("Horizontal");
 		playerVelocity = Vector3.Normalize(playerVelocity);
 
@@ -287,7 +287,7 @@ public class Portal : BasePortal
 
 	void HandlePortal(Renderer theRenderer, bool isEntrance)
 	{
-		float[] teleListener = SetPortalTint(theRenderer, isEntrance);
+		float[] fadeValues = SetPortalTint(theRenderer, isEntrance);
 
 		RaycastHit forwardHit, backwardHit;
 
@@ -299,7 +299,7 @@ public class Portal : BasePortal
 
 		// Runs whenever either doorway is inside the fade range, which GetRangePercentage is taken
 		// to report as a value other than 1.
-		if(teleListener[0] != 1 || teleListener[1] != 1)
+		if(fadeValues[0] != 1 || fadeValues[1] != 1)
 		{
 			// The player is re-parented under the doorway for a moment only to read local
 			// position, rotation and scale relative to it; the original parent is restored below.
@@ -332,10 +332,10 @@ public class Portal : BasePortal
 
 		// A crossing is movement against the doorway's forward while last frame's local z was on
 		// the front side (>= 0).
-		float teleportLocalZ = Vector3.Dot(playerVelocity, thisPortal.transform.forward);
+		float facingDot = Vector3.Dot(playerVelocity, thisPortal.transform.forward);
 
 			// Entrance and exit handling each keep their own previous local position.
-			if((isEntrance ? prevPlayerLocalPosition : prevPlayerLocalPosition_exit).z >= 0 && teleportLocalZ < 0)
+			if((isEntrance ? prevPlayerLocalPosition : prevPlayerLocalPosition_exit).z >= 0 && facingDot < 0)
 			{
 				StartCoroutine(DoTeleport(localScale, localPosition, localEulerAngles, isEntrance, thisPortal));
 			}
@@ -348,7 +348,7 @@ public class Portal : BasePortal
 
 	float [] SetPortalTint(Renderer theRenderer, bool isEntrance)
 	{
-		float[] teleporterListener = new float[2];
+		float[] fadeValues = new float[2];
 
 		if(isEntrance)
 		{
@@ -379,12 +379,12 @@ public class Portal : BasePortal
 			_exit_dirPortalToPlayer_2 = Quaternion.Euler(doublePortalTFM.rotation.eulerAngles) * _exit_dirPortalToPlayer_2;
 		}
 
-		teleporterListener[0] = MathHelper.GetRangePercentage(minFadeDistance, maxFadeDistance, distanceFromPortal); 
-		teleporterListener[1] = MathHelper.GetRangePercentage(minFadeDistance, maxFadeDistance, distanceFromPortal_2);
+		fadeValues[0] = MathHelper.GetRangePercentage(minFadeDistance, maxFadeDistance, distanceFromPortal); 
+		fadeValues[1] = MathHelper.GetRangePercentage(minFadeDistance, maxFadeDistance, distanceFromPortal_2);
 
 		// Alpha is a quarter of the fade value, so fully faded gives 0.25, not full tint.
-		theRenderer.materials[0].SetColor("_TintColor", new Color(0, 0, 0, teleporterListener[0]/4));
-		return teleporterListener;
+		theRenderer.materials[0].SetColor("_TintColor", new Color(0, 0, 0, fadeValues[0]/4));
+		return fadeValues;
 	}
 
 	void SetPortalCameraPosition(bool isEntrance)
@@ -510,10 +510,10 @@ public class Portal : BasePortal
 
 		print("Entrance dot product: " + dotProduct);
 
-		Vector3 dotProduct_Entrance = new Vector3((dotProduct * localPosition.x) ,localPosition.y, localPosition.z - zOffset);
-		mainPlayerTFM.localPosition = dotProduct_Entrance;
+		Vector3 newLocalPosition = new Vector3((dotProduct * localPosition.x) ,localPosition.y, localPosition.z - zOffset);
+		mainPlayerTFM.localPosition = newLocalPosition;
 
-		mainPlayerTFM.localPosition = dotProduct_Entrance;
+		mainPlayerTFM.localPosition = newLocalPosition;
 		mainPlayerTFM.localEulerAngles = localEulerAngles;
 		mainPlayerTFM.localScale = localScale;
 
@@ -543,9 +543,9 @@ public class Portal : BasePortal
 		// afterwards, so it must be turned back even if the steps between change.
 		portal.Rotate(Vector3.up * 180); // Temporary solution. Need to find a way to rotate when altering the dot product positive instead of this.
 
-		Vector3 dotProduct_Exit = new Vector3((dotProduct * localPosition.x) ,localPosition.y, localPosition.z - zOffset);
+		Vector3 newLocalPosition = new Vector3((dotProduct * localPosition.x) ,localPosition.y, localPosition.z - zOffset);
 		print("Exit dot product: " + dotProduct);
-		mainPlayerTFM.localPosition = dotProduct_Exit;
+		mainPlayerTFM.localPosition = newLocalPosition;
 
 		mainPlayerTFM.parent = portalGO.transform;
 		mainPlayerTFM.parent = null;
