@@ -504,9 +504,7 @@ public class Portal : BasePortal
 
 		Debug.Log("Teleported exit_2.name: " + portalGO.name + " : " + Time.time);
 
-		Transform avoid;
-		avoid = portal;
-		mainPlayerTFM.parent = avoid;
+		mainPlayerTFM.parent = portal;
 
 		print("Entrance dot product: " + dotProduct);
 
@@ -533,9 +531,7 @@ public class Portal : BasePortal
 
 		Debug.Log("Teleported:entrance_2.name: " + portalGO.name + " : " + Time.time);
 
-		Transform avoid;
-		avoid = portal;
-		mainPlayerTFM.parent = avoid;
+		mainPlayerTFM.parent = portal;
 
 		mainPlayerTFM.localScale = localScale;
 		mainPlayerTFM.localEulerAngles = localEulerAngles;
